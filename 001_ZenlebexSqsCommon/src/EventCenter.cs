@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 
-using Zenlebex.Sqs.Common.Class.Character;
+using AttackType = Zenlebex.Sqs.Common.Class.Character.AttackType;
 
 /// <summary>
 /// 事件监听器类

@@ -107,7 +107,7 @@ namespace Zenlebex.Sqs.Common
             // This check runs on the raw attribute, so an already completed event is never built.
             if (eventFlagID != -1)
             {
-                bool eventFlag = Utility.GetPlayerEventFlag(owner, eventFlagID)[0];
+                bool eventFlag = Utility.GetPlayerEventFlag(owner, new int[] { eventFlagID })[0];
                 if (eventFlag)
                 {
                     return true;
@@ -119,7 +119,7 @@ namespace Zenlebex.Sqs.Common
             // instead of stored.
             if (newEvent.EventFlag != -1)
             {
-                bool eventFlag = Utility.GetPlayerEventFlag(owner, newEvent.EventFlag)[0];
+                bool eventFlag = Utility.GetPlayerEventFlag(owner, new int[] { newEvent.EventFlag })[0];
                 if (eventFlag)
                 {
                     newEvent.Remove();
@@ -173,7 +173,7 @@ namespace Zenlebex.Sqs.Common
                 int eventFlagID = int.Parse((eventXML.Attributes["FlagID"] as System.Xml.XmlNode).Value);
                 if (eventFlagID != -1)
                 {
-                    bool eventFlag = Utility.GetPlayerEventFlag(owner, eventFlagID)[0];
+                    bool eventFlag = Utility.GetPlayerEventFlag(owner, new int[] { eventFlagID })[0];
                     if (eventFlag)
                     {
                         continue;

@@ -1,8 +1,6 @@
 using System.Xml;
 
-using Zenlebex.Sqs.Common.CampaignEvents;
 using Zenlebex.Sqs.Common.Class;
-using Zenlebex.Sqs.Common.Helper;
 using Zenlebex.Framework.Logging;
 
 namespace Zenlebex.Sqs.Common

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using Zenlebex.Framework.Logging;
 using Zenlebex.Sqs.Common.AttributeDatas;
 using System.Linq;
-using Zenlebex.Sqs.Common.Class.PlayerCharacter;
+using Abilitys = Zenlebex.Sqs.Common.Class.PlayerCharacter.Abilitys;
 
 namespace Zenlebex.Sqs.Common
 {

@@ -15,6 +15,7 @@ namespace Zenlebex.Sqs.Common
         Materials,
         BuffItem,
         Egg,
-        Last
+        Last,
+        ContentService
     }
 }

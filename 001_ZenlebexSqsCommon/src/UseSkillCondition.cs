@@ -1,4 +1,4 @@
-using Zenlebex.Sqs.Common.Class.Character;
+using AttackType = Zenlebex.Sqs.Common.Class.Character.AttackType;
 using System.Xml;
 
 namespace Zenlebex.Sqs.Common

@@ -18,6 +18,7 @@ namespace Zenlebex.Sqs.Common.AttributeDatas
         /// </summary>
         public enum FunctionTypes
         {
+            None = -1,
             Character,
             Weapon,
             Armor,

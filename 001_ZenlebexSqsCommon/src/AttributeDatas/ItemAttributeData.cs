@@ -276,9 +276,9 @@ namespace Zenlebex.Sqs.Common.AttributeDatas
         /// </summary>
         public static bool HasItemType(int itemType)
         {
-            // Returns true for 0 up to ItemType.Max - 1. Max itself and negative values are
+            // Returns true for 0 up to ItemType.Last - 1. Last itself and negative values are
             // rejected.
-            if (itemType > -1 && itemType < (int)ItemType.Max)
+            if (itemType > -1 && itemType < (int)ItemType.Last)
             {
                 return true;
             }

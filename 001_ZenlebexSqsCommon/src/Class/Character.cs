@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using Zenlebex.Framework.Logging;
 using Zenlebex.Sqs.Common.AI;
+using Action = Zenlebex.Sqs.Common.AI.Action;
 using Zenlebex.Sqs.Common.AttributeDatas;
 using UnityEngine;
 

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using Zenlebex.SyncEntityFramework;
+
 using Zenlebex.Sqs.Common;
 namespace Zenlebex.Sqs.Common.Class
 {
@@ -29,7 +29,7 @@ namespace Zenlebex.Sqs.Common.Class
 		{
 			get
 			{
-				return this.CharacterSystemManager.GetPlayerCharacters(this.AccountID);
+				return CharacterSystemManager.GetPlayerCharacters(this.AccountID);
 			}
 		}
 
