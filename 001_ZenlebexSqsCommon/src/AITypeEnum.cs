@@ -19,5 +19,10 @@ namespace Zenlebex.Sqs.Common
         /// Support AI.
         /// </summary>
         Support = 2, //輔助型
+
+        /// <summary>
+        /// No AI style: a hero the player leads.
+        /// </summary>
+        Normal = 3,
     }
 }

@@ -76,5 +76,9 @@ namespace Zenlebex.Sqs.Common
         /// Not to use currently.
         /// </summary>
         Competition,
+        /// <summary>
+        /// Permanent, about the characters owned; listed with the achievements.
+        /// </summary>
+        Character,
     }
 }

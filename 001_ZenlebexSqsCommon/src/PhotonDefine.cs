@@ -20,6 +20,8 @@ namespace Zenlebex.Sqs.Common
         Google,
         Twitter,
         Apple,
+        OnlyPassword,
+        LINE,
     }
 
     /// <summary>

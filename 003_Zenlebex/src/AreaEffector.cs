@@ -1,14 +1,7 @@
 using Zenlebex.Sqs.Common.Class;
 using UnityEngine;
-using Zenlebex.Framework.Render;
-using Zenlebex.Sqs.ws;
 using Zenlebex.Sqs.Common.AttributeDatas;
-using Zenlebex.Sqs.Common.Behavior;
 using Zenlebex.Sqs.Common;
-using Zenlebex.Sqs.Common.SpellContent;
-using Zenlebex.Core.IO;
-using Zenlebex.Framework.Resource;
-using Assets.Scripts.View;
 using Zenlebex.Framework.Logging;
 
 public class AreaEffector : BaseBullet

@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using Zenlebex.Sqs.Common;
 using Zenlebex.Sqs.Common.Class;
-using Zenlebex.Sqs.Common.Data;
 
 /// <summary>
 /// Base for every projectile and area effect. The pool calls OnSpawned, then SetBulletObj supplies

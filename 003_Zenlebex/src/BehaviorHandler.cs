@@ -1,15 +1,10 @@
 using System.Collections.Generic;
-using Obratix;
 using UnityEngine;
 using Zenlebex.Framework.Logging;
 using Zenlebex.Sqs.Common.Class;
 using Zenlebex.Sqs.Common.AttributeDatas;
-using Zenlebex.Sqs.Common.Class.Action;
-using Zenlebex.Sqs.Common.Class.Action.KissBattleEvent;
-using Zenlebex.Sqs.Common.AI.BTNodes;
 using Zenlebex.Sqs.Common.AI;
 using Zenlebex.Sqs.Common;
-using Zenlebex.Sqs.Common.AI.ConnectionNodes;
 
 public static class BehaviorHandler
 {
@@ -37,7 +32,7 @@ public static class BehaviorHandler
                 // the node here, while any other result lets the distance check go on.
                 if (self.OnBehaviourTreeMessage != null)
                 {
-                    result = self.OnBehaviourTreeMessage(Character.BehaviourTreeMsgType.EnableSkill, behaviorStatus, action);
+                    result = self.OnBehaviourTreeMessage(Character.BehaviourTreeMsgType.CheckSkillDistance, behaviorStatus, action);
                 }
                 if (result == BehaviorResult.Running)
                 {
@@ -111,7 +106,7 @@ public static class BehaviorHandler
         }
 
         TimerState ts = null;
-        if( self.ActorStateManager.GetTimerState( TimerState.STATE_TYPE.WAITING, out ts ) )
+        if( self.ActorStateManager.GetTimerState( TimerState.STATE_TYPE.Waiting, out ts ) )
         {
             return BehaviorResult.Running;
         }
@@ -144,7 +139,7 @@ public static class BehaviorHandler
         }
 
         TimerState ts = null;
-        if( self.ActorStateManager.GetTimerState( TimerState.STATE_TYPE.WAITING, out ts ) )
+        if( self.ActorStateManager.GetTimerState( TimerState.STATE_TYPE.Waiting, out ts ) )
         {
             return BehaviorResult.Running;
         }
@@ -253,7 +248,7 @@ public static class BehaviorHandler
             }
 
             TimerState ts = null;
-            if( self.ActorStateManager.GetTimerState( TimerState.STATE_TYPE.WAITING, out ts ) )
+            if( self.ActorStateManager.GetTimerState( TimerState.STATE_TYPE.Waiting, out ts ) )
             {
                 return BehaviorResult.Running;
             }
@@ -340,7 +335,7 @@ public static class BehaviorHandler
         }
 
         TimerState ts = null;
-        if( self.ActorStateManager.GetTimerState( TimerState.STATE_TYPE.WAITING, out ts ) )
+        if( self.ActorStateManager.GetTimerState( TimerState.STATE_TYPE.Waiting, out ts ) )
         {
             return BehaviorResult.Running;
         }
@@ -565,9 +560,9 @@ public static class BehaviorHandler
             List<Actor> actorList = AggroManager.Instance.GetOtherDifferentCamp( self.Camp );
             if( actorList != null )
             {
-                // BloodyLord and Taunt pick the living enemy with the lowest MaxHP, not the lowest
+                // Defence and Support pick the living enemy with the lowest MaxHP, not the lowest
                 // current HP.
-                if( self.AIType == Zenlebex.Sqs.Common.AITypeEnum.BloodyLord || self.AIType == Zenlebex.Sqs.Common.AITypeEnum.Taunt )//找最大血量最低的对象
+                if( self.AIType == Zenlebex.Sqs.Common.AITypeEnum.Defence || self.AIType == Zenlebex.Sqs.Common.AITypeEnum.Support )//找最大血量最低的对象
                 {
                     int hp = int.MaxValue;
                     for( int i = 0; i < actorList.Count; ++i )
@@ -594,7 +589,7 @@ public static class BehaviorHandler
                         return BehaviorResult.Success;
                     }
                 }
-                else if( self.AIType == Zenlebex.Sqs.Common.AITypeEnum.Warrior )//找ATK最高的角色
+                else if( self.AIType == Zenlebex.Sqs.Common.AITypeEnum.Attack )//找ATK最高的角色
                 {
                     int attack = 0;
                     for( int i = 0; i < actorList.Count; ++i )

@@ -1,5 +1,6 @@
 using UnityEngine;
 using Zenlebex.Sqs.Common;
+using Zenlebex.Sqs.Common.Class;
 
 
 /// <summary>

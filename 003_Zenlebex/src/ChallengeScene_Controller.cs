@@ -6,8 +6,6 @@ using Zenlebex.Framework.Logging;
 using Zenlebex.Sqs.Common;
 using Zenlebex.Sqs.Common.Class;
 using Zenlebex.Sqs.Protocol;
-using Zenlebex.Sqs.Protocol.Class;
-using Zenlebex.Sqs.Protocol.GameServer;
 
 /// <summary>
 /// Lifecycle hooks are wired once in the constructor; each handler runs when the base controller

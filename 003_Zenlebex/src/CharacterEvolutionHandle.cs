@@ -360,7 +360,7 @@ public class CharacterEvolutionHandle : MonoBehaviour
                 for (int i = 0; i < _materialItems.Length; i++)
                 {
                     if (_materialItems[i] != null)
-                        materialItems.Add(new CharUpgradeHandle.MaterialInfo(ItemType.Unknow, _materialItems[i].ItemTypeID));
+                        materialItems.Add(new CharUpgradeHandle.MaterialInfo(ItemType.None, _materialItems[i].ItemTypeID));
                 }
                 
                 CharUpgradeHandle.Instance.SetData(_evolutionPlayerCharacter.AttributeID, characterAttr.EvoChar, materialItems.ToArray());

@@ -1,6 +1,5 @@
 using UnityEngine;
 using Zenlebex.Sqs.Common;
-using Zenlebex.Sqs.Common.Logic;
 using Zenlebex.Sqs.Common.AttributeDatas;
 using Zenlebex.Sqs.Common.Class;
 

@@ -53,7 +53,7 @@ public class CharacterManager : CharacterSystemManager
     /// 从Server更新当前玩家的所有角色数据
     /// </summary>
     /// <param name="callback">刷新完毕调用的Callback</param>
-    public static void GetLocalPlayerCharactersFromServer(Action callback)
+    public static void GetLocalPlayerCharactersFromServer(Action callback = null)
     {
         var self = (CharacterManager)Instance;
         // Makes sure the local account has a character table before InitCharacterData and

@@ -7,7 +7,8 @@ using Zenlebex.Framework;
 using Zenlebex.Framework.Logging;
 using Zenlebex.Sqs.Common;
 using Zenlebex.Sqs.Common.AttributeDatas;
-using TobJson;
+using AttributeDatas = Zenlebex.Sqs.Common.AttributeDatas;
+using LitJson;
 using UnityEngine;
 
 /// <summary>

@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;
 using Zenlebex.Framework.Logging;
 using System.Text;
-using TobJson;
+using LitJson;
 using System;
 using System.Globalization;
 

@@ -165,13 +165,13 @@ public class ClientPVEPlayer : ClientCharacter
         // the bonus a second time, because nothing removes the earlier one.
         switch (_aiType)
         { 
-            case AITypeEnum.Aggressive:
+            case AITypeEnum.Attack:
                 this.AddAIBuff(10000040);
                 break;
-            case AITypeEnum.Stable:
+            case AITypeEnum.Defence:
                 AddAIBuff(10000041);
                 break;
-            case AITypeEnum.Defensive:
+            case AITypeEnum.Support:
                 AddAIBuff(10000042);
                 break;
         }
@@ -240,7 +240,7 @@ public class ClientPVEPlayer : ClientCharacter
         }
         // The hero falls back to the normal attack, and the sub trees are cleared so no skill tree
         // stays attached to the main tree.
-        EnabledSkill = AttackType.Normal;
+        EnabledSkill = AttackType.SkillAttack0;
         if (null != _behaviorTree)
         {
             _behaviorTree.Reset();

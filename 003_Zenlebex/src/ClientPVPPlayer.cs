@@ -99,13 +99,13 @@ public class ClientPVPPlayer : ClientCharacter
         // adds it again unless RemoveAIBuff has run first.
         switch (_aiType)
         { 
-            case AITypeEnum.Aggressive:
+            case AITypeEnum.Attack:
                 AddAIBuff(10000040);
                 break;
-            case AITypeEnum.Stable:
+            case AITypeEnum.Defence:
                 AddAIBuff(10000041);
                 break;
-            case AITypeEnum.Defensive:
+            case AITypeEnum.Support:
                 AddAIBuff(10000042);
                 break;
         }

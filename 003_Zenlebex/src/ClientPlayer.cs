@@ -2,10 +2,8 @@ using System.Collections.Generic;
 using UnityEngine;
 using Zenlebex.Sqs.Common;
 using Zenlebex.Framework;
-using Zenlebex.Sqs.Common.Ability;
 using Zenlebex.Sqs.Protocol;
 using Zenlebex.Sqs.Common.Class;
-using Zenlebex.Framework.Battle;
 using Zenlebex.Framework.Logging;
 using ExitGames.Client.Photon;
 using Zenlebex.Sqs.Common.AI;
@@ -225,7 +223,7 @@ public class ClientPlayer : Player
 			// Guards against dividing by zero before max HP is known.
 			if (base.MaxHP != 0)
 			{
-				EventCenter.InvokeAttributeChangedEvent(ID, AttributeCompareCondition.AttributeType.Health, value / MaxHP);
+				EventCenter.InvokeAttributeChangedEvent(ID, AttributeCompareCondition.AttributeType.HP, value / MaxHP);
 			}
 		}
 	}
@@ -289,7 +287,7 @@ public class ClientPlayer : Player
 			skillBT.Reset();
 		}
 		
-		EnabledSkill = AttackType.NoAttack;
+		EnabledSkill = AttackType.SkillAttack0;
 		if (_behaviorTree != null)
 		{
 			_behaviorTree.Reset();

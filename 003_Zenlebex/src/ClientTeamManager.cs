@@ -6,6 +6,7 @@ using Zenlebex.Sqs.Common;
 using Zenlebex.Sqs.Common.AI;
 using Zenlebex.Sqs.Common.Class;
 using Zenlebex.Sqs.Common.AttributeDatas;
+using Action = Zenlebex.Sqs.Common.AI.Action;
 
 /// <summary>
 /// Team of three heroes: slot i of ClientPlayers always pairs with slot i of PlayerComps, and slot
@@ -319,10 +320,10 @@ public class ClientTeamManager<TComponent, TCharacter> : Character where TCompon
             if (i < playerCharacters.Count && playerCharacters[i] != null && playerCharacters[i].CharacterID > 0)
             {
                 this.ClientPlayers[i] = new TCharacter();
-                this.ClientPlayers[i].Init(playerCharacters[i], AITypeEnum.Player);
+                this.ClientPlayers[i].Init(playerCharacters[i], AITypeEnum.Normal);
                 this.ClientPlayers[i].InitBehavior();
                 this.ClientPlayers[i].IsEnemy = false;
-                this.ClientPlayers[i].Camp = (int)ECampType.PLAYER;
+                this.ClientPlayers[i].Camp = (int)CampType.Camp2;
                 this.ClientPlayers[i].OnBehaviourTreeMessage = this.OnBehaviourTreeMessage;
 
                 if (i == LeaderIndex)
@@ -354,14 +355,14 @@ public class ClientTeamManager<TComponent, TCharacter> : Character where TCompon
         var character = behaviorStatus.Context.Controller as Character;
         var skillAttr = SkillAttributeData.GetSkillAttribute(behaviorStatus.Context.SkillID);
 
-        if (type == Character.BehaviourTreeMsgType.OnCheckSkillDistance)
+        if (type == Character.BehaviourTreeMsgType.CheckSkillDistance)
         {
             if (character.Target != null && skillAttr != null)
             {
                 return this.OnBehaviourCheckSkillDistanceHandle(character, skillAttr);
             }
         }
-        else if (type == Character.BehaviourTreeMsgType.OnTargetChanged)
+        else if (type == Character.BehaviourTreeMsgType.TargetChanged)
         {
             // A target change from any hero spreads to the whole team, unless the hero targets
             // itself.

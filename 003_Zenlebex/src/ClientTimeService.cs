@@ -2,7 +2,6 @@ using System;
 using Zenlebex.Sqs.Common;
 using UnityEngine;
 using Zenlebex.Framework.Logging;
-using Server.Agent.Common;
 
 public class ClientTimeService : TimeService
 {

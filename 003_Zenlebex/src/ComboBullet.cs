@@ -1,4 +1,5 @@
 using UnityEngine;
+using Zenlebex.Sqs.Common.Class;
 using System.Collections.Generic;
 using Zenlebex.Sqs.Common;
 

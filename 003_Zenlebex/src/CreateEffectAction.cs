@@ -2,7 +2,6 @@ using System.Xml;
 using System.Collections.Generic;
 using UnityEngine;
 using Zenlebex.Sqs.Common;
-using Zenlebex.Sqs.Common.Class.Skill;
 using Zenlebex.Sqs.Common.AttributeDatas;
 using Zenlebex.Framework.Logging;
 

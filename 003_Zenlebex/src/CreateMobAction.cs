@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using Zenlebex.Sqs.Common;
 using Zenlebex.Sqs.Common.Class;
-using Zenlebex.Sqs.Common.Class.Skill;
 using Zenlebex.Framework.Logging;
 
 /// <summary>

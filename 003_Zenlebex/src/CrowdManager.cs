@@ -76,6 +76,27 @@ public class CrowdManager
         return dist < radiusSum;
     }
 
+    /// <summary>
+    /// When splitSource crowds source, gives splitSource a place on source's circle around the
+    /// target, turned about the target (clockwise when isClockwise) just far enough to clear both
+    /// radii. False when they do not crowd, or source stands within Threshold of the target.
+    /// </summary>
+    public bool SplitByTarget(CrowdSplitUnit source, CrowdSplitUnit splitSource, CrowdSplitUnit target, bool isClockwise, out Vector3 newPosition)
+    {
+        newPosition = splitSource.position;
+        Vector3 offset = source.position - target.position;
+        offset.y = 0f;
+        float distance = offset.magnitude;
+        if (!this.IsCollide(source, splitSource) || distance < Threshold)
+        {
+            return false;
+        }
+        // The chord between the two places is the radius sum: 2 * distance * sin(angle / 2).
+        float angle = 2f * Mathf.Asin(Mathf.Min(1f, (source.collideRadius + splitSource.collideRadius) / (2f * distance))) * Mathf.Rad2Deg;
+        newPosition = target.position + Quaternion.AngleAxis(isClockwise ? angle : -angle, Vector3.up) * offset;
+        return true;
+    }
+
     public float Distance2D(Vector3 p1, Vector3 p2)
     {
         float dx = p1.x - p2.x;

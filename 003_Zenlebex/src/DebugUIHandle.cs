@@ -36,7 +36,7 @@ public class DebugUIHandle : MonoBehaviour {
     /// </summary>
     void EnterGameButtonClick(GameObject gameObject) {
         uint teamSlot = 0;
-        GameNetwork.EnterGame(int.Parse(LevelModeIDLabel.text), teamSlot);
+        GameNetwork.EnterGame(int.Parse(LevelModeIDLabel.text), teamSlot, 0);
     }
 
     /// <summary>

@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;
 using System;
 using Zenlebex.Sqs.Common;
-using TobJson;
+using LitJson;
 using Zenlebex.Framework;
 using Zenlebex.Framework.Logging;
 using Zenlebex.Sqs.Common.AttributeDatas;
@@ -266,7 +266,7 @@ public class DepositManager
             billingData.CurrencyType = product.PriceCurrencyCode;
         }
 
-        billingData.BillingSource = (byte)BillingSourceType.GooglePlay;
+        billingData.BillingSource = (byte)BillingSourceType.Google;
 
         InAppBillingService.PurchaseProduct
         (
@@ -276,7 +276,7 @@ public class DepositManager
             {
                 if (result)
                 {
-                    billingData.PurchaseState = (byte)PurchaseState.GooglePayed;
+                    billingData.PurchaseState = (byte)PurchaseState.Purchased;
                     billingData.OrderID = purchaseData.OrderID;
                     billingData.VerifyData = purchaseData.OriginalJson;
                     billingData.PurchaseToken = purchaseData.PurchaseToken;
@@ -284,7 +284,7 @@ public class DepositManager
                 else
                 {
                     UIUtil.ShowConfirmBox(UIUtil.GetUILocalizeMsg(1430));
-                    billingData.PurchaseState = (byte)PurchaseState.GooglePayFailed;
+                    billingData.PurchaseState = (byte)PurchaseState.PurchaseFailed;
                     //取消購買代表交易資訊錯誤不需要重發	
                 }
 
@@ -309,7 +309,7 @@ public class DepositManager
         BillingData billingData = (BillingData)data;
 
         UIUtil.ShowConfirmBox(UIUtil.GetUILocalizeMsg(1432));
-        bool isSuccess = (billingData.PurchaseState == (byte)PurchaseState.GooglePayed);
+        bool isSuccess = (billingData.PurchaseState == (byte)PurchaseState.Purchased);
         Server.Agent.ReqUpdateBillingState(isSuccess, billingData, OnCheckBillingState);
     }
 
@@ -321,7 +321,7 @@ public class DepositManager
     {
         switch ((PurchaseState)(billingData.PurchaseState))
         {
-            case PurchaseState.Completed:
+            case PurchaseState.Finished:
                 {
                     UIUtil.ShowConfirmBox(UIUtil.GetUILocalizeMsg(1433));
 
@@ -340,10 +340,10 @@ public class DepositManager
                     break;
                 }
 
-            case PurchaseState.GooglePayedFailed:
-            case PurchaseState.CompletedFailed:
-            case PurchaseState.DBSaveException:
-            case PurchaseState.SourceTypeError:
+            case PurchaseState.SecondAuthenticationFailed:
+            case PurchaseState.GiveItemFailed:
+            case PurchaseState.CantConnectToServer:
+            case PurchaseState.CantConnectToPlatform:
                 ShowBillingFailedMessage(billingData, billingData.PurchaseState);
                 break;
         }

@@ -2,7 +2,6 @@ using Zenlebex.Framework;
 using Zenlebex.Framework.Logging;
 using Zenlebex.Sqs.Common.AttributeDatas;
 using Zenlebex.Sqs.Common.Class;
-using Zenlebex.Sqs.Common.Utility;
 using UnityEngine;
 
 public class DestructibleComponent : BaseActorComponent

@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using Zenlebex.Sqs.Common;
-using Zenlebex.Sqs.Common.Data;
+using Zenlebex.Sqs.Common.Class;
 
 /// <summary>
 /// Hits an actor on entry, and removes the buff when the actor exits, when the caster dies, or when

@@ -1,5 +1,6 @@
 using UnityEngine;
 using Zenlebex.Sqs.Common;
+using Zenlebex.Sqs.Common.Class;
 
 /// <summary>
 /// Falls along its forward direction and despawns once it has travelled Dist or reached exactly y =

@@ -1,5 +1,4 @@
 using Zenlebex.Sqs.Common.Class;
-using Zenlebex.Sqs.Network;
 using UnityEngine;
 
 /// <summary>

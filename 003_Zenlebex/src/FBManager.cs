@@ -314,7 +314,7 @@ public class FBManager : MonoBehaviour
 
         if (!string.IsNullOrEmpty(result.Text))
         {
-            FBNameData nameData = TobJson.JsonMapper.ToObject<FBNameData>(result.Text);
+            FBNameData nameData = LitJson.JsonMapper.ToObject<FBNameData>(result.Text);
             _userName = nameData.name;
             _email = nameData.email;
             Zenlebex.Framework.Logging.CommonLogger.Debug("Success Response:\n" + result.Text);

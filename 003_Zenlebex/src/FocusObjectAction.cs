@@ -3,7 +3,6 @@ using System.Xml;
 using System.Collections.Generic;
 using UnityEngine;
 using Zenlebex.Sqs.Common;
-using TypeScript;
 
 /// <summary>
 /// Highlights a world object. It projects the object to UI coordinates and places a hint circle, a

@@ -3,7 +3,6 @@ using System.Xml;
 using System.Collections.Generic;
 using UnityEngine;
 using Zenlebex.Sqs.Common;
-using TypeScript;
 
 /// <summary>
 /// Highlights an NGUI element by path, with an optional arrow and hint circle. If the element does

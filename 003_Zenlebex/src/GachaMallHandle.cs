@@ -295,16 +295,16 @@ public class GachaMallHandle : MonoBehaviour
         {
             switch ((MallServieceEnum)itemAttributeData.ItemType)
             {
-                case MallServieceEnum.ShowShangMaterial:
+                case MallServieceEnum.Item:
                     GameNetwork.InitTimeOut(() => ItemManager.GetMaterialFromServer(null)); //購買完後請求寶物列表
                     break;
-                case MallServieceEnum.ShowShangEquip:
+                case MallServieceEnum.Equip:
                     GameNetwork.InitTimeOut(() => ItemManager.GetEquipsFromServer(null));  //購買完後請求裝備列表
                     break;
-                case MallServieceEnum.ShowShangCharacter:
+                case MallServieceEnum.Char:
                     GameNetwork.InitTimeOut(() => CharacterManager.GetLocalPlayerCharactersFromServer(null));  //購買完後請求角色列表
                     break;
-                case MallServieceEnum.ShowShangPackage:
+                case MallServieceEnum.Egg:
                     // Drops every queued callback, including the one just added, so package
                     // purchases get no buy callback.
                     Instance._onReceiveBuyItemCallBack = delegate { };  //禮包類物品在開啟禮包時請求物品

@@ -8,7 +8,7 @@ using Zenlebex.Sqs.Common;
 using Zenlebex.Sqs.Common.Class;
 using Zenlebex.Sqs.Common.AttributeDatas;
 using Zenlebex.Sqs.Protocol;
-using TobJson;
+using LitJson;
 using SceneManager = Zenlebex.Framework.SceneManager;
 
 // 對遊戲網路系統進行公開的功能封裝。
@@ -419,17 +419,17 @@ public static class GameNetwork
     {
         switch (type)
         {
-            case ItemType.Character:
+            case ItemType.Char:
                 CharacterManager.GetLocalPlayerCharactersFromServer();
                 break;
-            case ItemType.Equipment:
-            case ItemType.Beast:
-            case ItemType.God:
-            case ItemType.Amulet:
+            case ItemType.Weapons:
+            case ItemType.Armor:
+            case ItemType.Necklace:
+            case ItemType.Rings:
                 ItemManager.GetEquipsFromServer();
                 break;
-            case ItemType.BattleKey:
-            case ItemType.SoulStone:
+            case ItemType.Item:
+            case ItemType.Materials:
                 ItemManager.GetMaterialFromServer();
                 break;
         }

@@ -5,8 +5,6 @@ using Zenlebex.Framework.Logging;
 using Zenlebex.Sqs.Common;
 using Zenlebex.Sqs.Common.Class;
 using Zenlebex.Sqs.Protocol;
-using Zenlebex.Sqs.Protocol.Class;
-using Zenlebex.Sqs.Protocol.GameServer;
 
 [Guid("B7E2A14E-E496-46CE-A4D5-FFD237776AE1")]
 public class GameScene_Controller : BaseSceneController

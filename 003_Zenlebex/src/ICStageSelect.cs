@@ -82,8 +82,8 @@ public partial class ICStageSelect : MonoBehaviour
 
         // Both the join count and the maximum feed the "remaining/max" label, so a change to
         // either must refresh it.
-        Server.Agent.AddPropertyChangeHandler(Prop.InfChlJoinCnt, AgentPropertyChangeHandler);
-        Server.Agent.AddPropertyChangeHandler(Prop.InfChlMaxJoin, AgentPropertyChangeHandler);
+        Server.Agent.AddPropertyChangeHandler((byte)LobbyAgent.Prop.InfChlRemainCount, AgentPropertyChangeHandler);
+        Server.Agent.AddPropertyChangeHandler((byte)LobbyAgent.Prop.MaxInfChlPlayCount, AgentPropertyChangeHandler);
         Server.Agent.OnResInfChlInfo += ReceiveInfiniteChallengeLevelData;
 
         // The callback is empty; the call only asks the mall for its limited items when this
@@ -98,8 +98,8 @@ public partial class ICStageSelect : MonoBehaviour
     {
         UIEventListener.Get(ResetBtn.gameObject).onClick -= ResetBtnOnClick;
 
-        Server.Agent.RemovePropertyChangeHandler(Prop.InfChlJoinCnt, AgentPropertyChangeHandler);
-        Server.Agent.RemovePropertyChangeHandler(Prop.InfChlMaxJoin, AgentPropertyChangeHandler);
+        Server.Agent.RemovePropertyChangeHandler((byte)LobbyAgent.Prop.InfChlRemainCount, AgentPropertyChangeHandler);
+        Server.Agent.RemovePropertyChangeHandler((byte)LobbyAgent.Prop.MaxInfChlPlayCount, AgentPropertyChangeHandler);
         Server.Agent.OnResInfChlInfo -= ReceiveInfiniteChallengeLevelData;
     }
 
@@ -388,7 +388,7 @@ public partial class ICStageSelect : MonoBehaviour
                 {
                     stageObjectData.RewardItemCardHandle[j].gameObject.SetActive(true);
 
-                    if (_rewardList[j].Category == (int)Common.RewardCategory.Char)
+                    if (_rewardList[j].Category == (int)ItemType.Char)
                     {
                         CharactersAttributeData charData;
                         if (CharactersAttributeData.Data.TryGetValue(_rewardList[j].TypeID, out charData))
@@ -403,7 +403,7 @@ public partial class ICStageSelect : MonoBehaviour
                             Zenlebex.Framework.Logging.CommonLogger.Debug("[ICStageSelect.RefreshStageDataList] Can't find data " + _rewardList[j].TypeID);
                         }
                     }
-                    else if (_rewardList[j].Category >= (int)Common.RewardCategory.ExpItem)
+                    else if (_rewardList[j].Category >= (int)ItemType.Item)
                     {
                         ItemAttributeData itemData;
                         if (ItemAttributeData.Data.TryGetValue(_rewardList[j].TypeID, out itemData))

@@ -1,6 +1,5 @@
 using UnityEngine;
 using Zenlebex.Framework;
-using Zenlebex.Framework.PhotonClientUtility.Unity3D;
 
 
 /// <summary>

@@ -71,7 +71,7 @@ public class InGameButtonRightHandle : MonoBehaviour
 		for(int index=0; index<4; index++)
 		{
 			int skillData = 0;
-			Character.AttackType attackType = Character.AttackType.None;
+			Character.AttackType attackType = Character.AttackType.SkillAttack0;
 			
 			switch(index)
 			{
@@ -79,22 +79,22 @@ public class InGameButtonRightHandle : MonoBehaviour
 				default:
 				case 0:
 					skillData = playerCharacter.Skill1;
-					attackType = Character.AttackType.Type1;
+					attackType = Character.AttackType.SkillAttack1;
 					break;
 				
 				case 1:
 					skillData = playerCharacter.Skill2;
-					attackType = Character.AttackType.Type2;
+					attackType = Character.AttackType.SkillAttack2;
 					break;
 				
 				case 2:
 					skillData = playerCharacter.Skill3;
-					attackType = Character.AttackType.Type3;
+					attackType = Character.AttackType.SkillAttack3;
 					break;
 				
 				case 3:
 					skillData = playerCharacter.Skill4;
-					attackType = Character.AttackType.Type4;
+					attackType = Character.AttackType.SkillAttack4;
 					break;
 			}
 			

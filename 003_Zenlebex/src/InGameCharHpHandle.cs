@@ -1,6 +1,5 @@
 using UnityEngine;
 using Zenlebex.Framework;
-using Boomlagoon.JSON;
 using Zenlebex.Sqs.Common;
 using Zenlebex.Sqs.Common.Class;
 

@@ -1,6 +1,5 @@
 using UnityEngine;
 using Zenlebex.Framework.ProtocolContract;
-using Zenlebex.Framework.PhotonClientUtility.Unity3D;
 using Zenlebex.Sqs.Common.AttributeDatas;
 using Zenlebex.Framework;
 

@@ -64,7 +64,7 @@ public class InfiniteChallengeRewardHandle : MonoBehaviour
         // the same slot is hidden.
         for (Index = 0; Index < ICReward.RewardItems.Count; Index++)
         {
-            if (ICReward.RewardItems[Index].Category == GameConstantSet.ItemType.Chars)
+            if (ICReward.RewardItems[Index].Category == (int)Zenlebex.Sqs.Common.ItemType.Char)
             {
                 RewardCharacterCard[Index].SetSimpleCharacterCardData(ICReward.RewardItems[Index].TypeID);
                 RewardCharacterCard[Index].gameObject.SetActive(true);

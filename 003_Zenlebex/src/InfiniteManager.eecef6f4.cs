@@ -1,10 +1,8 @@
 using System;
-using Fabric;
 using Zenlebex.Framework;
 using Zenlebex.Framework.Logging;
 using Zenlebex.Sqs.Common.AttributeDatas;
 using UnityEngine;
-using Component = Fabric.Component;
 
 /// <summary>
 /// Created lazily through Instance. The constructor subscribes to the server's level-buff event, so

@@ -7,7 +7,6 @@ using Zenlebex.Sqs.Common.AttributeDatas;
 using Zenlebex.Sqs.Common.Class;
 using Zenlebex.Sqs.Protocol;
 using UnityEngine;
-using Component = Fabric.Component;
 
 /// <summary>
 /// Keeps the client inventory matching the server. Each list response replaces the local
@@ -46,12 +45,12 @@ public class ItemManager : ItemSystemManager
         Server.LobbyView.Agent.OnResEquipMount += OnReceiveEquipMountResponse;
     }
 
-    public static void GetEquipsFromServer(Action callback)
+    public static void GetEquipsFromServer(Action callback = null)
     {
         ((ItemManager)Instance).RefreshEquips(callback);
     }
 
-    public static void GetMaterialFromServer(Action callback)
+    public static void GetMaterialFromServer(Action callback = null)
     {
         ((ItemManager)Instance).RefreshItems(callback);
     }
@@ -213,15 +212,15 @@ public class ItemManager : ItemSystemManager
         {
             switch ((ItemType)itemType)
             {
-                case ItemType.Weapon:
-                case ItemType.Head:
-                case ItemType.Clothe:
-                case ItemType.Accessory:
+                case ItemType.Weapons:
+                case ItemType.Armor:
+                case ItemType.Necklace:
+                case ItemType.Rings:
                     RefreshEquips(null);
                     break;
 
-                case ItemType.Material:
-                case ItemType.PvpMaterial:
+                case ItemType.Materials:
+                case ItemType.Item:
                     // A response for an item no longer held leaves the local state as it is.
                     if (_materialItems.ContainsKey(itemID))
                     {

@@ -260,7 +260,7 @@ public class LobbyAgent : LobbyAgentBase<GamePeer, LobbyView>
         // The handler is registered in the constructor so that changes to the current-troop
         // property are reported from the start. OnCurrentTroopInfoChanged fires with the new troop
         // index.
-        AddPropertyChangeHandler((byte)PropID.CurrentTroopInfo, CurrentTroopInfoChanged);
+        AddPropertyChangeHandler((byte)Prop.CurrentTroopIndex, CurrentTroopInfoChanged);
     }
 
     /// <summary>
@@ -730,7 +730,7 @@ public class LobbyAgent : LobbyAgentBase<GamePeer, LobbyView>
             {
                 // When the server is not ready, the player is shown a billing failure with the
                 // UNACTIVE state code, and the callback is never registered.
-                DepositManager.ShowBillingFailedMessage(billingData,(int)DepositManager.BillingStateCode.UNACTIVE);
+                DepositManager.ShowBillingFailedMessage(billingData,(int)PurchaseState.CantConnectToServer);
                 CommonLogger.Warn("[LobbyAgent.GetReady] failed : " + reason);
             });
     }
@@ -1491,7 +1491,7 @@ public class LobbyAgent : LobbyAgentBase<GamePeer, LobbyView>
     {
 		// This path applies only to CHAR loot with a non-zero UID. Any other loot type, or a UID
 		// of 0, skips the extra round trip and reports straight away.
-		if (lootInfo.Type == ItemType.CHAR && lootInfo.UID > 0) {
+		if (lootInfo.Type == ItemType.Char && lootInfo.UID > 0) {
 
 			// A character reward is not handed on at once. The character's data is fetched first
 			// and the end-level callbacks fire only inside that reply. A screen that shows the new
@@ -2341,7 +2341,7 @@ public class LobbyAgent : LobbyAgentBase<GamePeer, LobbyView>
             {
                 // This request carries no arguments, so it is sent as a bare RPC id instead of
                 // through a generated wrapper.
-                SendRPC((int)LobbyAgentRPCEnum.RPC_REQ_GET_WATCH_CM_COOLDOWN);
+                SendRPC((int)RPC.ReqGetWatchCMCooldown);
             }, (reason) =>
             {
                 CommonLogger.Warn("[LobbyAgentWatchCM.ReqGetWatchCMCooldown] GetReady failed : " + reason);
@@ -2363,7 +2363,7 @@ public class LobbyAgent : LobbyAgentBase<GamePeer, LobbyView>
     {
         Singleton<Server>.Instance.GetReady(() =>
             {
-                SendRPC((int)LobbyAgentRPCEnum.RPC_REQ_GET_WATCH_CM_REWARD);
+                SendRPC((int)RPC.ReqGetWatchCMReward);
             }, (reason) =>
             {
                 CommonLogger.Warn("[LobbyAgentWatchCM.ReqGetWatchCMReward] GetReady failed : " + reason);

@@ -1,9 +1,7 @@
 using Zenlebex.Framework;
-using Zenlebex.Framework.AssetData;
 using Zenlebex.Sqs.Common;
 using Zenlebex.Sqs.Common.AttributeDatas;
 using Zenlebex.Sqs.Common.Class;
-using Zenlebex.Sqs.Common.PveStageDatas;
 using Zenlebex.Sqs.Protocol;
 using UnityEngine;
 

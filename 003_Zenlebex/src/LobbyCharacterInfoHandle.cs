@@ -1,7 +1,5 @@
-using Zenlebex.Framework.AssetData;
 using Zenlebex.Sqs.Common;
 using Zenlebex.Sqs.Common.Class;
-using Zenlebex.Sqs.Common.PveStageDatas;
 using UnityEngine;
 
 /// <summary>

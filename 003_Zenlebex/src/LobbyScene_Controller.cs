@@ -1,10 +1,8 @@
 using System.Runtime.InteropServices;
 using UnityEngine;
 using Zenlebex.Framework;
-using Zenlebex.Framework.InputSystem;
 using Zenlebex.Sqs.Common;
 using Zenlebex.Sqs.Common.Class;
-using Zenlebex.Sqs.Protocol.GameServer;
 
 [Guid("367C4FBE-286F-4845-86AA-60D79E3A9C51")]
 public class LobbyScene_Controller : BaseSceneController
@@ -113,7 +111,7 @@ public class LobbyScene_Controller : BaseSceneController
         ClientPlayer player = GameNetwork.LocalPlayerComponent.Player;
         // The character count comes from the player's current troop, so it changes when the troop
         // index changes.
-        return player.TroopInfos[(int)player.CurrentTroopIndex].CharList.Length;
+        return player.TroopInfos[player.CurrentTroopIndex].CharList.Length;
     }
 
 	GameObject GetCharacter(int charIndex)
@@ -121,9 +119,9 @@ public class LobbyScene_Controller : BaseSceneController
         GameObject characterObject = null;
         PlayerComponent component = GameNetwork.LocalPlayerComponent;
         // Returns null when the character has no spawned object; callers skip that slot.
-        if (component.PlayerCharacterObjects.ContainsKey(component.Player.TroopInfos[(int)component.Player.CurrentTroopIndex].CharList[charIndex]))
+        if (component.PlayerCharacterObjects.ContainsKey(component.Player.TroopInfos[component.Player.CurrentTroopIndex].CharList[charIndex]))
         {
-            characterObject = component.PlayerCharacterObjects[component.Player.TroopInfos[(int)component.Player.CurrentTroopIndex].CharList[charIndex]];		
+            characterObject = component.PlayerCharacterObjects[component.Player.TroopInfos[component.Player.CurrentTroopIndex].CharList[charIndex]];		
         }
         return characterObject;
     }

@@ -1,5 +1,3 @@
-using Zenlebex.Framework.AssetData;
-using Zenlebex.Sqs.Common.PveStageDatas;
 using UnityEngine;
 
 /// <summary>

@@ -2,10 +2,10 @@ using UnityEngine;
 using System;
 using System.Security.Cryptography;
 using Zenlebex.Framework;
+using Zenlebex.Framework.Logging;
 using Zenlebex.Sqs.Common;
 using Zenlebex.Sqs.Common.AttributeDatas;
 using Zenlebex.Sqs.Common.Class;
-using Zenlebex.Sqs.Common.Protocol.Response;
 using System.Collections.Generic;
 
 public class LobbyUIManager : MonoBehaviour
@@ -567,7 +567,7 @@ public class LobbyUIManager : MonoBehaviour
     {
         for (int i = 0; i < data.Length; ++i )
         {
-            if(data[i].Type == ConfirmMessageEnum.CharacterReachMaxLevel)
+            if(data[i].Type == ConfirmMessageEnum.CharMarkMaxLevel)
             {
                 CharactersAttributeData att;
                 if (BaseData<uint, CharactersAttributeData>.Data.TryGetValue((uint)data[i].ParamInt0, out att))

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using Zenlebex.Framework.Logging;
 using Zenlebex.Framework.SyncEntityFramework;
+using LobbyAgentProperty = LobbyAgent.Prop;
 
 /// <summary>
 /// Client-side view of the lobby sync tree. It keeps exactly one LobbyAgent, the local player's,
@@ -66,13 +67,11 @@ public class LobbyView : SyncViewBase<GamePeer>
 						this.Agent.InvokePropertyChangeHandler((byte)LobbyAgentProperty.GamePoint);
 					}
 					
-					// The server's CashPoint maps to the agent's MallPoint, so its change event is
-					// raised under the CashPoint key.
-					tmpu = (uint)serializedProps[(byte)LobbyAgentProperty.CashPoint];
+					tmpu = (uint)serializedProps[(byte)LobbyAgentProperty.MallPoint];
 					if(this.Agent.MallPoint != tmpu)
 					{
 						this.Agent.MallPoint = tmpu;
-						this.Agent.InvokePropertyChangeHandler((byte)LobbyAgentProperty.CashPoint);
+						this.Agent.InvokePropertyChangeHandler((byte)LobbyAgentProperty.MallPoint);
 					}
 					
 					tmpu = (uint)serializedProps[(byte)LobbyAgentProperty.FriendPoint];
@@ -111,11 +110,11 @@ public class LobbyView : SyncViewBase<GamePeer>
 					}
 					
 					// RankExp is unboxed as a byte, so the wire value must be boxed as a byte.
-					tmpu8 = (byte)serializedProps[(byte)LobbyAgentProperty.PlayerRankExp];
+					tmpu8 = (byte)serializedProps[(byte)LobbyAgentProperty.RankExp];
 					if(this.Agent.RankExp != tmpu8)
 					{
 						this.Agent.RankExp = tmpu8;
-						this.Agent.InvokePropertyChangeHandler((byte)LobbyAgentProperty.PlayerRankExp);
+						this.Agent.InvokePropertyChangeHandler((byte)LobbyAgentProperty.RankExp);
 					}
 					
 					tmpu8 = (byte)serializedProps[(byte)LobbyAgentProperty.PvPRemainCount];

@@ -3,7 +3,6 @@ using Zenlebex.Framework.Logging;
 using Zenlebex.Sqs.Common;
 using Zenlebex.Sqs.Common.AttributeDatas;
 using GooglePlayGames;
-using I2.Loc;
 using UnityEngine;
 
 public class LoginCenterHandle : MonoBehaviour {
@@ -362,7 +361,7 @@ public class LoginCenterHandle : MonoBehaviour {
             return;
         }
 
-        if (Server.CurrentStatus != ServerAgentStatus.None)
+        if (Server.CurrentStatus != Server.Status.NotReady)
             return;
 
         _account = BDAccount.value;
@@ -393,7 +392,7 @@ public class LoginCenterHandle : MonoBehaviour {
             return;
         }
 
-        if (Server.CurrentStatus != ServerAgentStatus.None)
+        if (Server.CurrentStatus != Server.Status.NotReady)
             return;
         _account = Zenlebex.Framework.GameSystem.DeviceUniqueID + "_" + System.DateTime.Now.Ticks + "_" + System.Guid.NewGuid();
         _nickName = CommonUtility.Trim(AccountInput.value);

@@ -144,25 +144,25 @@ public class LotteryManager
         {
             switch (_eggList[i].Type)
             {
-                case ItemType.Weapon:
-                case ItemType.Head:
-                case ItemType.Clothe:
-                case ItemType.Accessory:
+                case ItemType.Weapons:
+                case ItemType.Armor:
+                case ItemType.Necklace:
+                case ItemType.Rings:
                     EquipAttributeData equipAttr = null;
                     if (EquipAttributeData.TryGet(_eggList[i].TypeID, out equipAttr))
                     {
                         Instance._eggSpriteNameList.Add(Instance._eggSpriteNames[equipAttr.Quality]);
                     }
                     break;
-                case ItemType.Material:
-                case ItemType.PvpMaterial:
+                case ItemType.Materials:
+                case ItemType.Item:
                     ItemAttributeData itemAttr = null;
                     if (BaseData<uint, ItemAttributeData>.Data.TryGetValue(_eggList[i].TypeID, out itemAttr))
                     {
                         Instance._eggSpriteNameList.Add(Instance._eggSpriteNames[itemAttr.Quality]);
                     }
                     break;
-                case ItemType.Character:
+                case ItemType.Char:
                     CharactersAttributeData character = null;
                     if (BaseData<uint, CharactersAttributeData>.Data.TryGetValue(_eggList[i].TypeID, out character))
                     {

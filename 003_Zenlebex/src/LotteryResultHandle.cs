@@ -217,10 +217,10 @@ public class LotteryResultHandle : MonoBehaviour
         int grade = 1;
         switch (type)
         {
-            case ItemType.EquipWeapon:
-            case ItemType.EquipShield:
-            case ItemType.EquipArmor:
-            case ItemType.EquipPants:                       
+            case ItemType.Weapons:
+            case ItemType.Armor:
+            case ItemType.Necklace:
+            case ItemType.Rings:                       
                 EquipAttributeData equip;
                 if (EquipAttributeData.TryGet(typeID, out equip))
                 {
@@ -237,7 +237,7 @@ public class LotteryResultHandle : MonoBehaviour
                     grade = item.Quality;
                 }
                 break;
-            case ItemType.Character:
+            case ItemType.Char:
                 CharactersAttributeData character;
                 if (CharactersAttributeData.Data.TryGetValue(typeID, out character))
                 {

@@ -34,7 +34,7 @@ public class MailDataHandle : UILoopScrollItem
         SetSenderInfo(data.From, data.FromName, (int)data.DescribeID);
         SetItemInfo(data.Quantity);
         SetRemainingTime(data.RemainTime);
-        if (data.ItemType == ItemType.CHARACTER)
+        if (data.ItemType == ItemType.Char)
         {
 
             Zenlebex.Sqs.Common.AttributeDatas.CharactersAttributeData charData; //該mail角色
@@ -101,22 +101,22 @@ public class MailDataHandle : UILoopScrollItem
         {
             switch (senderDesID)
             {
-                case MailDescibeType.GCS:
+                case MailDescibeType.WatchCMReward:
                     SenderLabel.text = UIUtil.GetUILocalizeMsg(1113);
                     break;
-                case MailDescibeType.SYSTEM:
+                case MailDescibeType.GetFromVIPDailyLogin:
                     SenderLabel.text = UIUtil.GetUILocalizeMsg(1111);
                     break;
-                case MailDescibeType.SALES:
+                case MailDescibeType.GetFromVIPLvUp:
                     SenderLabel.text = UIUtil.GetUILocalizeMsg(1115);
                     break;
-                case MailDescibeType.EVENT:
+                case MailDescibeType.GetFromWorldBoss:
                     SenderLabel.text = UIUtil.GetUILocalizeMsg(1114);
                     break;
-                case MailDescibeType.MISSION:
+                case MailDescibeType.GetFromPvPMission:
                     SenderLabel.text = UIUtil.GetUILocalizeMsg(1112);
                     break;
-                case MailDescibeType.CHARACTER:
+                case MailDescibeType.GetFromMaxLvChar:
                     Zenlebex.Sqs.Common.AttributeDatas.CharactersAttributeData charData;
                     if (senderMemberID != 0 && Zenlebex.Framework.BaseData<uint, Zenlebex.Sqs.Common.AttributeDatas.CharactersAttributeData>.Data.TryGetValue((uint)senderMemberID, out charData))
                         SenderLabel.text = string.Format(UIUtil.GetUILocalizeMsg(1127), charData.Name, charData.Stars.ToString());
@@ -126,10 +126,10 @@ public class MailDataHandle : UILoopScrollItem
                         Zenlebex.Framework.Logging.CommonLogger.Error("[MailDataHandle.SetSenderName] can't find char attribute data on ID : " + senderMemberID);
                     }
                     break;
-                case MailDescibeType.NORMAL:
+                case MailDescibeType.InventoryFull:
                     SenderLabel.text = UIUtil.GetUILocalizeMsg(1121);
                     break;
-                case MailDescibeType.INVESTIGATION:
+                case MailDescibeType.GetFromIC:
                     SenderLabel.text = UIUtil.GetUILocalizeMsg(1134);
                     break;
 
@@ -137,7 +137,7 @@ public class MailDataHandle : UILoopScrollItem
         }
         else
         {
-            if (senderDesID == MailDescibeType.NORMAL || (int)senderDesID == -1)
+            if (senderDesID == MailDescibeType.InventoryFull || (int)senderDesID == -1)
             {
                 SenderLabel.text = senderName;
             }
@@ -145,22 +145,22 @@ public class MailDataHandle : UILoopScrollItem
             {
                 switch (senderDesID)
                 {
-                    case MailDescibeType.GCS:
+                    case MailDescibeType.WatchCMReward:
                         SenderLabel.text = UIUtil.GetUILocalizeMsg(1113);
                         break;
-                    case MailDescibeType.SYSTEM:
+                    case MailDescibeType.GetFromVIPDailyLogin:
                         SenderLabel.text = UIUtil.GetUILocalizeMsg(1111);
                         break;
-                    case MailDescibeType.SALES:
+                    case MailDescibeType.GetFromVIPLvUp:
                         SenderLabel.text = UIUtil.GetUILocalizeMsg(1115);
                         break;
-                    case MailDescibeType.EVENT:
+                    case MailDescibeType.GetFromWorldBoss:
                         SenderLabel.text = UIUtil.GetUILocalizeMsg(1114);
                         break;
-                    case MailDescibeType.MISSION:
+                    case MailDescibeType.GetFromPvPMission:
                         SenderLabel.text = UIUtil.GetUILocalizeMsg(1112);
                         break;
-                    case MailDescibeType.CHARACTER:
+                    case MailDescibeType.GetFromMaxLvChar:
                         Zenlebex.Sqs.Common.AttributeDatas.CharactersAttributeData charData;
                         if (senderMemberID != 0 && Zenlebex.Framework.BaseData<uint, Zenlebex.Sqs.Common.AttributeDatas.CharactersAttributeData>.Data.TryGetValue((uint)senderMemberID, out charData))
                             SenderLabel.text = string.Format(UIUtil.GetUILocalizeMsg(1127), charData.Name, charData.Stars.ToString());
@@ -170,10 +170,10 @@ public class MailDataHandle : UILoopScrollItem
                             Zenlebex.Framework.Logging.CommonLogger.Error("[MailDataHandle.SetSenderName] can't find char attribute data on ID : " + senderMemberID);
                         }
                         break;
-                    case MailDescibeType.NORMAL:
+                    case MailDescibeType.InventoryFull:
                         SenderLabel.text = UIUtil.GetUILocalizeMsg(1121);
                         break;
-                    case MailDescibeType.INVESTIGATION:
+                    case MailDescibeType.GetFromIC:
                         SenderLabel.text = UIUtil.GetUILocalizeMsg(1134);
                         break;
                 }

@@ -1,4 +1,5 @@
 using System;
+using Zenlebex.Framework;
 using Zenlebex.Framework.Logging;
 using Zenlebex.Sqs.Common;
 using Zenlebex.Sqs.Common.AttributeDatas;

@@ -51,7 +51,7 @@ public class MallManager
     /// Opens a confirmation dialog for day-limited items and the PvP CD-reset ticket. Any other
     /// item that is not day-limited falls through without a dialog.
     /// </summary>
-    public static void BuyVIPItem(uint itemMallID, Action callback)
+    public static void BuyVIPItem(uint itemMallID, Action callback = null)
     {
         ItemMallAttributeData mallData;
         if (ItemMallAttributeData.TryGetItemMallAttribute(itemMallID, out mallData))

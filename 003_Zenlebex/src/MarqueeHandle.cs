@@ -1,5 +1,5 @@
 using UnityEngine;
-using TobJson;
+using LitJson;
 using System;
 using System.Collections;
 using System.Collections.Generic;

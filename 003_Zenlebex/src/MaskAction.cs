@@ -2,7 +2,6 @@ using System.Xml;
 using System.Collections.Generic;
 using UnityEngine;
 using Zenlebex.Sqs.Common;
-using TypeScript;
 
 /// <summary>
 /// Turns the screen dimming mask on or off. Transparency sets the alpha of a black overlay, 0.5 by

@@ -98,10 +98,10 @@ public class MissionHandle : MonoBehaviour
         _tabs.Add(ActivityTab);
         _tabs.Add(AchievementTab);
 
-        _missionTypeList.Add((int)TabType.Daily, MissionType.DAILY);
-        _missionTypeList.Add((int)TabType.Weekly, MissionType.WEEKLY);
-        _missionTypeList.Add((int)TabType.Activity, MissionType.DAILY_ACTIVE);
-        _missionTypeList.Add((int)TabType.Achievement, MissionType.ACHIEVEMENT);
+        _missionTypeList.Add((int)TabType.Daily, MissionType.Daily);
+        _missionTypeList.Add((int)TabType.Weekly, MissionType.Weekly);
+        _missionTypeList.Add((int)TabType.Activity, MissionType.Activity);
+        _missionTypeList.Add((int)TabType.Achievement, MissionType.Achievement);
 
         MissionSystem.MissionSystemUpdateDelegate += OnMissionUpdate;
 
@@ -134,22 +134,22 @@ public class MissionHandle : MonoBehaviour
 
     private void OnMissionStatusChange()
     {
-        if (!NewDaily.activeSelf && MissionSystem.GetNewState(MissionType.DAILY))
+        if (!NewDaily.activeSelf && MissionSystem.GetNewState(MissionType.Daily))
         {
             NewDaily.SetActive(true);
         }
 
-        if (!NewWeekly.activeSelf && MissionSystem.GetNewState(MissionType.WEEKLY))
+        if (!NewWeekly.activeSelf && MissionSystem.GetNewState(MissionType.Weekly))
         {
             NewWeekly.SetActive(true);
         }
 
-        if (!NewActivity.activeSelf && MissionSystem.GetNewState(MissionType.DAILY_ACTIVE))
+        if (!NewActivity.activeSelf && MissionSystem.GetNewState(MissionType.Activity))
         {
             NewActivity.SetActive(true);
         }
 
-        if (!NewAchievement.activeSelf && MissionSystem.GetNewState(MissionType.ACHIEVEMENT))
+        if (!NewAchievement.activeSelf && MissionSystem.GetNewState(MissionType.Achievement))
         {
             NewAchievement.SetActive(true);
         }
@@ -210,9 +210,9 @@ public class MissionHandle : MonoBehaviour
                 if (_missionTypeList.ContainsKey(i))
                 {
                     List<BaseMission> missions = MissionSystem.GetMissions(_missionTypeList[i]);
-                    if (_missionTypeList[i] == MissionType.ACHIEVEMENT)
+                    if (_missionTypeList[i] == MissionType.Achievement)
                     {
-                        missions.AddRange(MissionSystem.GetMissions(MissionType.CHARACTER));
+                        missions.AddRange(MissionSystem.GetMissions(MissionType.Character));
                     }
 
                     SortList(missions);
@@ -221,16 +221,16 @@ public class MissionHandle : MonoBehaviour
                     IsLoopSvStay = false;
                     switch (_missionTypeList[i])
                     {
-                        case MissionType.DAILY:
+                        case MissionType.Daily:
                             NewDaily.SetActive(false);
                             break;
-                        case MissionType.WEEKLY:
+                        case MissionType.Weekly:
                             NewWeekly.SetActive(false);
                             break;
-                        case MissionType.DAILY_ACTIVE:
+                        case MissionType.Activity:
                             NewActivity.SetActive(false);
                             break;
-                        case MissionType.ACHIEVEMENT:
+                        case MissionType.Achievement:
                             NewAchievement.SetActive(false);
                             break;
                     }

@@ -164,9 +164,6 @@ public class MissionObjectHandle : UILoopScrollItem {
         switch (data.Type)
         {
             case MissionAttributeData.MissionRewardData.RewardType.Item:
-            case MissionAttributeData.MissionRewardData.RewardType.SoulCrystal:
-            case MissionAttributeData.MissionRewardData.RewardType.BondFragment:
-            case MissionAttributeData.MissionRewardData.RewardType.CharacterFragment:
                 ItemAttributeData item = null;
                 if (BaseData<uint, ItemAttributeData>.Data.TryGetValue(data.RewardValue, out item))
                 {
@@ -188,7 +185,7 @@ public class MissionObjectHandle : UILoopScrollItem {
                     CommonLogger.Debug("[MissionObjectHandle.SetReward] can't find attribute data : " + data.RewardValue);
                 }
                 break;
-            case MissionAttributeData.MissionRewardData.RewardType.Equip:
+            case MissionAttributeData.MissionRewardData.RewardType.Equipment:
                 EquipAttributeData equip = null;
                 if (BaseData<uint, EquipAttributeData>.Data.TryGetValue(data.RewardValue, out equip))
                 {

@@ -5,7 +5,6 @@ using Zenlebex.Framework.Logging;
 using Zenlebex.Sqs.Common;
 using Zenlebex.Sqs.Common.AttributeDatas;
 using Zenlebex.Sqs.Common.Class;
-using Server.Agent.Common;
 
 /// <summary>
 /// 任务系统
@@ -147,20 +146,22 @@ public MissionSystem()
   // registered here and below, because they index these dictionaries directly and an unregistered
   // type throws.
   _classifyMissionDict = new Dictionary<MissionType, Dictionary<uint, BaseMission>>();
-  _classifyMissionDict.Add(MissionType.NewbieMission, new Dictionary<uint, BaseMission>());
-  _classifyMissionDict.Add(MissionType.DailyMission, new Dictionary<uint, BaseMission>());
-  _classifyMissionDict.Add(MissionType.CampaignMission, new Dictionary<uint, BaseMission>());
-  _classifyMissionDict.Add(MissionType.EventMission, new Dictionary<uint, BaseMission>());
-  _classifyMissionDict.Add(MissionType.ArenaRewardMission, new Dictionary<uint, BaseMission>());
-  _classifyMissionDict.Add(MissionType.ArenaShopMission, new Dictionary<uint, BaseMission>());
+  _classifyMissionDict.Add(MissionType.Achievement, new Dictionary<uint, BaseMission>());
+  _classifyMissionDict.Add(MissionType.Daily, new Dictionary<uint, BaseMission>());
+  _classifyMissionDict.Add(MissionType.Weekly, new Dictionary<uint, BaseMission>());
+  _classifyMissionDict.Add(MissionType.Activity, new Dictionary<uint, BaseMission>());
+  _classifyMissionDict.Add(MissionType.Competition, new Dictionary<uint, BaseMission>());
+  _classifyMissionDict.Add(MissionType.RepeatedCompetition, new Dictionary<uint, BaseMission>());
+  _classifyMissionDict.Add(MissionType.Character, new Dictionary<uint, BaseMission>());
 
   _classifyNewState = new Dictionary<MissionType, bool>();
-  _classifyNewState.Add(MissionType.NewbieMission, false);
-  _classifyNewState.Add(MissionType.DailyMission, false);
-  _classifyNewState.Add(MissionType.CampaignMission, false);
-  _classifyNewState.Add(MissionType.EventMission, false);
-  _classifyNewState.Add(MissionType.ArenaRewardMission, false);
-  _classifyNewState.Add(MissionType.ArenaShopMission, false);
+  _classifyNewState.Add(MissionType.Achievement, false);
+  _classifyNewState.Add(MissionType.Daily, false);
+  _classifyNewState.Add(MissionType.Weekly, false);
+  _classifyNewState.Add(MissionType.Activity, false);
+  _classifyNewState.Add(MissionType.Competition, false);
+  _classifyNewState.Add(MissionType.RepeatedCompetition, false);
+  _classifyNewState.Add(MissionType.Character, false);
 
   _dirtyMission = new List<BaseMission>();
   _completeMission = new List<uint>();
@@ -188,7 +189,7 @@ public MissionSystem()
 /// 獲取任務
 /// </summary>
 /// <param name="callback">回傳</param>
-public static void GetMissionFromServer(Action callback)
+public static void GetMissionFromServer(Action callback = null)
 {
   // Achievements are loaded first, and the mission request goes out only after they arrive.
   AchievementSystem.GetAchievementFromServer(
@@ -394,7 +395,7 @@ public static void AddCompleteMission(BaseMission mission)
   }
   // Arena reward and arena shop missions go to the competition list, and all other types go to the
   // regular list. AddMission and RemoveMission use the same split.
-  if (mission.Type == MissionType.ArenaRewardMission || mission.Type == MissionType.ArenaShopMission)
+  if (mission.Type == MissionType.Competition || mission.Type == MissionType.RepeatedCompetition)
   {
     if (!Instance._canGetRewardCompetitionMission.Contains(mission.MissionID))
       Instance._canGetRewardCompetitionMission.Add(mission.MissionID);
@@ -488,7 +489,7 @@ protected void OnResUpdateMission(int[] missionID, bool[] results, MissionFailed
     // failures drop the mission locally.
     if (results[i] == false)
     {
-      if (reasons[i] == MissionFailedUpdate.TimeOut)
+      if (reasons[i] == MissionFailedUpdate.ResetTimesNotSame)
       {
         // Passing MissionSystemUpdateDelegate makes it fire again when the refreshed list arrives.
         RefreshMission(MissionSystemUpdateDelegate);
@@ -667,7 +668,7 @@ protected void AddMission(BaseMission mission)
   // _missionDict.
   if (mission.IsSatisfied && !mission.IsFinish)
   {
-    if (mission.Type == MissionType.ArenaRewardMission || mission.Type == MissionType.ArenaShopMission)
+    if (mission.Type == MissionType.Competition || mission.Type == MissionType.RepeatedCompetition)
     {
       if (!_canGetRewardCompetitionMission.Contains(mission.MissionID))
       {
@@ -744,7 +745,7 @@ protected void RemoveMission(MissionType missionType, uint missionID)
     _classifyMissionDict[missionType].Remove(missionID);
   }
 
-  if (mission.Type == MissionType.ArenaRewardMission || mission.Type == MissionType.ArenaShopMission)
+  if (mission.Type == MissionType.Competition || mission.Type == MissionType.RepeatedCompetition)
   {
     if (_canGetRewardCompetitionMission.Contains(mission.MissionID))
       _canGetRewardCompetitionMission.Remove(mission.MissionID);
@@ -771,7 +772,7 @@ protected void UpdateMissionFailedHandle(uint missionID, MissionFailedUpdate fai
   // handled by the caller.
   switch (failedReason)
   {
-    case MissionFailedUpdate.AlreadyGetReward:
+    case MissionFailedUpdate.MissionNoStartBeFinished:
       BaseMission mision1;
       if (_missionDict.TryGetValue(missionID, out mision1))
       {
@@ -794,7 +795,7 @@ protected void UpdateMissionFailedHandle(uint missionID, MissionFailedUpdate fai
         RemoveMission(mision3.Type, missionID);
       }
       break;
-    case MissionFailedUpdate.TimeOut:
+    case MissionFailedUpdate.ResetTimesNotSame:
       // Never
       break;
   }
@@ -810,16 +811,16 @@ protected void OnMissionComplete(BaseMission mission)
   // Only these four types show a tip. Any other type returns before both tips and broadcast.
   switch (mission.Type)
   {
-    case MissionType.NewbieMission:
+    case MissionType.Achievement:
       completeTips = UIUtil.GetUILocalizeMsg(2404u);
       break;
-    case MissionType.DailyMission:
+    case MissionType.Daily:
       completeTips = UIUtil.GetUILocalizeMsg(2403u);
       break;
-    case MissionType.CampaignMission:
+    case MissionType.Weekly:
       completeTips = UIUtil.GetUILocalizeMsg(2401u);
       break;
-    case MissionType.EventMission:
+    case MissionType.Activity:
       completeTips = UIUtil.GetUILocalizeMsg(2402u);
       break;
     default:

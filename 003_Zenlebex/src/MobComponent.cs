@@ -4,7 +4,6 @@ using System;
 using Zenlebex.Framework.Logging;
 using Zenlebex.Framework;
 using Zenlebex.Sqs.Common.AttributeDatas;
-using Zenlebex.Sqs.Common.Utility;
 
 public class MobComponent : CharacterComponent
 {
@@ -138,7 +137,7 @@ public class MobComponent : CharacterComponent
                     var moneyBonus = 1.0;
                     FunctionAttributeData[] fDatas = null;
                     if (!TryGetFunctionData(new FunctionAttributeData.FunctionTypes[]
-                        {FunctionAttributeData.FunctionTypes.GoldBonus, FunctionAttributeData.FunctionTypes.ExpBonus},
+                        {FunctionAttributeData.FunctionTypes.PVELevelMoney, FunctionAttributeData.FunctionTypes.PVELevelExp},
                         out fDatas))
                     {
                         CommonLogger.Error("Cannot found function attribute data!!");

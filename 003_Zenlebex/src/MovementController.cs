@@ -1,8 +1,6 @@
 using UnityEngine;
 using Zenlebex.Sqs.Common.Class;
 using Zenlebex.Framework;
-using Zenlebex.Sqs.Common.Network;
-using Zenlebex.Logic;
 
 /// <summary>
 /// Turns taps into either target selection (mob or destructible) or a ground move, for the single

@@ -1,5 +1,4 @@
 using Zenlebex.Framework;
-using Zenlebex.Framework.Utilities;
 using Zenlebex.Sqs.Common.AttributeDatas;
 using Zenlebex.Sqs.Common.Class;
 using UnityEngine;

@@ -496,7 +496,7 @@ public class PVEResultHandle : MonoBehaviour
                 data = _rewardObjectDataList[i];
             }
 
-            if (rewardData.Type == ItemType.Chars)
+            if (rewardData.Type == ItemType.Char)
             {
                 data.ItemCardHandle.gameObject.SetActive(false);
                 data.GoldValueLabel.gameObject.SetActive(false);
@@ -664,19 +664,19 @@ public class PVEResultHandle : MonoBehaviour
     {
         switch (rewardData.Type)
         {
-            case ItemType.Head:
+            case ItemType.Armor:
                 SetRewardEquipGroupData(rewardData.TypeID);
                 break;
-            case ItemType.Arm:
+            case ItemType.Weapons:
                 SetRewardEquipGroupData(rewardData.TypeID);
                 break;
-            case ItemType.Foot:
+            case ItemType.Rings:
                 SetRewardEquipGroupData(rewardData.TypeID);
                 break;
-            case ItemType.Body:
+            case ItemType.Necklace:
                 SetRewardEquipGroupData(rewardData.TypeID);
                 break;
-            case ItemType.Material:
+            case ItemType.Materials:
                 // Gold is a Material with a specific ID and gets its own group showing the
                 // quantity.
                 if (rewardData.TypeID == ItemAttributeData.GamePointID)
@@ -688,10 +688,10 @@ public class PVEResultHandle : MonoBehaviour
                     SetRewardItemGroupData(rewardData.TypeID);
                 }
                 break;
-            case ItemType.Units:
+            case ItemType.Item:
                 SetRewardItemGroupData(rewardData.TypeID);
                 break;
-            case ItemType.Chars:
+            case ItemType.Char:
                 SetRewardCharData(rewardData.TypeID);
                 break;
             default:
@@ -717,19 +717,19 @@ public class PVEResultHandle : MonoBehaviour
             LootInfoData rewardData = rewardDataArr[0];
             switch (rewardData.Type)
             {
-                case ItemType.Head:   //Item
+                case ItemType.Armor:   //Item
                     SetRewardEquipGroupData(rewardData.TypeID);
                     break;
-                case ItemType.Arm:    //Item
+                case ItemType.Weapons:    //Item
                     SetRewardEquipGroupData(rewardData.TypeID);
                     break;
-                case ItemType.Foot:   //Item
+                case ItemType.Rings:   //Item
                     SetRewardEquipGroupData(rewardData.TypeID);
                     break;
-                case ItemType.Body:   //Item
+                case ItemType.Necklace:   //Item
                     SetRewardEquipGroupData(rewardData.TypeID);
                     break;
-                case ItemType.Material:
+                case ItemType.Materials:
                     if (rewardData.TypeID == ItemAttributeData.GamePointID)
                     {
                         SetRewardMoneyGroupData(rewardData);
@@ -739,10 +739,10 @@ public class PVEResultHandle : MonoBehaviour
                         SetRewardItemGroupData(rewardData.TypeID);
                     }
                     break;
-                case ItemType.Units:  //Consumable
+                case ItemType.Item:  //Consumable
                     SetRewardItemGroupData(rewardData.TypeID);
                     break;
-                case ItemType.Chars:  //char
+                case ItemType.Char:  //char
                     SetRewardCharData(rewardData.TypeID);
                     break;
                 default:

@@ -4,7 +4,6 @@ using Zenlebex.Sqs.Common.AttributeDatas;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using Zenlebex.Sqs.Common.Generics;
 using Zenlebex.Sqs.Common.Class;
 
 /// <summary>
@@ -409,15 +408,15 @@ public class PVPBattlePrepareHandle : MonoBehaviour
 
         switch (type)
         {
-            case AITypeEnum.Detail:
+            case AITypeEnum.Attack:
                 AITypeComment.text = BuffsAttributeData.Data[10000040].Comment;
                 modeButtons[0].SetPress();
                 break;
-            case AITypeEnum.Balance:
+            case AITypeEnum.Defence:
                 AITypeComment.text = BuffsAttributeData.Data[10000041].Comment;
                 modeButtons[1].SetPress();
                 break;
-            case AITypeEnum.Inspire:
+            case AITypeEnum.Support:
                 AITypeComment.text = BuffsAttributeData.Data[10000042].Comment;
                 modeButtons[2].SetPress();
                 break;

@@ -163,7 +163,7 @@ public class PVPBattlePreviewHandle : MonoBehaviour
                 spriteStyle = UICommon.Instance.AttackAIModeSprite;
                 break;
 
-            case AITypeEnum.Defend:
+            case AITypeEnum.Defence:
                 labelContent = UIUtil.GetUILocalizeMsg(3135u);
                 spriteStyle = UICommon.Instance.DefenceAIModeSprite;
                 break;

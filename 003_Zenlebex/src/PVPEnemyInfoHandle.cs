@@ -1,7 +1,6 @@
 using Zenlebex.Framework;
 using Zenlebex.Sqs.Common;
 using Zenlebex.Sqs.Common.Class;
-using Zenlebex.Sqs.Common.Generics;
 using UnityEngine;
 
 /// <summary>

@@ -140,8 +140,8 @@ public partial class PVPMainFunctionHandle:MonoBehaviour
         UIEventListener.Get(RankRewardButtonGameObject).onClick += RankRewardButtonOnClick;
         UIEventListener.Get(ResetButtonGameObject).onClick += ResetButtonOnClick;
 
-        Server.Agent.AddPropertyChangeHandler(SyncPropertyEnum.PvPRemainCount, this.AgentPropertyChangeHandler);
-        Server.Agent.AddPropertyChangeHandler(SyncPropertyEnum.PvPCDTime, this.AgentPropertyChangeHandler);
+        Server.Agent.AddPropertyChangeHandler((byte)LobbyAgent.Prop.PvPRemainCount, this.AgentPropertyChangeHandler);
+        Server.Agent.AddPropertyChangeHandler((byte)LobbyAgent.Prop.PvPCDTime, this.AgentPropertyChangeHandler);
 
         Server.Agent.OnResPvPOpponentCallback += ReceiveOpponentData;
         GameNetwork.LocalPlayer.OnPVPDefenceTroopInfoChanged += this.PVPDefenceTroopInfoChanged;
@@ -191,8 +191,8 @@ public partial class PVPMainFunctionHandle:MonoBehaviour
         UIEventListener.Get(RankRewardButtonGameObject).onClick -= RankRewardButtonOnClick;
         UIEventListener.Get(ResetButtonGameObject).onClick -= ResetButtonOnClick;
 
-        Server.Agent.RemovePropertyChangeHandler(SyncPropertyEnum.PvPRemainCount, this.AgentPropertyChangeHandler);
-        Server.Agent.RemovePropertyChangeHandler(SyncPropertyEnum.PvPCDTime, this.AgentPropertyChangeHandler);
+        Server.Agent.RemovePropertyChangeHandler((byte)LobbyAgent.Prop.PvPRemainCount, this.AgentPropertyChangeHandler);
+        Server.Agent.RemovePropertyChangeHandler((byte)LobbyAgent.Prop.PvPCDTime, this.AgentPropertyChangeHandler);
 
         Server.Agent.OnResPvPOpponentCallback -= ReceiveOpponentData;
         GameNetwork.LocalPlayer.OnPVPDefenceTroopInfoChanged -= this.PVPDefenceTroopInfoChanged;

@@ -99,14 +99,14 @@ public class PVPRewardHandle: MonoBehaviour
     private void RepeatedCompetitionOnClick(GameObject go)
     {
         _currentTab = go;
-        LoopSV.SetDatas(new ArrayList(MissionSystem.GetMissions(MissionType.PVPRepeatType)));
+        LoopSV.SetDatas(new ArrayList(MissionSystem.GetMissions(MissionType.RepeatedCompetition)));
         RepeatedCompetition.SetPress();
         Competition.SetNormal();
     }
     private void CompetitionOnClick(GameObject go)
     {
         _currentTab = go;
-        LoopSV.SetDatas(new ArrayList(MissionSystem.GetMissions(MissionType.PVPType)));
+        LoopSV.SetDatas(new ArrayList(MissionSystem.GetMissions(MissionType.Competition)));
         RepeatedCompetition.SetNormal();
         Competition.SetPress();
     }

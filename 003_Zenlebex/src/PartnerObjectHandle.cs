@@ -1,4 +1,5 @@
 using System;
+using Zenlebex.Framework;
 using Zenlebex.Sqs.Common;
 using Zenlebex.Sqs.Common.AttributeDatas;
 using UnityEngine;

@@ -1,5 +1,6 @@
 using UnityEngine;
 using Zenlebex.Sqs.Common;
+using Zenlebex.Sqs.Common.Class;
 
 /// <summary>
 /// Keeps flying through actors and despawns only on non-actor colliders or when its distance runs

@@ -6,7 +6,6 @@ using Zenlebex.Sqs.Common;
 using Zenlebex.Sqs.Common.AI;
 using Zenlebex.Sqs.Common.AttributeDatas;
 using Zenlebex.Sqs.Common.Class;
-using Zenlebex.Sqs.Common.ConstData;
 using UnityEngine;
 using Vector3 = UnityEngine.Vector3;
 
@@ -35,7 +34,7 @@ public static class PlayerBehaviorHandler
         if (action.RunningID == 0)
         {
             var type = controller.EnabledSkill;
-            if (type != Character.AttackType.AT_Normal)
+            if (type != Character.AttackType.SkillAttack0)
             {
                 BehaviorTree behavior = controller.GetSkillBehavior(type);
                 if (behavior != null)
@@ -58,7 +57,7 @@ public static class PlayerBehaviorHandler
             {
                 if (controller.OnBehaviourTreeMessage != null)
                 {
-                    controller.OnBehaviourTreeMessage(Character.BehaviourTreeMsgType.SKILL,
+                    controller.OnBehaviourTreeMessage(Character.BehaviourTreeMsgType.CheckUseSkill,
                         behaviorStatus, action);
                 }
                 skillTree.Update();
@@ -74,14 +73,14 @@ public static class PlayerBehaviorHandler
                         EventCenter.InvokeSkillUsedEvent(controller.ID, controller.EnabledSkill);
                     }
                     behaviorStatus.Tree.SubBehaviorTrees.Remove("Skill");
-                    controller.EnabledSkill = Character.AttackType.AT_Normal;
+                    controller.EnabledSkill = Character.AttackType.SkillAttack0;
                 }
                 return result;
             }
         }
         // Reached when no skill tree is pending, so a skill requested but not started does not
         // linger into the next decision.
-        controller.EnabledSkill = Character.AttackType.AT_Normal;
+        controller.EnabledSkill = Character.AttackType.SkillAttack0;
 
         return BehaviorResult.Failed;
     }
@@ -95,7 +94,7 @@ public static class PlayerBehaviorHandler
         {
             // Unlike the skill handlers, there is no null check here; the normal attack behavior
             // must exist or Reset throws.
-            BehaviorTree behavior = controller.GetSkillBehavior(Character.AttackType.AT_Normal);
+            BehaviorTree behavior = controller.GetSkillBehavior(Character.AttackType.SkillAttack0);
             behavior.Reset();
             behaviorStatus.Tree.SubBehaviorTrees["Skill"] = behavior;
         }
@@ -141,7 +140,7 @@ public static class PlayerBehaviorHandler
             // not go on to other children.
             if (controller.IsLeader)
             {
-                controller.Move(SpawnManager.Instance.GoalPoint.Position);
+                controller.Move(SpawnManager.Instance.GoalPoint.Position, 0f);
                 return BehaviorResult.Success;
             }
             return BehaviorResult.Success;
@@ -204,7 +203,7 @@ public static class PlayerBehaviorHandler
         int min,
         bool beFilterMaxSkill)
     {
-        var enabledType = Character.AttackType.AT_Normal;
+        var enabledType = Character.AttackType.SkillAttack0;
 
         var controller = (Character) behaviorStatus.Context.Controller;
 
@@ -266,12 +265,12 @@ public static class PlayerBehaviorHandler
                 if (result != BehaviorResult.Running)
                 {
                     behaviorStatus.Tree.SubBehaviorTrees.Remove("Skill");
-                    controller.EnabledSkill = Character.AttackType.AT_Normal;
+                    controller.EnabledSkill = Character.AttackType.SkillAttack0;
                 }
                 return result;
             }
         }
-        controller.EnabledSkill = Character.AttackType.AT_Normal;
+        controller.EnabledSkill = Character.AttackType.SkillAttack0;
 
         return BehaviorResult.Failed;
     }
@@ -350,12 +349,12 @@ public static class PlayerBehaviorHandler
                 if (result != BehaviorResult.Running)
                 {
                     behaviorStatus.Tree.SubBehaviorTrees.Remove("Skill");
-                    controller.EnabledSkill = Character.AttackType.AT_Normal;
+                    controller.EnabledSkill = Character.AttackType.SkillAttack0;
                 }
                 return result;
             }
         }
-        controller.EnabledSkill = Character.AttackType.AT_Normal;
+        controller.EnabledSkill = Character.AttackType.SkillAttack0;
 
         return BehaviorResult.Failed;
     }

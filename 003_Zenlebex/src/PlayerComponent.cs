@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Zenlebex.Framework;
-using Zenlebex.Framework.Combat.Base;
 using Zenlebex.Framework.Logging;
-using Zenlebex.Framework.Utilities;
 using Zenlebex.Sqs.Common;
 using Zenlebex.Sqs.Common.Class;
 using UnityEngine;
@@ -44,7 +42,7 @@ public class PlayerComponent : CharacterComponent
             {
                 // A player assigned here is always marked as the Player camp, whatever it was
                 // before.
-                _player.Camp = Actor.ActorType.Player;
+                _player.Camp = (int)CampType.Camp2;
 
                 _player.OnCharacterChanged += this.OnCharacterChanged;
                 _player.OnCharacterAdded += this.OnCharacterAdded;

@@ -1,6 +1,6 @@
 using System;
 using Zenlebex.Framework.Logging;
-using Server;
+using static Server;
 
 public class PvPManager {
     private static PvPManager _instance;

@@ -48,7 +48,7 @@ public class PveRewardObjectHandle : UILoopScrollItem
     {
         switch (data.LootType)
         {
-            case ItemType.Character:
+            case ItemType.Char:
                 CharactersAttributeData characterData = null;
                 if (BaseData<uint, CharactersAttributeData>.Data.TryGetValue(data.ItemTypeID, out characterData))
                 {
@@ -61,10 +61,10 @@ public class PveRewardObjectHandle : UILoopScrollItem
                     CommonLogger.Warn("[SimpleIconCardHandle.SetData] can't find CharactersAttributeData " + data.ItemTypeID);
                 }
                 break;
-            case ItemType.WeaponEquip:
-            case ItemType.ShieldEquip:
-            case ItemType.RingEquip:
-            case ItemType.EarringEquip:
+            case ItemType.Weapons:
+            case ItemType.Armor:
+            case ItemType.Rings:
+            case ItemType.Necklace:
                 EquipAttributeData equipData = null;
                 if (BaseData<uint, EquipAttributeData>.Data.TryGetValue(data.ItemTypeID, out equipData))
                 {
@@ -77,8 +77,8 @@ public class PveRewardObjectHandle : UILoopScrollItem
                     CommonLogger.Warn("[SimpleIconCardHandle.SetData] can't find EquipAttributeData " + data.ItemTypeID);
                 }
                 break;
-            case ItemType.CharactersFragment:
-            case ItemType.Material:
+            case ItemType.Item:
+            case ItemType.Materials:
                 ItemAttributeData itemData = null;
                 if (BaseData<uint, ItemAttributeData>.Data.TryGetValue(data.ItemTypeID, out itemData))
                 {
@@ -94,8 +94,8 @@ public class PveRewardObjectHandle : UILoopScrollItem
                 break;
             // Bond fragments and soul stones have no icon path here and are logged like unknown
             // types.
-            case ItemType.BondFragment:
-            case ItemType.SoulStone:
+            case ItemType.BuffItem:
+            case ItemType.Egg:
             default:
                 CommonLogger.Warn("[SimpleIconCardHandle.SetData] undefined itemType");
                 break;

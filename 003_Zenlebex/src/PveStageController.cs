@@ -15,7 +15,7 @@ public class PveStageController
         }
     }
 
-    public static void OpenPveStageUI(int levelIndex)
+    public static void OpenPveStageUI(int levelIndex = -1)
     {
         // Nothing opens until PvEManager is initialized.
         if (PvEManager.IsInit)

@@ -1,8 +1,5 @@
 using UnityEngine;
 
-using Server;
-using Server.LobbyView;
-
 /// <summary>
 /// Revive prompt with a 10-second countdown; on timeout or cancel it hides the resurrection panel
 /// and ends the match.

@@ -3,7 +3,6 @@ using UnityEngine;
 using Zenlebex.Framework.Logging;
 using Zenlebex.Sqs.Common;
 using Zenlebex.Sqs.Common.AttributeDatas;
-using Server.LobbyView;
 
 /// <summary>
 /// Scroll entry for a mission reward or a world-boss ranking reward; any other data type leaves the
@@ -112,7 +111,7 @@ public class RewardListObjectHandle : UILoopScrollItem
 	{			
 		// Only one of the two cards is visible at a time, because a reused scroll item may have
 		// shown the other type before.
-		if(temType == ItemType.Character)
+		if(temType == ItemType.Char)
 		{
 			CharCard.SetSimpleCharacterCardData(ItemTypeID);
 			CharCard.gameObject.SetActive(true);

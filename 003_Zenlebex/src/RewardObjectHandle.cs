@@ -135,7 +135,7 @@ public class RewardObjectHandle : UILoopScrollItem
 					CommonLogger.Debug("[RewardObjectHandle.SetReward] can't find item attribute data : " + data.RewardValue);
 				}
 			break;
-		case MissionAttributeData.MissionRewardData.RewardType.Characters:
+		case MissionAttributeData.MissionRewardData.RewardType.Character:
 				CharactersAttributeData charactersData;
 				if (BaseData<uint, CharactersAttributeData>.Data.TryGetValue(data.RewardValue, out charactersData))
 				{
@@ -146,7 +146,7 @@ public class RewardObjectHandle : UILoopScrollItem
 						CommonLogger.Debug("[RewardObjectHandle.SetReward] can't find characters attribute data : " + data.RewardValue);
 				}
 			break;
-		case MissionAttributeData.MissionRewardData.RewardType.Equip:
+		case MissionAttributeData.MissionRewardData.RewardType.Equipment:
 				EquipAttributeData equipData;
 				if (BaseData<uint, EquipAttributeData>.Data.TryGetValue(data.RewardValue, out equipData))
 				{

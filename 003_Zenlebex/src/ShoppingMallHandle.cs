@@ -206,16 +206,16 @@ public class ShoppingMallHandle : MonoBehaviour
         {
             switch ((MallServieceEnum)data.ItemType)
             {
-                case Zenlebex.Sqs.Common.MallServieceEnum.Material:
+                case Zenlebex.Sqs.Common.MallServieceEnum.Item:
                     GameNetwork.InitTimeOut(() => ItemManager.GetMaterialFromServer());
                     break;
                 case Zenlebex.Sqs.Common.MallServieceEnum.Equip:
                     GameNetwork.InitTimeOut(() => ItemManager.GetEquipsFromServer());
                     break;
-                case Zenlebex.Sqs.Common.MallServieceEnum.OnTimeCharacter:
+                case Zenlebex.Sqs.Common.MallServieceEnum.Char:
                     GameNetwork.InitTimeOut(() => CharacterManager.GetLocalPlayerCharactersFromServer());
                     break;
-                case Zenlebex.Sqs.Common.MallServieceEnum.tw000001:
+                case Zenlebex.Sqs.Common.MallServieceEnum.Egg:
                     // For this type, any callbacks added earlier, including this call's own, are
                     // dropped, so the caller never hears the result.
                     Instance._onReceiveBuyItemCallBack = new Action<bool, LootInfoData[]>((a, b) => { });//Do Nothing

@@ -1,5 +1,6 @@
 using UnityEngine;
 using Zenlebex.Sqs.Common;
+using Zenlebex.Sqs.Common.Class;
 
 /// <summary>
 /// Flies straight along forward until it has used up Dist, and despawns on its first valid contact.

@@ -52,7 +52,7 @@ public class SimpleIconCardHandle : MonoBehaviour
     {
         switch (type)
         {
-            case ItemType.CHARACTER:
+            case ItemType.Char:
                 CharactersAttributeData characterAttributeData;
                 if (BaseData<uint, CharactersAttributeData>.Data.TryGetValue(dataID,out characterAttributeData))
                 {
@@ -63,10 +63,10 @@ public class SimpleIconCardHandle : MonoBehaviour
                     CommonLogger.Warn("[SimpleIconCardHandle.SetData] can't find CharactersAttributeData " + dataID);
                 }
                 break;
-            case ItemType.WEAPON:
-            case ItemType.BODY_ARMOR:
-            case ItemType.HELMET:
-            case ItemType.SHOE:
+            case ItemType.Weapons:
+            case ItemType.Armor:
+            case ItemType.Necklace:
+            case ItemType.Rings:
                 EquipAttributeData equipAttributeData;
                 if (BaseData<uint, EquipAttributeData>.Data.TryGetValue(dataID, out equipAttributeData))
                 {
@@ -77,8 +77,8 @@ public class SimpleIconCardHandle : MonoBehaviour
                     CommonLogger.Warn("[SimpleIconCardHandle.SetData] can't find EquipAttributeData " + dataID);
                 }
                 break;
-            case ItemType.CURRENTCY:
-			case ItemType.TEAM_SKILL_ITEM:
+            case ItemType.Materials:
+			case ItemType.Item:
                 ItemAttributeData itemAttributeData;
                 if (BaseData<uint, ItemAttributeData>.Data.TryGetValue(dataID, out itemAttributeData))
                 {

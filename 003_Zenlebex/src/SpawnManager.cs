@@ -456,7 +456,7 @@ public class SpawnManager
                 if (StageManager.EndGateName != null) {
                     InteractionManager.ActInteractiveObject(
                         StageManager.EndGateName,
-                        InteractionManager.InteractiveAction.SetDoorMotion,
+                        InteractionManager.InteractiveAction.PlayMotion,
                         new object[] {MotionIDType.Die});
                 }
             }
@@ -477,7 +477,7 @@ public class SpawnManager
             if (StageManager.EndGateName != null) {
                 InteractionManager.ActInteractiveObject(
                     StageManager.EndGateName,
-                    InteractionManager.InteractiveAction.SetDoorMotion,
+                    InteractionManager.InteractiveAction.PlayMotion,
                     new object[] {MotionIDType.Die});
             }
         }

@@ -2,10 +2,6 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 using Zenlebex.Framework;
-using Zenlebex.Framework.Sync;
-using Zenlebex.Framework.Math;
-using Zenlebex.Framework.Utilitys;
-using Zenlebex.Framework.Pattern;
 using Zenlebex.Sqs.Common;
 using Zenlebex.Framework.Logging;
 using Zenlebex.Sqs.Common.AttributeDatas;
@@ -461,7 +457,7 @@ public class StagePrepareHandle : MonoBehaviour {
 			{
 				if (LootAttributeData.Data.TryGetValue(_stageRewardItemList[i], out temporaryLootAttributeData))
 				{
-					if (temporaryLootAttributeData.LootType != ItemType.CHARACTER)
+					if (temporaryLootAttributeData.LootType != ItemType.Char)
 					{
 						GameObject rewardGameObject;
 						
@@ -486,7 +482,7 @@ public class StagePrepareHandle : MonoBehaviour {
 						// Loot types at or above RARELY_CASH are looked up as items, while lower
 						// non-character types are looked up in the equipment table. This depends
 						// on the declared order of ItemType.
-						if (temporaryLootAttributeData.LootType >= ItemType.RARELY_CASH)
+						if (temporaryLootAttributeData.LootType >= ItemType.Item)
 						{
 							temporaryItemAttributeData = ItemAttributeData.GetItemAttribute(temporaryLootAttributeData.ItemTypeID);
 							temporarySimpleCardHandle = rewardGameObject.GetComponent<SimpleItemCardHandle>();
@@ -504,7 +500,7 @@ public class StagePrepareHandle : MonoBehaviour {
 							temporarySimpleCardHandle.SetSimpleItemCardData(temporaryEquipAttributeData);
 						}
 					}
-					else if (temporaryLootAttributeData.LootType == ItemType.CHARACTER)
+					else if (temporaryLootAttributeData.LootType == ItemType.Char)
 					{
 						GameObject rewardGameObject;
 						

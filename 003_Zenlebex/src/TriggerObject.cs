@@ -35,7 +35,7 @@ public class TriggerObject : MonoBehaviour
         // total stay time.
         if (_stayTime - _lastSendStayTime >= 1f)
         {
-            RaiseTriggerEvent(InteractionManager.TriggerEvent.STAY, _stayTime);
+            RaiseTriggerEvent(InteractionManager.TriggerEvent.Stay, _stayTime);
             _lastSendStayTime = _stayTime;
         }
     }
@@ -44,7 +44,7 @@ public class TriggerObject : MonoBehaviour
     {
         if (IsTarget(other))
         {
-            RaiseTriggerEvent(InteractionManager.TriggerEvent.ENTER, TimeService.CurrentGameTime);
+            RaiseTriggerEvent(InteractionManager.TriggerEvent.Enter, TimeService.CurrentGameTime);
         }
     }
 
@@ -65,7 +65,7 @@ public class TriggerObject : MonoBehaviour
             // Any single target leaving resets the stay timer, even while others remain inside.
             _stayTime = 0f;
             _lastSendStayTime = 0f;
-            RaiseTriggerEvent(InteractionManager.TriggerEvent.LEAVE, TimeService.CurrentGameTime);
+            RaiseTriggerEvent(InteractionManager.TriggerEvent.Exit, TimeService.CurrentGameTime);
         }
     }
 

@@ -2,7 +2,6 @@ using Zenlebex.Framework;
 using Zenlebex.Framework.Logging;
 using Zenlebex.Sqs.Common;
 using Zenlebex.Sqs.Common.AttributeDatas;
-using Zenlebex.Sqs.Common.Defines;
 using System;
 using System.Collections.Generic;
 using System.Text;
@@ -1557,7 +1556,7 @@ public Camera CharCamera {
 	/// </summary>
 	/// <param name="UIType">UIPanel type</param>
 	/// <param name="isCloseCurrentUI">If set to <c>true</c> is close current U.</param>
-	public void OpenUI(UIManager.SystemUIType UIType, bool isCloseCurrentUI)
+	public void OpenUI(UIManager.SystemUIType UIType, bool isCloseCurrentUI = true)
 	{
 		// Evaluated from the UI being opened, before the stack changes.
 		CheckNeedShowLobbyTroop(UIType);
@@ -2347,7 +2346,7 @@ public Camera CharCamera {
 	/// </summary>
 	/// <param name="info">Info.</param>
 	/// <param name="time">Time.</param>
-	public void ShowInformation(string info, float time, string effect)
+	public void ShowInformation(string info, float time, string effect = null)
 	{
 		if (_guideFocusHintHandle == null)
 		{

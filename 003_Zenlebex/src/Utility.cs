@@ -2,11 +2,8 @@ using UnityEngine;
 using System;
 using System.Text;
 using Zenlebex.Sqs.Common;
-using Zenlebex.Framework.PhotonClientUtility.Unity3D;
 using Zenlebex.Sqs.Common.Class;
 using Zenlebex.Sqs.Common.AttributeDatas;
-using Zenlebex.Sqs.Common.Exceptions;
-using Zenlebex.Sqs.Common.Messaging.Inventory;
 using Zenlebex.Framework.Logging;
 
 
@@ -110,7 +107,7 @@ public static class Utility
     /// <returns></returns>
     public static int GetCharaLastSkill(Character chara) {
         int attackID = -1;
-        if (chara.GetSkillCDTime(Character.AttackType.Spell) != null) {
+        if (chara.GetSkillCDTime(Character.AttackType.SkillAttack1) != null) {
             attackID = 1;
         }
 

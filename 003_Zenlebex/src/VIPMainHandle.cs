@@ -5,7 +5,6 @@ using Zenlebex.Sqs.Common;
 using Zenlebex.Sqs.Common.AttributeDatas;
 using Zenlebex.Framework;
 using Zenlebex.Framework.Logging;
-using Zenlebex.Framework.Protocol.Client;
 
 /// <summary>
 /// VIP screen showing the current level, recharge progress toward the next level, and a perk list

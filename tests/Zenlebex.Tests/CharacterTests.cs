@@ -13,16 +13,23 @@ namespace Zenlebex.Tests
         static Character NewCharacter(string buffRows)
         {
             BuffsAttributeData.Load(new MemoryStream(Encoding.UTF8.GetBytes("<Buffs>" + buffRows + "</Buffs>")));
-            Time.time = 0;
+            EngineLoop.Reset();
             var c = new Character { BaseMaxHP = 1000, BaseATK = 100 };
             c.HP = 1000;
             return c;
         }
 
+        /// <summary>One engine frame that brings the clock to the given time.</summary>
+        static void AdvanceTo(float time)
+        {
+            EngineLoop.FrameTime = time - Time.time;
+            EngineLoop.Step();
+            EngineLoop.FrameTime = 1f / 30f;
+        }
+
         static void StepTo(Character c, float time)
         {
-            Time.deltaTime = time - Time.time;
-            Time.time = time;
+            AdvanceTo(time);
             c.OnUpdate(Time.deltaTime);
         }
 
@@ -92,12 +99,12 @@ namespace Zenlebex.Tests
         [Fact]
         public void CooldownCountsDownToExactlyZero()
         {
-            Time.time = 0;
+            EngineLoop.Reset();
             var cd = new CDTimeState(7, 4);
-            Time.time = 1;
+            AdvanceTo(1);
             Assert.Equal(3f, cd.CD);
             Assert.Equal(0.75f, cd.CDRatio);
-            Time.time = 5;
+            AdvanceTo(5);
             Assert.Equal(0f, cd.CD);
         }
     }

@@ -74,7 +74,7 @@ namespace Zenlebex.Sqs.Common.Class
         public float Scale { get; set; }
         #endregion
 
-        public virtual bool IsDead { get; protected set; }
+        public virtual bool IsDead { get; set; }
 
         public virtual Actor Target { get; set; }
 

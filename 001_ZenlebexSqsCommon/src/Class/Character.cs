@@ -18,6 +18,7 @@ namespace Zenlebex.Sqs.Common.Class
         {
             CheckSkillDistance = 0,
             CheckUseSkill = 1,
+            TargetChanged = 2,
         }
 
         public enum AttackType

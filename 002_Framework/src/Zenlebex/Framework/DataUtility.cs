@@ -31,6 +31,7 @@ namespace Zenlebex.Framework
             Table("Collision", CollisionAttributeData.Load),
             Table("Compose", ComposeAttributeData.Load),
             Table("Conversation", ConversationAttributeData.Load),
+            Table("EffectList", EffectListAttributeData.Load),
             Table("Equip", EquipAttributeData.Load),
             Table("Evolution", EvolutionAttributeData.Load),
             Table("ForbiddenWord", ForbiddenWordAttributeData.Load),
@@ -63,6 +64,14 @@ namespace Zenlebex.Framework
         private static Tuple<string, Action<Stream>> Table(string name, Action<Stream> load)
         {
             return Tuple.Create(name, load);
+        }
+
+        /// <summary>
+        /// Loads every table through the client's ResourceManager.
+        /// </summary>
+        public static void LoadAllAttributes()
+        {
+            LoadAllAttributes(new ClientFileLoader());
         }
 
         public static void LoadAllAttributes(IFileLoader loader)

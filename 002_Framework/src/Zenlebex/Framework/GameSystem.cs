@@ -1,5 +1,4 @@
 using UnityEngine;
-using System.Defines;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
@@ -93,7 +92,7 @@ namespace Zenlebex.Framework
 
 			DataUtility.LoadAllAttributes ();
 
-			SceneManager.ChangeScene("ExampleScene_Controller", "LogoPlayer");
+			SceneManager.ChangeScene("ExampleScene_Controller", "LogoPlayer", null);
 		}
 
 		public void OnApplicationQuit ()

@@ -8,9 +8,9 @@ namespace Zenlebex.Framework
 
         private void LateUpdate()
         {
-            // Runs only after the scene controller reaches End, and the null check on nguiroot
+            // Runs while the scene controller is Loading, and the null check on nguiroot
             // stops the loading panel being created again every frame.
-            if ((SceneManager.State == SceneControllerState.End) && (this.nguiroot == null))
+            if ((SceneManager.State == SceneControllerState.Loading) && (this.nguiroot == null))
             {
                 // Creating the UI layer pool only when absent avoids adding a duplicate key.
                 if (!PathologicalGames.PoolManager.Pools.ContainsKey(PoolType.LAYER_UI.ToString()))

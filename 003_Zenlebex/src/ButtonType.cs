@@ -1,0 +1,6 @@
+/// <summary>
+/// Buttons whose clicks EventManager raises; none are raised yet.
+/// </summary>
+public enum ButtonType
+{
+}
