@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using ExitGames.Client.Photon;
 using Xunit;
 using Zenlebex.Sqs.Common;
 
@@ -71,6 +72,44 @@ namespace Zenlebex.Tests
             Assert.Equal(2, book.Count);
             Assert.True(book[1]);
             Assert.False(book[2]);
+        }
+
+        class Listener : IPhotonPeerListener
+        {
+            public OperationResponse Response;
+            public void DebugReturn(DebugLevel level, string message) { }
+            public void OnOperationResponse(OperationResponse operationResponse) { Response = operationResponse; }
+            public void OnStatusChanged(StatusCode statusCode) { }
+            public void OnEvent(EventData eventData) { }
+        }
+
+        [Fact]
+        public void RegisteredTypesCrossThePeerAsBytes()
+        {
+            CustomSerializeUtil.Instance.RegisterSerializeDataClient(PhotonPeer.RegisterType);
+            PeerServer.Listen("127.0.0.1:4530", peer => peer.OnOperationRequest = req =>
+                peer.SendOperationResponse(new OperationResponse { OperationCode = req.OperationCode, Parameters = req.Parameters }));
+            var listener = new Listener();
+            var client = new PhotonPeer(listener, ConnectionProtocol.Tcp);
+            client.Connect("127.0.0.1:4530", "Test");
+            client.Service();
+            client.Service();
+            var sent = new Dictionary<byte, object>
+            {
+                { 0, new CharInfoData[] { new CharInfoData { CharID = 9, EquipIDs = new ulong[] { 3 } } } },
+                { 1, 7UL },
+                { 2, new TimeSpan(0, 5, 0) },
+            };
+            Assert.True(client.OpCustom(new OperationRequest { OperationCode = 1, Parameters = sent }, true, 0, false));
+            client.Service();
+            client.Service();
+            PeerServer.Stop("127.0.0.1:4530");
+
+            var chars = (CharInfoData[])listener.Response.Parameters[0];
+            Assert.Equal(9UL, chars[0].CharID);
+            Assert.Equal(new ulong[] { 3 }, chars[0].EquipIDs);
+            Assert.Equal(7UL, listener.Response.Parameters[1]);
+            Assert.Equal(new TimeSpan(0, 5, 0), listener.Response.Parameters[2]);
         }
     }
 }
