@@ -171,8 +171,9 @@ public Camera CharCamera {
 		get
 		{
 			// Uses a scene instance if one exists. Otherwise it spawns the NGUIRoot prefab,
-			// detaches it to scene root and renames it.
-			if (_instance == null)
+			// detaches it to scene root and renames it. A root the last scene change put back in
+			// its pool (inactive) counts as gone.
+			if (_instance == null || !_instance.gameObject.activeSelf)
 				_instance = FindObjectOfType(typeof(UIManager)) as UIManager;
 			if (_instance == null)
 			{

@@ -1,6 +1,7 @@
 // Replacement for the PathologicalGames pool manager (PoolManager, SpawnPool, PrefabPool): named
 // pools of prefab instances on the engine's Instantiate and SetActive. Spawn reuses a despawned
 // instance of the prefab or instantiates a new one; Despawn deactivates it and keeps it for reuse.
+// The instance hears OnSpawned after it is spawned and OnDespawned before it is put away.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -144,6 +145,7 @@ namespace PathologicalGames
             inst.rotation = rot;
             pp.spawned.Add(inst);
             inst.gameObject.SetActive(true);
+            inst.gameObject.BroadcastMessage("OnSpawned", SendMessageOptions.DontRequireReceiver);
             return inst;
         }
 
@@ -161,6 +163,7 @@ namespace PathologicalGames
             {
                 if (pp.spawned.Remove(instance))
                 {
+                    instance.gameObject.BroadcastMessage("OnDespawned", SendMessageOptions.DontRequireReceiver);
                     instance.gameObject.SetActive(false);
                     instance.parent = parent != null ? parent : transform;
                     pp.despawned.Add(instance);

@@ -9,6 +9,15 @@ namespace Zenlebex.Framework
             // Registered in the constructor, so the version-check scene-change hook fires once
             // preloading has finished.
             OnFinishPreloadHandle += OnFinishPreload;
+            OnFinishInitHandle += StartLogoPlayer;
+        }
+
+        /// <summary>
+        /// The logo scene's player, which moves on to the login scene.
+        /// </summary>
+        private void StartLogoPlayer()
+        {
+            UnityEngine.Object.Instantiate(UnityEngine.Resources.Load("Prefabs/LogoPlayer"));
         }
 
         private void OnFinishPreload()
