@@ -117,7 +117,8 @@ namespace Zenlebex.Launcher
         }
 
         /// <summary>
-        /// The active panels, each with its labels' texts, sprites and buttons, by hierarchy path.
+        /// The active panels, each with its labels' texts, sprites and buttons, by hierarchy path, then
+        /// the texts and buttons of the engine's UI.
         /// </summary>
         public static string Screen()
         {
@@ -126,6 +127,15 @@ namespace Zenlebex.Launcher
             {
                 text.AppendLine("panel " + EngineLoop.PathOf(panel.gameObject));
                 Describe(panel.transform, text, true);
+            }
+            // The engine's own UI (the update window) shows beside the panels.
+            foreach (UnityEngine.UI.Text label in UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Text>())
+            {
+                text.AppendLine("  text " + EngineLoop.PathOf(label.gameObject) + ": " + label.text);
+            }
+            foreach (UnityEngine.UI.Button button in UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Button>())
+            {
+                text.AppendLine("  button " + EngineLoop.PathOf(button.gameObject));
             }
             return text.ToString();
         }
