@@ -9,7 +9,7 @@ using Zenlebex.Sqs.Common;
 
 namespace Zenlebex.GameServer
 {
-    public class PlayerRecord
+    public partial class PlayerRecord
     {
         // The lobby agent's props, under the names of LobbyAgentBase's properties.
         public ulong MemberID;

@@ -8,7 +8,7 @@ using Zenlebex.Sqs.Common.Sync.LobbyView;
 
 namespace Zenlebex.GameServer
 {
-    public class ServerLobbyAgent : LobbyAgentBase<ServerGamePeer, ServerLobbyView>
+    public partial class ServerLobbyAgent : LobbyAgentBase<ServerGamePeer, ServerLobbyView>
     {
         private readonly PlayerRecord _record;
         private readonly ServerLobbyView _view;
