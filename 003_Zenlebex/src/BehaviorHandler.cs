@@ -47,7 +47,7 @@ public static class BehaviorHandler
                     }
                     return BehaviorResult.Success;
                 }//加入客户端的追击buff,只有在大于攻击距离，并且目标在攻击范围外才会追击，其他loop加上这个buff可能会因为小boss偶尔的移动造成目标离开攻击范围后因为其他BUFF导致无法移动而表现为怪在某个范围来回抽搐
-                else if( hasTracingBuff == false && distance < 5f && self is Player && self.ID == GameNetwork.PVETeam.ClientPlayers[GameNetwork.PVETeam.LeaderIndex].ID )
+                else if( hasTracingBuff == false && distance < 5f && self is Player && self == GameNetwork.PVETeam.ClientPlayers[GameNetwork.PVETeam.LeaderIndex] )
                 {
                     self.Buff( TraceBUFF );
                 }

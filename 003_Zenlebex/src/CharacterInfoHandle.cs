@@ -3,7 +3,7 @@ using Zenlebex.Sqs.Common.Class;
 
 /// <summary>
 /// Character info screen: the 3D info of one character with the ways on from it - enhance, evolve,
-/// equip, and placing it in the team.
+/// equip, compose, and placing it in the team.
 /// </summary>
 public class CharacterInfoHandle : MonoBehaviour
 {
@@ -11,6 +11,7 @@ public class CharacterInfoHandle : MonoBehaviour
     public GameObject EvolutionButton;
     public GameObject EquipButton;
     public GameObject TeamButton;
+    public GameObject ComposeButton;
 
     /// <summary>
     /// The character the screen and its buttons act on.
@@ -53,6 +54,7 @@ public class CharacterInfoHandle : MonoBehaviour
         UIEventListener.Get(EvolutionButton).onClick += EvolutionButtonOnClick;
         UIEventListener.Get(EquipButton).onClick += EquipButtonOnClick;
         UIEventListener.Get(TeamButton).onClick += TeamButtonOnClick;
+        UIEventListener.Get(ComposeButton).onClick += ComposeButtonOnClick;
     }
 
     void OnDestroy()
@@ -61,6 +63,7 @@ public class CharacterInfoHandle : MonoBehaviour
         UIEventListener.Get(EvolutionButton).onClick -= EvolutionButtonOnClick;
         UIEventListener.Get(EquipButton).onClick -= EquipButtonOnClick;
         UIEventListener.Get(TeamButton).onClick -= TeamButtonOnClick;
+        UIEventListener.Get(ComposeButton).onClick -= ComposeButtonOnClick;
     }
 
     private void EnhanceButtonOnClick(GameObject go)
@@ -79,6 +82,12 @@ public class CharacterInfoHandle : MonoBehaviour
     {
         UIManager.Instance.OpenUI(UIManager.SystemUIType.CharacterEquip, true);
         EquipHandle.Instance.OpenEquip(MainChar);
+    }
+
+    private void ComposeButtonOnClick(GameObject go)
+    {
+        UIManager.Instance.OpenUI(UIManager.SystemUIType.Compose, true);
+        ComposeHandle.Instance.SetMainCharData(MainChar);
     }
 
     /// <summary>

@@ -485,7 +485,7 @@ public class ChatManager
                 // cleared so no notification fires.
                 if (!_isSecretInit)
                 {
-                    Instance.SecretMsgID = serverMsg[serverMsg.Length - 1].Mid;
+                    Instance.SecretMsgID = serverMsg.Length > 0 ? serverMsg[serverMsg.Length - 1].Mid : 0;
                     _isSecretInit = true;
                     _isSecretMsgChange = false;
                 }
@@ -644,7 +644,7 @@ public class ChatManager
         
         try
         {
-            bool success = JsonMapper.ToObject<bool>(rs);
+            bool success = bool.Parse(rs);
             if (null != _callbackDelegate)
             {
                 if (success)
@@ -686,7 +686,7 @@ public class ChatManager
                     return;
                 }
 
-                int mid = JsonMapper.ToObject<int>(rs);
+                int mid = int.Parse(rs);
                 if (null != _callbackDelegate)
                 {
                     if (mid > 0)
@@ -733,7 +733,7 @@ public class ChatManager
                     return;
                 }
 
-                int mid = JsonMapper.ToObject<int>(rs);
+                int mid = int.Parse(rs);
                 if (mid > 0)
                 {
                     // Same one-below rule as for public sends. Writing the backing field skips the

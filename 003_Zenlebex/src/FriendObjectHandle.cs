@@ -45,10 +45,10 @@ public class FriendObjectHandle : UILoopScrollItem
         }
         else if (data is RecommendPlayerInfoData)
         {
-            // A recommendation carries only the name, so it offers no button.
-            _friendID = 0;
+            // A recommendation offers one button, the invite.
+            _friendID = ((RecommendPlayerInfoData)data).MemberID;
             NameLabel.text = ((RecommendPlayerInfoData)data).Nickname;
-            Function1Button.SetActive(false);
+            Function1Button.SetActive(true);
             Function2Button.SetActive(false);
         }
     }

@@ -305,9 +305,8 @@ public class GachaMallHandle : MonoBehaviour
                     GameNetwork.InitTimeOut(() => CharacterManager.GetLocalPlayerCharactersFromServer(null));  //購買完後請求角色列表
                     break;
                 case MallServieceEnum.Egg:
-                    // Drops every queued callback, including the one just added, so package
-                    // purchases get no buy callback.
-                    Instance._onReceiveBuyItemCallBack = delegate { };  //禮包類物品在開啟禮包時請求物品
+                    // Drops the callbacks queued earlier and keeps this call's, which plays the draw.
+                    Instance._onReceiveBuyItemCallBack = callBack ?? delegate { };  //禮包類物品在開啟禮包時請求物品
                     break;
                 default:
                     // Unknown types refresh materials, equipment and characters in turn, then show

@@ -860,7 +860,7 @@ public static class GameNetwork
                 {
                     try
                     {
-                        if (JsonMapper.ToObject<bool>(rs))
+                        if (bool.Parse(rs))
                         {
                             CommonLogger.Debug("insert marquee success");
 

@@ -25,6 +25,8 @@ public class GameScene_Controller : BaseSceneController
 
     private void OnFinishSwitch()
     {
+        // The stage scene's camera (scenes are data here).
+        new GameObject("Main Camera", typeof(Camera)).tag = "MainCamera";
         SpawnManager.LoadSceneSpawnPoint("TextAssets/SpawnInfo/" + StageManager.AssetBundleName + "/" + StageManager.XmlID);
         var cameraController = GameNetwork.PVETeam.TeamController.GetComponent<CameraController>();
         if (cameraController != null)

@@ -30,6 +30,8 @@ public class LobbyScene_Controller : BaseSceneController
     {
         // Camp data is reset here in the lobby before any stage runs.
         AggroManager.Instance.InitCampData();
+        // The lobby scene's root of the lottery and NFC background.
+        new GameObject("NfcSceneRoot");
 
         LoadLobbyUIManager();
 

@@ -147,7 +147,7 @@ public class MallItemObjectHandle : UILoopScrollItem
     }
 
     /// <summary>
-    /// Closes the current UI whether or not the player confirmed, so cancel and confirm both
+    /// Hides the confirm window whether or not the player confirmed, so cancel and confirm both
     /// dismiss the window.
     /// </summary>
     void OnConfirmCallBack(bool isBuyItem)
@@ -164,7 +164,7 @@ public class MallItemObjectHandle : UILoopScrollItem
                 ShoppingMallHandle.BuyItem(_mallItemID, BuyItemCallBack);
             }
         }
-        UIManager.Instance.CloseCurrentUI();
+        ConfirmWindowsHandle.Instance.HideConfirmWindowsUI();
     }
 
     /// <summary>

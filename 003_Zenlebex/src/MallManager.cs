@@ -360,7 +360,7 @@ public class MallManager
     {
         ConfirmWindowsHandle.Instance.HideConfirmWindowsUI();
         UIManager.Instance.OpenUI(UIManager.SystemUIType.ShoppingMall, true);
-        ShoppingMallHandle.Instance.OpenShoppingMallUI(_vipItemMallID);
+        ShoppingMallHandle.Instance.OpenShoppingMallUI((ulong)_vipItemMallID);
     }
 
     private void OnReceiveBuyItemCallBack(bool isSuccess, LootInfoData[] data)

@@ -89,6 +89,15 @@ public class TeamEditHandle : MonoBehaviour
         _instance = this;
     }
 
+    /// <summary>
+    /// Each opening of the screen shows the current troop and the character bag; a bag character
+    /// opens its info. The PVE/PVP openers set their own mode after this.
+    /// </summary>
+    void OnEnable()
+    {
+        TeamEditController.OpenTeamEditUI(TeamEditController.EditType.View);
+    }
+
     private void OpenTeamEditUI(TeamInfoHandle.StageFunctionTitle title)
     {
         TeamInfoHandle.Instance.SetStageFunction(title);

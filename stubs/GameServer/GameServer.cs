@@ -109,6 +109,7 @@ namespace Zenlebex.GameServer
         {
             var p = new Player { Account = account, Password = password };
             p.Record = PlayerRecord.Load(DataPath, _nextMemberID++, nickname);
+            p.Record.Bound.Add(type + ":" + account);
             _players[type + ":" + account] = p;
             return p;
         }

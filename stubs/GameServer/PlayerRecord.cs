@@ -59,6 +59,8 @@ namespace Zenlebex.GameServer
                 r.Equips.Add(new EquipInfoData { EquipID = U(e, "ID"), EquipTypeID = (uint)U(e, "Type"), OwnerCharID = U(e, "Char") });
             foreach (XElement e in root.Elements("Item"))
                 r.Items.Add(new ItemInfoData { ItemID = U(e, "ID"), ItemTypeID = (uint)U(e, "Type") });
+            foreach (XElement e in root.Elements("Level"))
+                r.Levels[(int)U(e, "ID")] = new LevelInfoData { LevelID = (int)U(e, "ID"), BestTime = TimeSpan.FromSeconds(U(e, "Seconds")) };
             foreach (XElement e in root.Elements("Troop"))
             {
                 ulong[] chars = new ulong[3];
@@ -79,9 +81,11 @@ namespace Zenlebex.GameServer
             foreach (XElement e in root.Elements("Friend"))
                 r.Friends.Add(new FriendInfoData
                 {
-                    FriendID = U(e, "ID"), Nickname = (string)e.Attribute("Nickname"), IsAccepted = true,
-                    CharData = new CharInfoData { CharTypeID = (uint)U(e, "Char"), OwnerMemberID = U(e, "ID") },
+                    FriendID = U(e, "ID"), Nickname = (string)e.Attribute("Nickname"), IsAccepted = e.Attribute("Asks") == null, IsFromFriend = e.Attribute("Asks") != null,
+                    CharData = new CharInfoData { CharTypeID = (uint)U(e, "Char"), OwnerMemberID = U(e, "ID"), EquipIDs = new ulong[0] },
                 });
+            foreach (XElement e in root.Elements("Achievement"))
+                r.Achievements.Add(new MissionConditionData { Type = (int)U(e, "Type"), ConditionValue = (uint)U(e, "Value"), ConditionCount = (uint)U(e, "Count") });
             XElement flags = root.Element("EventFlags");
             r.EventFlags = new bool[U(flags, "Count")];
             foreach (string i in flags.Attribute("Set").Value.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries))

@@ -190,7 +190,7 @@ namespace UnityEngine
             {
                 if (b._destroyed || !b._started || !b._onEnabled) continue;
                 if (!b._hooksResolved) ResolveHooks(b);
-                Action a = which == 0 ? b._update : which == 1 ? b._lateUpdate : b._fixedUpdate;
+                Action a = which == 0 ? b._update : which == 1 ? b._lateUpdate : which == 3 ? b._onGUI : b._fixedUpdate;
                 if (a == null) continue;
                 try { a(); }
                 catch (Exception e) { EngineLoop.LogException(e); }
@@ -203,6 +203,7 @@ namespace UnityEngine
             b._update = Hook(b, "Update");
             b._lateUpdate = Hook(b, "LateUpdate");
             b._fixedUpdate = Hook(b, "FixedUpdate");
+            b._onGUI = Hook(b, "OnGUI");
         }
 
         static Action Hook(MonoBehaviour b, string name)

@@ -61,7 +61,7 @@ namespace UnityEngine
         }
 
         /// <summary>One frame: time, input, Start, FixedUpdate and triggers, Update, Invoke, coroutines,
-        /// engine components, LateUpdate, end-of-frame coroutines, destroys, scene loads.</summary>
+        /// engine components, LateUpdate, OnGUI, end-of-frame coroutines, destroys, scene loads.</summary>
         public static void Step()
         {
             Time.Advance(FrameTime);
@@ -83,6 +83,7 @@ namespace UnityEngine
                 catch (Exception e) { LogException(e); }
             }
             Engine.RunUpdates(1);
+            Engine.RunUpdates(3);
             Coroutines.Run(Coroutines.Phase.EndOfFrame);
             Engine.ProcessDestroys();
             Engine.ProcessLoads();

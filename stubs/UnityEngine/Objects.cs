@@ -329,7 +329,7 @@ namespace UnityEngine
     public class MonoBehaviour : Behaviour
     {
         internal bool _awoken, _onEnabled, _started, _startQueued;
-        internal Action _update, _lateUpdate, _fixedUpdate;
+        internal Action _update, _lateUpdate, _fixedUpdate, _onGUI;
         internal bool _hooksResolved;
 
         public bool useGUILayout { get; set; }

@@ -173,7 +173,6 @@ namespace UnityEngine
             {
                 if (!c.Active) continue;
                 bool l = Listens(c);
-                if (!l && !c.isTrigger) continue;
                 live.Add(c);
                 listens.Add(l);
             }

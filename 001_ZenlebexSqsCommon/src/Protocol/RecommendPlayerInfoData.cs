@@ -7,6 +7,7 @@ namespace Zenlebex.Sqs.Common
     /// </summary>
     public struct RecommendPlayerInfoData : ICustomSerialize<RecommendPlayerInfoData>
     {
+        public UInt64 MemberID;
         public string Nickname;
 
         public void Serialize(RecommendPlayerInfoData src, ref byte[] dest)
@@ -17,6 +18,7 @@ namespace Zenlebex.Sqs.Common
         public void Deserialize(byte[] src, ref RecommendPlayerInfoData dest)
         {
             ProtocolBuffer b = new ProtocolBuffer(src);
+            dest.MemberID = b.GetUInt64();
             dest.Nickname = b.GetString();
         }
 
@@ -27,7 +29,7 @@ namespace Zenlebex.Sqs.Common
 
         private ProtocolBuffer Write(ProtocolBuffer b)
         {
-            return b.Put(Nickname);
+            return b.Put(MemberID).Put(Nickname);
         }
     }
 }
