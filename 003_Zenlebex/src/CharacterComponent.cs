@@ -102,6 +102,16 @@ public class CharacterComponent : BaseActorComponent
         StopMoving(true, true);
     }
 
+    /// <summary>A pooled body comes back hittable (a death switched its collider off).</summary>
+    protected override void OnInit()
+    {
+        base.OnInit();
+        if (_collider != null)
+        {
+            _collider.enabled = true;
+        }
+    }
+
     protected override void OnDeInit()
     {
         base.OnDeInit();
@@ -301,7 +311,7 @@ public class CharacterComponent : BaseActorComponent
                 }
             }
         }
-        else if (state is DeathState && Actor is Player)
+        else if (state is DeathState && Actor is Player && Character.IsDead) // not when revived meanwhile
         {
             IsActive = false;
         }

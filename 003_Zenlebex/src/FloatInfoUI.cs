@@ -178,7 +178,8 @@ public class FloatInfoUI : MonoBehaviour {
         }
         else
         {
-            Zenlebex.Framework.ResourceManager.Despawn(Zenlebex.Framework.PoolType.UI, gameObject);
+            // Back to the pool UIManager.SpawnUI took it from.
+            Zenlebex.Framework.ResourceManager.Despawn(Zenlebex.Framework.PoolType.Asset, gameObject);
         }
     }
 }

@@ -89,7 +89,6 @@ public class MovementController : MonoBehaviour
 
     private void Update()
     {
-if (Input.touchCount > 0) System.Console.WriteLine("DBGUPD " + FreezeMovement + " " + GameNetwork.PVETeam.IsUsePVETeam);
         // In team mode only the freeze flag blocks input; otherwise a missing character component
         // blocks it too.
         if (GameNetwork.PVETeam.IsUsePVETeam ? FreezeMovement : !_isLinked || FreezeMovement)
@@ -114,7 +113,6 @@ if (Input.touchCount > 0) System.Console.WriteLine("DBGUPD " + FreezeMovement + 
         }
 
         if (Input.touchCount <= 0) return;
-System.Console.WriteLine("DBGTOUCH " + Input.GetMouseButton(0) + " " + Input.GetMouseButtonUp(0) + " cam=" + Camera.main);
 
         if (Input.GetMouseButton(0) && !Input.GetMouseButtonUp(0))
         {
@@ -135,7 +133,6 @@ System.Console.WriteLine("DBGTOUCH " + Input.GetMouseButton(0) + " " + Input.Get
 
     private void ProcessMove(Ray ray)
     {
-System.Console.WriteLine("DBGMOVE " + ray.origin + " " + ray.direction);
         RaycastHit hit;
 
         // Intersects the tap ray with the ground plane; ray.origin - t*direction lands on y = 0

@@ -36,7 +36,6 @@ public class SimpleBullet : BaseBullet {
 	/// <param name="collider">Collider.</param>
 	void OnTriggerEnter(Collider collider) 
 	{
-System.Console.WriteLine("DBGHIT " + collider.name + " target=" + IsTarget(collider) + " dead=" + IsSpawnerDead);
 		if (!IsTarget(collider) || IsSpawnerDead)
 		{
 			return;

@@ -977,6 +977,8 @@ public class StageManager
                 Instance.followeComp.Follower.OnHurt(Instance.followeComp.Follower.MaxHP * (-1), null, true);
                 Instance.followeComp.Follower.OnDeath(Instance.followeComp.Follower, null);
             }
+            // The fallen team is offered a revival (its handle ends the stage when declined).
+            UIManager.Instance.SetPanelVisible(UIManager.UIPanelType.InGame_PVEResurrection, true);
         }
     }
 

@@ -35,7 +35,7 @@ namespace Zenlebex.GameServer
             return true;
         }
 
-        /// <summary>Gives points, energy, a character (met in the book) or items.</summary>
+        /// <summary>Gives points, energy, world-boss or challenge plays, a character (met in the book) or items.</summary>
         public LootInfoData Give(uint typeID, ulong amount)
         {
             var l = new LootInfoData { TypeID = typeID, Quantity = (int)amount, Type = ItemType.Item };
@@ -43,6 +43,8 @@ namespace Zenlebex.GameServer
             if (typeID == ItemAttributeData.GamePointID) GamePoint += amount;
             else if (typeID == ItemAttributeData.MallPointID) MallPoint += amount;
             else if (typeID == ItemAttributeData.EnergyID) Energy += (uint)amount;
+            else if (typeID == ItemAttributeData.WBIncPlayTimes) WBRemainCount += (uint)amount;
+            else if (typeID == ItemAttributeData.ICIncPlayTimes) InfChlRemainCount += (uint)amount;
             else if (CharactersAttributeData.Data.ContainsKey(typeID))
             {
                 l.Type = ItemType.Char;

@@ -9,9 +9,9 @@ namespace Zenlebex.GameServer
 {
     public partial class PlayerRecord
     {
-        /// <summary>Cleared levels: best time, and Count = pass tickets used on it.</summary>
+        /// <summary>Cleared levels and their best time (no play count is kept: Count stays 0).</summary>
         public Dictionary<int, LevelInfoData> Levels = new Dictionary<int, LevelInfoData>();
-        /// <summary>The level being played (0 for none), its start and its assist friend.</summary>
+        /// <summary>The level being played (0 for none) and when it started; the loot rolls.</summary>
         public int PlayingLevel;
         public DateTime PlayStart;
         public readonly Random LootRandom = new Random(1);
@@ -47,8 +47,8 @@ namespace Zenlebex.GameServer
         /// <summary>Puts a drop into the record; returns the new object's ID (0 for points).</summary>
         public ulong AddLoot(LootInfoData l)
         {
-            if (l.TypeID == 20000000) { GamePoint += (ulong)l.Quantity; return 0; }
-            if (l.TypeID == 20000001) { MallPoint += (ulong)l.Quantity; return 0; }
+            if (l.TypeID == ItemAttributeData.GamePointID) { GamePoint += (ulong)l.Quantity; return 0; }
+            if (l.TypeID == ItemAttributeData.MallPointID) { MallPoint += (ulong)l.Quantity; return 0; }
             ulong id = 0;
             for (int i = 0; i < l.Quantity; i++)
             {

@@ -55,25 +55,14 @@ namespace Zenlebex.GameServer
             SendProps();
         }
 
-        /// <summary>Spends one of the record's items of that type; false if it has none.</summary>
-        private bool SpendItem(uint type)
-        {
-            int i = _record.Items.FindIndex(x => x.ItemTypeID == type);
-            if (i >= 0) _record.Items.RemoveAt(i);
-            return i >= 0;
-        }
-
-        /// <summary>Pays the price of the mall goods (gold or diamonds) and counts a day-limited buy; false if short.</summary>
+        /// <summary>Pays the mall goods' price and counts a day-limited buy; false (nothing paid) if short or over the limit.</summary>
         private bool PayGoods(uint goodsID)
         {
-            ItemMallAttributeData goods;
-            if (!ItemMallAttributeData.TryGetItemMallAttribute(goodsID, out goods)) return false;
+            ItemMallAttributeData g;
             int bought;
+            if (!ItemMallAttributeData.TryGetItemMallAttribute(goodsID, out g)) return false;
             _record.BoughtToday.TryGetValue(goodsID, out bought);
-            ulong price = (ulong)goods.CurrencyAmount;
-            bool gold = goods.CurrencyItem == ItemAttributeData.GamePointID;
-            if ((goods.IsDayLimitedItem && bought >= goods.LimitedAmount) || (gold ? _record.GamePoint : _record.MallPoint) < price) return false;
-            if (gold) _record.GamePoint -= price; else _record.MallPoint -= price;
+            if ((g.IsDayLimitedItem && bought >= g.LimitedAmount) || !_record.Pay(g.CurrencyItem, g.CurrencyAmount)) return false;
             _record.BoughtToday[goodsID] = bought + 1;
             return true;
         }
@@ -85,7 +74,7 @@ namespace Zenlebex.GameServer
 
         protected override void OnRPCReqSetPvPTroop(byte index)
         {
-            bool ok = _record.Troops.ContainsKey(index);
+            bool ok = index < _record.MaxTroopAmount;
             if (ok) _record.PvPTroop = index;
             SendRPCResSetPvPTroop(ok);
         }
@@ -107,7 +96,7 @@ namespace Zenlebex.GameServer
         /// <summary>One more fight today, for a ticket or for the mall goods' price.</summary>
         protected override void OnRPCReqPvPAddPlayTime(bool beUseTicket)
         {
-            if (beUseTicket ? SpendItem(ItemAttributeData.PvPIncTimesTick) : PayGoods(ItemMallAttributeData.PvPIncTimesTickMallID))
+            if (beUseTicket ? _record.Pay(ItemAttributeData.PvPIncTimesTick, 1) : PayGoods(ItemMallAttributeData.PvPIncTimesTickMallID))
                 _record.PvPRemainCount++;
             SendArenaProps();
         }
@@ -115,7 +104,7 @@ namespace Zenlebex.GameServer
         /// <summary>Ends the cool-down, for a ticket or for the mall goods' price.</summary>
         protected override void OnRPCReqPvPRestCDTime(bool beUseTicket)
         {
-            if (beUseTicket ? SpendItem(ItemAttributeData.PvPRestCDTimeTick) : PayGoods(ItemMallAttributeData.PvPRestCDTimeTickMallID))
+            if (beUseTicket ? _record.Pay(ItemAttributeData.PvPRestCDTimeTick, 1) : PayGoods(ItemMallAttributeData.PvPRestCDTimeTickMallID))
                 _record.PvPCDEnd = DateTime.Now;
             SendArenaProps();
         }
@@ -240,7 +229,7 @@ namespace Zenlebex.GameServer
             ICRewardAttributeData reward;
             if (!ICRewardAttributeData.TryGetValue(_record.InfChlLevel, wave, out reward)) return;
             foreach (RewardItem r in reward.RewardItems)
-                _record.AddLoot(new LootInfoData { TypeID = r.TypeID, Quantity = r.Quantity, Type = (ItemType)r.Category });
+                _record.Give(r.TypeID, (ulong)r.Quantity);
             SendProps();
             SendRPCResEndWaveInfChl(_record.InfChlLevel, wave);
         }

@@ -16,7 +16,7 @@ namespace Zenlebex.GameServer
 
         /// <summary>
         /// Sweeps a cleared level with count pass tickets: each ticket spends the level's energy and
-        /// gives its loot. Refused (no loot) without the tickets, the energy or the level cleared.
+        /// gives its loot. Refused when the level is not cleared or the tickets or energy are short.
         /// </summary>
         protected override void OnRPCReqPassLevelTicket(int levelID, int count)
         {
@@ -37,13 +37,9 @@ namespace Zenlebex.GameServer
                 _record.Energy -= (uint)level.CostXXX;
                 loot.AddRange(_record.RollLoot(level));
             }
-            LevelInfoData info = _record.Levels[levelID];
-            info.Count += count;
-            _record.Levels[levelID] = info;
             SendProps();
             SendRPCResPassLevelTicket(loot.ToArray());
         }
-    
 
         /// <summary>Sells a random buff item (ItemAttributeData.RandBuffItem) for the random buff price.</summary>
         protected override void OnRPCReqPrepareLevelBuff()
@@ -58,7 +54,6 @@ namespace Zenlebex.GameServer
             SendProps();
             SendRPCResPrepareLevelBuff(item);
         }
-    
 
         /// <summary>
         /// Starts an open level: spends its energy and the gold of the buffs bought; refused

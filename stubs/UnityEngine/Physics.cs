@@ -171,7 +171,12 @@ namespace UnityEngine
             List<bool> listens = new List<bool>();
             foreach (Collider c in Colliders)
             {
-                if (!c.Active) continue;
+                if (!c.Active)
+                {
+                    // like the engine: a collider switched off or deactivated forgets its ignored pairs
+                    if (_ignored.Count > 0) { long id = (uint)c.GetInstanceID(); _ignored.RemoveWhere(k => (uint)(k >> 32) == id || (uint)k == id); }
+                    continue;
+                }
                 bool l = Listens(c);
                 live.Add(c);
                 listens.Add(l);

@@ -146,10 +146,11 @@ namespace Zenlebex.Tests
                 + "\" EnableOnStart=\"true\"><Conditions>" + conditions + "</Conditions><Actions>" + actions + "</Actions></LevelEvent>";
         }
 
+        /// <summary>The click, then frames enough for the executor to run three actions.</summary>
         static void Click(string button)
         {
             EventCenter.InvokeButtonClickEvent(button);
-            EventSystem.Update(0);
+            for (int i = 0; i < 3; i++) EventSystem.Update(0);
         }
 
         [Fact]
@@ -159,21 +160,23 @@ namespace Zenlebex.Tests
             Flags flags = Load(Event("Open", 5, "<AndCondition><PreCondition FlagIDs=\"3\"/><OrCondition><ButtonClickCondition ButtonName=\"A\"/>"
                     + "<ButtonClickCondition ButtonName=\"B\"/></OrCondition></AndCondition>", "<LogAction Log=\"open\"/>")
                 + Event("Fresh", 6, "<AndCondition><NotCondition><PreCondition FlagIDs=\"3\"/></NotCondition><ButtonClickCondition ButtonName=\"C\"/></AndCondition>",
-                    "<LogAction Log=\"fresh\"/>"), done);
+                    "<LogAction Log=\"fresh\"/>")
+                + Event("Again", -1, "<ButtonClickCondition ButtonName=\"R\"/>", "<ResetEventAction EventName=\"Fresh\"/><ResetEventAction EventName=\"Again\"/>"), done);
 
             Click("C");
             Assert.Equal(1, done["Fresh"]);
+            // R runs ResetEventAction: Fresh checks its conditions again, and Not(flag 3) still holds.
+            Click("R");
+            Assert.Equal(2, done["Fresh"]);
             Click("A");
             Assert.Equal(0, done["Open"]);
             flags.SetPlayerEventFlag(3, true);
             EventSystem.Update(0);
             Assert.Equal(1, done["Open"]);
             Assert.True(flags.Set[5] && flags.Set[6]);
-
-            // Reset: the flag set since makes the Not condition fail.
-            EventSystem.ResetEvent(Owner, "Fresh");
+            Click("R");
             Click("C");
-            Assert.Equal(1, done["Fresh"]);
+            Assert.Equal(2, done["Fresh"]);
             EventSystem.RemoveEventGroup(Owner, "G");
         }
 

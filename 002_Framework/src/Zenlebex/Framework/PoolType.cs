@@ -17,7 +17,8 @@ namespace Zenlebex.Framework
         Mob,
         Effect,
         BATTLE,
-        RECYCLE,
+        // The team and its heroes, reused from stage to stage: kept like the player's.
+        RECYCLE = Player,
         TEMP,
     }
 }
