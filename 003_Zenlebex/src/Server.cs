@@ -286,18 +286,21 @@ public class Server : Zenlebex.Framework.Singleton<Server>
         }
         else
         {
-            // The queue is not emptied here, so the same callbacks stay queued and are notified
-            // again by any later retry from the confirm box.
+            // Unless the login was refused with a return code, the queue is not emptied here, so
+            // the same callbacks stay queued and are notified again by a retry from the confirm box.
             IEnumerator<CallBack> it = _cbQueue.GetEnumerator();
             while (it.MoveNext())
             {
                 it.Current.onUnreadyCallback(reason);
             }
             CurrentStatus = Status.NotReady;
-            // A login rejected with a return code gets no connection-error box. The callers have
-            // already been told the reason.
+            // A login rejected with a return code gets no connection-error box and leaves nothing
+            // queued. The callers have already been told the reason.
             if (reason == UnreadyReason.LoginFailReturnCode)
-                return;  
+            {
+                _cbQueue.Clear();
+                return;
+            }
 
             string alertMsg = string.Empty;
 

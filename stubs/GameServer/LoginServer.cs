@@ -26,8 +26,8 @@ namespace Zenlebex.GameServer
             _addresses = addresses;
         }
 
-        /// <summary>The version the client must have; the config's BundleVersion unless a test sets it.</summary>
-        public string ExpectedVersion { get; set; }
+        /// <summary>The version the client must have: SERVER_VERSION, or else the config's BundleVersion.</summary>
+        public string ExpectedVersion { get; private set; }
 
         public void Start()
         {

@@ -26,7 +26,7 @@ namespace Zenlebex.GameServer
             CustomSerializeUtil.Instance.RegisterSerializeDataClient(PhotonPeer.RegisterType);
 
             Game = new GameServer("127.0.0.1:5060", "Game");
-            Login = new LoginServer(config["BundleVersion"], Game,
+            Login = new LoginServer(System.Environment.GetEnvironmentVariable("SERVER_VERSION") ?? config["BundleVersion"], Game,
                 config["ServerIP"] + ":" + config["Port"], config["SecondServerIP"] + ":" + config["SecondPort"]);
             Web = new WebServer("http://" + config["WebServerIP"] + "/");
             Game.Start();

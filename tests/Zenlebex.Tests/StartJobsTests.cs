@@ -17,7 +17,8 @@ namespace Zenlebex.Tests
         [Fact]
         public void J1_OlderVersionShowsTheUpdateWindowWhoseButtonOpensTheStore()
         {
-            using (var run = new GameRun(beforeFirstFrame: r => r.Type("Zenlebex.GameServer.LoginServer").GetProperty("ExpectedVersion").SetValue(r.Get("Zenlebex.GameServer.ServerStandIns", "Login"), "2,0,0")))
+            System.Environment.SetEnvironmentVariable("SERVER_VERSION", "2,0,0");
+            using (var run = new GameRun(beforeFirstFrame: r => System.Environment.SetEnvironmentVariable("SERVER_VERSION", null)))
             {
                 string screen = run.Screen();
                 Assert.DoesNotContain("LoginCenter_Panel", screen);
@@ -76,7 +77,7 @@ namespace Zenlebex.Tests
         }
 
         [Fact]
-        public void J2_WrongPasswordShowsTheLoginFailedMessage()
+        public void J2_WrongPasswordShowsTheLoginFailedMessage_ThenTheRightOneSignsInOnce()
         {
             using (var run = new GameRun())
             {
@@ -85,6 +86,11 @@ namespace Zenlebex.Tests
                     "click " + GameRun.Login + "BackDoorSingInBtn", "frames 200");
                 Assert.Contains(Confirm + "ContentLabel: Login failed.", screen);
                 Assert.DoesNotContain("LobbyUpperFunctionList_Panel", screen);
+
+                screen = run.Do("click " + Confirm + "ConfirmButton", "type " + GameRun.Login + "BDPassword test1234",
+                    "click " + GameRun.Login + "BackDoorSingInBtn", "frames 300");
+                Assert.Contains(GameRun.Upper + "PlayerNameLabel: Tester", screen);
+                Assert.Empty((System.Collections.IList)run.Get("UnityEngine.EngineLoop", "Exceptions"));
             }
         }
 
