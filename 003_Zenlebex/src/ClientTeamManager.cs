@@ -588,6 +588,10 @@ public class ClientTeamManager<TComponent, TCharacter> : Character where TCompon
                 target = (Mob)ClientPlayers[1].Target;
                 targetComp = SpawnManager.GetMob(target.ID);
             }
+            if (targetComp == null)
+            {
+                return;
+            }
 
             Vector3 newTargetPosition;
             var result = CrowdManager.Instance.SplitByTarget(srcUnit2, srcUnit3, new CrowdSplitUnit(targetComp.Transform.position, targetComp.Transform.rotation, targetComp.Radius), true, out newTargetPosition);

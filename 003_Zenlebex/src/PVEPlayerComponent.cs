@@ -173,6 +173,7 @@ public class PVEPlayerComponent : CharacterComponent
         if (_collider != null)
             _collider.enabled = true;
 
+        FreezeUpdate = false;
         _hpComponent.enable = true;
         _hpComponent.UpdateHP();
     }

@@ -67,7 +67,8 @@ namespace Zenlebex.GameServer
                 : _record.GamePoint < gamePoint ? SystemError.ErrLevelStartLevelNotEnoughMoney : (SystemError?)null;
             if (error != null)
             {
-                SendRPCServerException((int)ExceptionCode.InvalidStartLevel, error.Value);
+                SendRPCServerException((int)ExceptionCode.InvalidStartLevel, error.Value, error == SystemError.ErrLevelStartLevelNotEnoughMoney
+                    ? new object[] { _record.GamePoint, gamePoint } : new object[] { levelID });
                 SendRPCResStartLevel(false, false, false);
                 return;
             }

@@ -78,6 +78,9 @@ namespace Zenlebex.Tests
                 run.Do("type " + Menu + "SpeedInput 2", "click " + Menu + "SetSpeedButtonGameObject");
                 Assert.Equal(2f, run.Get("UnityEngine.Time", "timeScale"));
 
+                string s = run.Do("type " + Menu + "LevelModeIDInput 999", "click " + Menu + "EnterGameButtonGameObject", "frames 30");
+                Assert.Contains(Center + "ConfirmWindows_Panel/ContentLabel: cannot play the level = 999", s);
+                run.Do("click " + Center + "ConfirmWindows_Panel/ConfirmButton");
                 run.Do("type " + Menu + "LevelModeIDInput 1", "click " + Menu + "EnterGameButtonGameObject", "frames 300");
                 Assert.Equal("Stage01", run.Get("UnityEngine.Application", "loadedLevelName"));
                 dynamic player = run.Get("GameNetwork", "LocalPlayer");
@@ -89,6 +92,7 @@ namespace Zenlebex.Tests
                 Assert.Equal(1, (int)((dynamic)run.Get("GameNetwork", "LocalPlayerComponent")).GetComponent("CameraController").CameraSetNum);
                 run.Do("click " + Menu + "NextGameButtonGameObject", "frames 300");
                 Assert.Equal("Stage02", run.Get("UnityEngine.Application", "loadedLevelName"));
+                Assert.Empty((System.Collections.IList)run.Get("UnityEngine.EngineLoop", "Exceptions"));
                 Assert.Contains("PVEResult_Panel", run.Do("click " + Menu + "EndGameButtonGameObject", "frames 200"));
             }
         }

@@ -140,7 +140,7 @@ namespace Zenlebex.Tests
         }
 
         [Fact]
-        public void J30_TheTeamBeatsBothWavesReachesTheGoalBeatsTheBossAndTheStageIsCleared()
+        public void J30_TheTeamBeatsBothWavesReachesTheGoalBeatsTheBossAndTheStageIsCleared_AndFightsAgainInTheNextBattle()
         {
             using (var run = new GameRun())
             {
@@ -174,6 +174,11 @@ namespace Zenlebex.Tests
                 s = Until(run, "StageSelect_Panel");
                 Assert.DoesNotContain(Stages + "Stage002/LockMask", s);
                 Assert.True(Record(run).Levels.ContainsKey(2));
+                // The team fights again in the next battle after a won one.
+                Battle(run, "Stage001");
+                Assert.Equal(2, Mobs(run));
+                for (int i = 0; i < 300 && Mobs(run) > 0; i++) run.Do("frames 10");
+                Assert.Equal(0, Mobs(run));
             }
         }
 
