@@ -56,6 +56,9 @@ namespace Zenlebex.Tests
                 Assert.Contains(C + "MailTips_Panel/GoldValueLabel: 1000", screen);
                 Assert.Contains(GameRun.Upper + "GoldValueLabel: 6000", screen);
                 Assert.DoesNotContain("NewRewardGameObject", screen);
+                // The tips go away by themselves; then Close closes the mailbox.
+                Assert.DoesNotContain("MailTips_Panel", run.Do("frames 120"));
+                Assert.DoesNotContain("MailBox_Panel", run.Do("click " + Mail + "CloseButtonHandle"));
             }
         }
 
@@ -95,13 +98,26 @@ namespace Zenlebex.Tests
         {
             using (var run = Lobby())
             {
+                using (var http = new HttpClient())
+                    foreach (string value in new[] { "Bob,Potion,3,", "Cleo,Sword,1," })
+                        http.GetStringAsync("http://127.0.0.1:5080/main/?class=marquee&op=publish&type=2&value=" + B64(value)).Wait();
                 string screen = run.Do("click " + Left + "FriendButton", "frames 20");
                 Assert.Contains(Friend + "LoopSV/Grid/Friend/NameLabel: Aria", screen);
                 screen = run.Do("click " + Friend + "LoopSV/Grid/Friend/Function2Button", "frames 30");
                 Assert.Contains(GameRun.Upper + "HeartValueLabel: 30", screen);
                 Assert.Contains(C + "MissionTip_Panel/MisstionTilte: Achievement mission Completed!", screen);
                 Assert.Contains(C + "MissionTip_Panel/MissionComment: Friendly Gift", screen);
-                Assert.Contains("Marquee_Panel/Label: Alice completed the mission Friendly Gift!", run.Do("frames 400"));
+                // The marquee shows the two published ones and the game's own, one after another; the tip
+                // and then the marquee go away by themselves.
+                var shown = new List<string>();
+                for (int i = 0; i < 30; i++)
+                {
+                    string text = run.Do("frames 30").Split('\n').Where(l => l.Contains("Marquee_Panel/Label: ")).Select(l => l.Substring(l.IndexOf("Label: ") + 7)).FirstOrDefault();
+                    if (!string.IsNullOrEmpty(text) && !shown.Contains(text)) shown.Add(text);
+                }
+                Assert.Equal(new[] { "Bob got Potion x3!", "Cleo got Sword x1!", "Alice completed the mission Friendly Gift!" }, shown);
+                Assert.DoesNotContain("MissionTip_Panel", run.Screen());
+                Assert.DoesNotContain("Marquee_Panel", run.Screen());
                 // Once a day per friend.
                 Assert.Contains(GameRun.Upper + "HeartValueLabel: 30", run.Do("click " + Friend + "LoopSV/Grid/Friend/Function2Button", "frames 30"));
             }
