@@ -48,6 +48,7 @@ public class LotteryManager
     public LotteryManager()
     {
         _eggSpriteNameList = new List<string>();
+        _finishCb = PlayNewCharacters;
         // Maps quality or star rating 1–7 to an egg sprite. In GetEggsSpriteName a rating outside
         // this table throws KeyNotFoundException.
         _eggSpriteNames = new Dictionary<int, string>
@@ -99,6 +100,16 @@ public class LotteryManager
         _firstGetCharList.Clear();
         
         _eggList.AddRange(data);
+        // A character missing from the book before this draw is new to the player.
+        CharactersAttributeData newChar;
+        foreach (LootInfoData egg in data)
+        {
+            if (egg.Type == ItemType.Char && !GameNetwork.LocalPlayer.CharBook.ContainsKey(egg.TypeID) &&
+                CharactersAttributeData.Data.TryGetValue(egg.TypeID, out newChar) && !_firstGetCharList.Contains(newChar))
+            {
+                _firstGetCharList.Enqueue(newChar);
+            }
+        }
         LotteryCutsceneHandle.Instance.SetEggIcon(GetEggsSpriteName());
         LotteryCutsceneHandle.Instance.OpenLotteryCutsceneUI(BookType);
         
@@ -107,6 +118,23 @@ public class LotteryManager
     public static void PlayResult()
     {
         LotteryResultHandle.Instance.OpenLotteryResultUI(_eggList);
+    }
+
+    /// <summary>
+    /// Shows the next character new to the player on its own panel, whose closing calls this again.
+    /// After the last one the lottery scene is hidden and the gacha mall reopens.
+    /// </summary>
+    public static void PlayNewCharacters()
+    {
+        if (_firstGetCharList.Count > 0)
+        {
+            UIManager.Instance.SetPanelVisible(UIManager.UIPanelType.Lobby_LotteryResult, false);
+            LotteryNewCharHandle.Instance.OpenLotteryNewCharUI(_firstGetCharList.Dequeue(), Instance._finishCb);
+        }
+        else
+        {
+            SetLotterySceneVisible(false);
+        }
     }
 
     public static string GetBookPageSpriteName(int stars)

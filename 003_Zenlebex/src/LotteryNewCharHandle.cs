@@ -85,8 +85,10 @@ public class LotteryNewCharHandle : MonoBehaviour
         UIManager.Instance.SetPanelVisible(UIManager.UIPanelType.Lobby_LotteryGetNew, false);
         if (_playAnimeFinish != null)
         {
-            _playAnimeFinish();
+            // Cleared before the call, which may open the panel again with a new callback.
+            Action finish = _playAnimeFinish;
             _playAnimeFinish = () => { };
+            finish();
         }   
     }
 

@@ -116,7 +116,7 @@ public class LotteryResultHandle : MonoBehaviour
         
         UIManager.Instance.HideCharacterTexture();
         GameNetwork.LocalPlayer.RefreshCharBook();
-        LotteryManager.SetLotterySceneVisible(false);
+        LotteryManager.PlayNewCharacters();
     }
 
     public void RecursivePlay()

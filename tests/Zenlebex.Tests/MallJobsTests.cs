@@ -98,17 +98,35 @@ namespace Zenlebex.Tests
         }
 
         [Fact]
-        public void J14_BuyingAnEggPlaysTheDrawAndTheNewCharacterJoinsTheBook()
+        public void J14_BuyingAnEggPlaysTheDrawShowsTheNewCharacterAndItJoinsTheBook()
         {
             using (var run = Lobby())
             {
                 string screen = run.Do("click " + Left + "GachaMallButtonGameObject", "frames 60");
                 screen = Buy(run, Item(screen, "Star Egg"), 100);
                 Assert.Contains(Center + "LotteryResult_Panel/SingleEggGroup/Egg/CardIcon: 50001013", screen);
-                screen = run.Do("click " + Center + "LotteryResult_Panel/TouchArea", "frames 30");
+                screen = run.Do("click " + Center + "LotteryResult_Panel/TouchArea", "frames 60");
+                Assert.Contains(Center + "LotteryNewCharacter_Panel/CharName: Swordsman", screen);
+                Assert.Contains(Center + "LotteryNewCharacter_Panel/Star2: ", screen);
+                Assert.DoesNotContain(Center + "LotteryNewCharacter_Panel/Star3: ", screen);
+                screen = run.Do("click " + Center + "LotteryNewCharacter_Panel/TouchArea", "frames 60");
+                Assert.Contains("panel " + Center + "GachaMall_Panel", screen);
                 Assert.Contains(GameRun.Upper + "GemValueLabel: 50", screen);
                 object player = run.Get("GameNetwork", "LocalPlayer");
                 Assert.True(((IDictionary<uint, bool>)player.GetType().GetProperty("CharBook").GetValue(player)).ContainsKey(50001013));
+            }
+        }
+
+        [Fact]
+        public void J14_ADrawOfAnOwnedCharacterGoesBackToTheGachaMallWithoutTheNewCharacterPanel()
+        {
+            using (var run = Lobby())
+            {
+                string screen = run.Do("click " + Left + "GachaMallButtonGameObject", "frames 60");
+                Buy(run, Item(screen, "Character Egg"), 100);
+                screen = run.Do("click " + Center + "LotteryResult_Panel/TouchArea", "frames 60");
+                Assert.DoesNotContain("LotteryNewCharacter_Panel", screen);
+                Assert.Contains("panel " + Center + "GachaMall_Panel", screen);
             }
         }
 
