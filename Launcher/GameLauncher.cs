@@ -95,7 +95,7 @@ namespace Zenlebex.Launcher
                     done = EngineLoop.Drag(drag[1], new Vector2(float.Parse(drag[2]), float.Parse(drag[3])));
                     break;
                 case "nfc":
-                    NFCIntegration.Instance.Present(words[1]);
+                    if (words.Length > 1) NFCIntegration.Instance.Present(words[1]); else NFCIntegration.Instance.TakeOff();
                     break;
                 default:
                     _output.WriteLine("unknown command: " + words[0]);

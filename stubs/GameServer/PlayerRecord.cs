@@ -74,7 +74,7 @@ namespace Zenlebex.GameServer
             foreach (XElement e in root.Elements("Mail"))
                 r.Mail.Add(new MailItemData
                 {
-                    RowID = U(e, "ID"), FromName = (string)e.Attribute("FromName"), DescribeID = MailDescibeType.SendByOther,
+                    RowID = U(e, "ID"), From = U(e, "From"), FromName = (string)e.Attribute("FromName"), DescribeID = MailDescibeType.SendByOther,
                     ItemType = (ItemType)Enum.Parse(typeof(ItemType), e.Attribute("ItemType").Value),
                     TypeID = (uint)U(e, "Type"), Quantity = (uint)U(e, "Quantity"), RemainTime = TimeSpan.FromDays(U(e, "Days")),
                 });

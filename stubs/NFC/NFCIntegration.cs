@@ -1,7 +1,8 @@
 // Stand-in for the device's NFC plug-in (the Java class com.Zenlebex.TOB.NFCIntegration): no
-// reader hardware; it holds the tag presented to it until the game reads it, through the phone's
-// own reader and through the BLE reader alike.
+// reader hardware; the phone's own reader reads a presented tag once, while the BLE reader keeps
+// detecting the cards laid on it until they are taken off.
 using System;
+using System.Linq;
 using UnityEngine;
 
 public class NFCIntegration
@@ -26,12 +27,15 @@ public class NFCIntegration
         AndroidJavaObject.RegisterStandIn(JavaClassName, Instance);
     }
 
-    /// <summary>Holds a card, its UID in hex, to the phone and to the BLE reader.</summary>
+    /// <summary>Holds a card, its UID in hex, to the phone and lays it on the BLE reader.</summary>
     public void Present(string hexUID)
     {
         _phoneTag = Convert.FromHexString(hexUID);
-        _bleTags = new string[] { hexUID };
+        if (Array.IndexOf(_bleTags, hexUID) < 0) _bleTags = _bleTags.Append(hexUID).ToArray();
     }
+
+    /// <summary>Takes the cards off the BLE reader.</summary>
+    public void TakeOff() { _bleTags = new string[0]; }
 
     public int GetBLEState()
     {
@@ -45,12 +49,7 @@ public class NFCIntegration
 
     public void SetBLENFCScan(bool scan) { }
 
-    public string[] GetBLEUIDs()
-    {
-        string[] tags = _bleTags;
-        _bleTags = new string[0];
-        return tags;
-    }
+    public string[] GetBLEUIDs() { return _bleTags; }
 
     public void SetAndroidNFCScan(bool scan) { }
 

@@ -48,6 +48,8 @@ namespace Zenlebex.Tests
             using (var run = new GameRun())
             {
                 Party(run);
+                Assert.Contains(C + "CommonTips_Panel/TopTitle: Fresh Pair", run.Do("click " + C + "TeamInfo_Panel/StarIncreaseTip"));
+                Assert.Contains(C + "CommonTips_Panel/TopTitle: Shield Wall", run.Do("click " + C + "TeamInfo_Panel/AbilityIncreaseTip"));
                 string s = run.Do("click " + C + "TeamInfo_Panel/TeamBuffListButton");
                 Assert.Contains(C + "BuffList_Panel/LoopSV/Grid/Item/Icon1/Icon: 51001011", s);
                 s = run.Do(Bag + "LoopSV/Grid/Item003/Char/OnClickCollider", Info + "TeamButton", "click " + C + "TeamInfo_Panel/Icon1/OnClickCollider");
@@ -215,13 +217,13 @@ namespace Zenlebex.Tests
                 run.GuestLogin("Alice");
                 dynamic c = run.Call("CharacterManager", "GetLocalPlayerCharacter", 1UL);
                 c.EquipIDs = new ulong[] { 1, 2 };
-                Assert.Equal(new[] { 650, 42 }, new int[] { c.MaxHP, c.ATK });
-                dynamic bonus = run.Call("Zenlebex.Sqs.Common.AttributeDatas.TeamBonusAttributeData", "GetNormalBonusAttribute", new List<uint> { 2, 1 });
+                // The seeded troop's stars bonus gives HP +5%, its type bonus DEF +10%.
+                Assert.Equal(new[] { 682, 42, 22 }, new int[] { c.MaxHP, c.ATK, c.DEF });
+                dynamic bonus = ((dynamic)run.Get("GameNetwork", "LocalPlayer")).NormalBonusAttribute;
                 c.AddTeamBonus(bonus);
-                c.AddTeamBonus(bonus);
-                Assert.Equal(new[] { 650, 44 }, new int[] { c.MaxHP, c.ATK });
+                Assert.Equal(22, (int)c.DEF);
                 c.RemoveTeamBonus(bonus);
-                Assert.Equal(42, (int)c.ATK);
+                Assert.Equal(20, (int)c.DEF);
             }
         }
     }

@@ -147,7 +147,7 @@ namespace Zenlebex.Tests
                 StageList(run);
                 string s = Battle(run, "Stage001");
                 Assert.Contains(Heroes + "Char0/Card/CharacterPhotoSprite: 50001011", s);
-                Assert.Contains(Heroes + "Char2/HP/ValueLabel: 450", s);
+                Assert.Contains(Heroes + "Char2/HP/ValueLabel: 472", s);
                 Assert.Equal(2, Mobs(run));
                 // A tap on a mob makes it the team's target; the team fights on by itself.
                 run.Do("tap Mob/60000001");
@@ -202,6 +202,24 @@ namespace Zenlebex.Tests
                 Assert.Contains(Result + "MedalSprite: Pic_Medal_Failure", s);
                 Assert.DoesNotContain(Result + "NextButtonGameObject", s);
                 Assert.False(Record(run).Levels.ContainsKey(3));
+            }
+        }
+
+        [Fact]
+        public void J25_TheGuardianCardCallsTheGuardianIntoTheStage_ItsSkillCardFires_TakenOffTheGuardianLeaves()
+        {
+            using (var run = new GameRun())
+            {
+                StageList(run);
+                Battle(run, "Stage");
+                dynamic stage = run.Get("StageManager", "Instance");
+                Assert.Contains("panel NGUIRoot/Camera1FocusUIRootCenter/NFCGuardian_Panel\n", run.Do("nfc 04A1B2C3", "frames 10"));
+                run.Do("frames 40");
+                Assert.Equal(50001013u, (uint)stage.ClientFollower.CharacterAttribute.UID);
+                run.Do("nfc 04D5E6F7", "frames 30");
+                Assert.True(stage.ClientFollower.GetSkillCDTime(1002).CD > 0f);
+                run.Do("nfc", "frames 20");
+                Assert.Null(stage.ClientFollower);
             }
         }
 

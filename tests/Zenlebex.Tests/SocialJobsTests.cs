@@ -48,6 +48,7 @@ namespace Zenlebex.Tests
                 string screen = run.Do("click " + GameRun.Upper + "RewardButtonGameObject", "frames 20");
                 Assert.Contains(Mail + "LoopSV/Grid/MailItem/ItemTypeLabel: Diamond", screen);
                 Assert.Contains(Mail + "LoopSV/Grid/MailItem001/DataInfoLabel: 1000", screen);
+                Assert.Contains(Mail + "LoopSV/Grid/MailItem001/SenderLabel: GM", screen);
                 screen = run.Do("click " + Mail + "LoopSV/Grid/MailItem/ItemCardHandle/OnClickCollider", "frames 20");
                 Assert.Contains(GameRun.Upper + "GemValueLabel: 150", screen);
                 Assert.Contains(Mail + "LoopSV/Grid/MailItem/ItemTypeLabel: Gold", screen);
