@@ -92,8 +92,7 @@ public class PveRewardObjectHandle : UILoopScrollItem
                 }
 
                 break;
-            // Bond fragments and soul stones have no icon path here and are logged like unknown
-            // types.
+            // Buff items and eggs have no icon path here and are logged like unknown types.
             case ItemType.BuffItem:
             case ItemType.Egg:
             default:

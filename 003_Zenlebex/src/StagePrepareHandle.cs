@@ -479,7 +479,7 @@ public class StagePrepareHandle : MonoBehaviour {
 						
 						SimpleItemCardHandle temporarySimpleCardHandle;
 						
-						// Loot types at or above RARELY_CASH are looked up as items, while lower
+						// Loot types at or above ItemType.Item are looked up as items, while lower
 						// non-character types are looked up in the equipment table. This depends
 						// on the declared order of ItemType.
 						if (temporaryLootAttributeData.LootType >= ItemType.Item)

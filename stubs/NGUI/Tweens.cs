@@ -1,5 +1,5 @@
 // Replacement for NGUI: tweens (UITweener and TweenAlpha, TweenPosition, TweenScale, TweenHeight,
-// TweenRotation, TweenTransform) and UIPlayTween. An enabled tween advances in its Update by the
+// TweenTransform) and UIPlayTween. An enabled tween advances in its Update by the
 // engine's Time.deltaTime, after its delay, and runs its onFinished list when a one-way play ends.
 using System;
 using System.Collections.Generic;
@@ -119,15 +119,6 @@ public class TweenScale : UITweener
     public Vector3 to = Vector3.one;
 
     protected override void OnUpdate(float factor, bool isFinished) { transform.localScale = Lerp(from, to, factor); }
-}
-
-/// <summary>Tweens the local rotation, between Euler angles.</summary>
-public class TweenRotation : UITweener
-{
-    public Vector3 from;
-    public Vector3 to;
-
-    protected override void OnUpdate(float factor, bool isFinished) { transform.localRotation = Quaternion.Euler(Lerp(from, to, factor)); }
 }
 
 /// <summary>Tweens the height of the widget on its object.</summary>

@@ -160,7 +160,6 @@ public class UIPanel : UIRect
 
     public override float alpha { get { return mAlpha; } set { mAlpha = Mathf.Clamp01(value); } }
     public int depth { get { return mDepth; } set { mDepth = value; } }
-    public Vector4 baseClipRegion { get { return mClipRange; } set { mClipRange = value; } }
     /// <summary>Shift of the clip region, moved against the panel's own moves when it scrolls.</summary>
     public Vector2 clipOffset { get { return mClipOffset; } set { mClipOffset = value; } }
     public bool hasClipping { get { return mClipRange.z > 0f && mClipRange.w > 0f; } }

@@ -40,19 +40,6 @@ namespace ExitGames.Client.Photon
                 p.Disconnect();
         }
 
-        public static bool IsListening(string address)
-        {
-            lock (_listeners)
-                return address != null && _listeners.ContainsKey(address.Trim());
-        }
-
-        /// <summary>The open connections to the address.</summary>
-        public static List<ServerPeer> Connections(string address)
-        {
-            lock (_listeners)
-                return _peers.FindAll(p => string.Equals(p.Address, address.Trim(), StringComparison.OrdinalIgnoreCase));
-        }
-
         internal static ServerPeer Accept(string address, string appName, PhotonPeer client)
         {
             Action<ServerPeer> onConnect;
@@ -94,9 +81,6 @@ namespace ExitGames.Client.Photon
         public string Address { get; private set; }
         public string ApplicationName { get; private set; }
         public bool Connected { get; private set; }
-
-        /// <summary>Whatever the server keeps for this connection.</summary>
-        public object UserData { get; set; }
 
         /// <summary>Called once the connection is open (after the onConnect of Listen).</summary>
         public Action OnConnected;

@@ -40,13 +40,6 @@ namespace ExitGames.Client.Photon
         public string DebugMessage;
         public Dictionary<byte, object> Parameters;
 
-        /// <summary>The parameter under the key, or null when there is none.</summary>
-        public object this[byte parameterCode]
-        {
-            get { object v; return Parameters != null && Parameters.TryGetValue(parameterCode, out v) ? v : null; }
-            set { if (Parameters == null) Parameters = new Dictionary<byte, object>(); Parameters[parameterCode] = value; }
-        }
-
         public override string ToString()
         {
             return "OperationResponse " + OperationCode + ": ReturnCode: " + ReturnCode + ".";
@@ -57,12 +50,6 @@ namespace ExitGames.Client.Photon
     {
         public byte Code;
         public Dictionary<byte, object> Parameters;
-
-        public object this[byte key]
-        {
-            get { object v; return Parameters != null && Parameters.TryGetValue(key, out v) ? v : null; }
-            set { if (Parameters == null) Parameters = new Dictionary<byte, object>(); Parameters[key] = value; }
-        }
 
         public override string ToString()
         {

@@ -14,7 +14,6 @@ namespace UnityEngine
     {
         internal MonoBehaviour Owner;
         internal IEnumerator Routine;
-        internal string MethodName;
         internal object Waiting;
         internal float ResumeAt;
         internal int YieldFrame;
@@ -52,14 +51,14 @@ namespace UnityEngine
 
         internal static void Clear() { _running.Clear(); }
 
-        internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine, string methodName)
+        internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine)
         {
             if (owner._destroyed || owner._gameObject == null || !Engine.IsLive(owner._gameObject) || !owner._gameObject.activeInHierarchy)
             {
                 Debug.LogError("Coroutine couldn't be started because the game object '" + owner.name + "' is inactive!");
                 return null;
             }
-            Coroutine c = new Coroutine { Owner = owner, Routine = routine, MethodName = methodName };
+            Coroutine c = new Coroutine { Owner = owner, Routine = routine };
             _running.Add(c);
             Advance(c);
             return c;
@@ -94,7 +93,7 @@ namespace UnityEngine
                 bool again = steps < 1000;
                 if (y is IEnumerator)
                 {
-                    Coroutine child = Start(c.Owner, (IEnumerator)y, null);
+                    Coroutine child = Start(c.Owner, (IEnumerator)y);
                     if (child == null || child.Done) { if (again) continue; c.Waiting = null; return; }
                     c.Waiting = child;
                     child.Waiters.Add(c);

@@ -59,8 +59,6 @@ namespace UnityEngine
             return l;
         }
 
-        internal static int RootIndex(Transform t) { return Roots().IndexOf(t._gameObject); }
-
         /// <summary>Drops destroyed entries from the registry lists.</summary>
         internal static void Compact()
         {
@@ -178,7 +176,7 @@ namespace UnityEngine
                     if (!b._onEnabled) continue; // queued again when enabled
                     b._started = true;
                     object r = CallMessage(b, "Start");
-                    if (r is IEnumerator && !b._destroyed && b._gameObject.activeInHierarchy) Coroutines.Start(b, (IEnumerator)r, null);
+                    if (r is IEnumerator && !b._destroyed && b._gameObject.activeInHierarchy) Coroutines.Start(b, (IEnumerator)r);
                 }
             }
         }
@@ -386,24 +384,6 @@ namespace UnityEngine
             return comp != null ? (Object)map[comp] : root;
         }
 
-        /// <summary>Copies the prefab; its root's children become root objects with their own names.</summary>
-        internal static GameObject[] InstantiateAsScene(GameObject prefab)
-        {
-            Dictionary<Object, Object> map;
-            GameObject holder = CloneHierarchy(prefab, out map);
-            List<GameObject> roots = new List<GameObject>();
-            foreach (Transform t in holder._transform._children.ToArray())
-            {
-                t._parent = null;
-                roots.Add(t._gameObject);
-            }
-            holder._transform._children.Clear();
-            holder._destroyed = true;
-            foreach (GameObject g in roots) foreach (Transform t in Subtree(g._transform)) { t._gameObject._building = false; Register(t._gameObject); }
-            foreach (GameObject g in roots) RefreshTree(g);
-            return roots.ToArray();
-        }
-
         static GameObject CloneHierarchy(GameObject src, out Dictionary<Object, Object> map)
         {
             map = new Dictionary<Object, Object>();
@@ -546,13 +526,6 @@ namespace UnityEngine
             foreach (InvokeEntry e in _invokes)
                 if (e.Owner == b && (method == null || e.Method == method)) e.Cancelled = true;
             _invokes.RemoveAll(e => e.Cancelled);
-        }
-
-        internal static bool IsInvoking(MonoBehaviour b, string method)
-        {
-            foreach (InvokeEntry e in _invokes)
-                if (!e.Cancelled && ReferenceEquals(e.Owner, b) && (method == null || e.Method == method)) return true;
-            return false;
         }
 
         /// <summary>Calls the Invoke/InvokeRepeating entries that are due, in time order.</summary>

@@ -48,7 +48,6 @@ namespace UnityEngine
         static bool _quit, _quitSent;
 
         public static bool IsQuitRequested { get { return _quit; } }
-        public static int FrameCount { get { return Time.frameCount; } }
 
         internal static void RequestQuit() { _quit = true; }
 
@@ -104,17 +103,6 @@ namespace UnityEngine
             return n;
         }
 
-        /// <summary>Runs frames until the condition holds (checked before each frame); false if it never did.</summary>
-        public static bool RunUntil(Func<bool> condition, int maxFrames)
-        {
-            for (int n = 0; n < maxFrames && !_quit; n++)
-            {
-                if (condition()) return true;
-                Step();
-            }
-            return condition();
-        }
-
         /// <summary>A fresh start: no objects, time 0, seeded Random, no input, no quit; the next object made opens an empty scene.</summary>
         public static void Reset()
         {
@@ -128,24 +116,6 @@ namespace UnityEngine
             _quit = _quitSent = false;
             Exceptions.Clear();
             OpenedUrls.Clear();
-        }
-
-        /// <summary>Sends OnApplicationPause(paused) to every script, as when the app goes to the background.</summary>
-        public static void SendApplicationPause(bool paused) { Engine.Broadcast("OnApplicationPause", paused); }
-
-        /// <summary>Sends OnApplicationFocus(focused) to every script.</summary>
-        public static void SendApplicationFocus(bool focused) { Engine.Broadcast("OnApplicationFocus", focused); }
-
-        /// <summary>
-        /// Makes the children of a prefab's root the scene's root objects, with their own names, as a
-        /// saved scene holds them (the root itself only groups them); Awake and OnEnable run once all
-        /// are in place. Returns the new root objects.
-        /// </summary>
-        public static GameObject[] LoadSceneObjects(string prefabPath)
-        {
-            GameObject prefab = Resources.Load(prefabPath, typeof(GameObject)) as GameObject;
-            if (prefab == null) throw new FileNotFoundException("No prefab " + prefabPath + " under " + ResourcesPath);
-            return Engine.InstantiateAsScene(prefab);
         }
 
         // ---- objects by path ----
@@ -238,15 +208,5 @@ namespace UnityEngine
             Input.Schedule(Time.frameCount + 1, () => Input.Press(screenPosition));
             Input.Schedule(Time.frameCount + 2, Input.Release);
         }
-
-        /// <summary>A key pressed next frame and released the frame after.</summary>
-        public static void QueueKey(KeyCode key)
-        {
-            Input.Schedule(Time.frameCount + 1, () => Input.KeyDown(key));
-            Input.Schedule(Time.frameCount + 2, () => Input.KeyUp(key));
-        }
-
-        /// <summary>Sets the screen size in pixels (default 1280 x 720).</summary>
-        public static void SetScreenSize(int width, int height) { Screen._width = width; Screen._height = height; }
     }
 }

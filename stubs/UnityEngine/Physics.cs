@@ -45,17 +45,6 @@ namespace UnityEngine
             Vector3 ext = new Vector3(Math.Abs(ax.x) + Math.Abs(ay.x) + Math.Abs(az.x), Math.Abs(ax.y) + Math.Abs(ay.y) + Math.Abs(az.y), Math.Abs(ax.z) + Math.Abs(ay.z) + Math.Abs(az.z));
             return new Bounds(t.TransformPoint(center), ext * 2f);
         }
-
-        public Vector3 ClosestPointOnBounds(Vector3 p) { return bounds.ClosestPoint(p); }
-
-        public bool Raycast(Ray ray, out RaycastHit hit, float maxDistance)
-        {
-            hit = new RaycastHit();
-            float d;
-            if (!Active || !bounds.IntersectRay(ray, out d) || d > maxDistance) return false;
-            hit = Physics.MakeHit(this, ray, d);
-            return true;
-        }
     }
 
     public class BoxCollider : Collider
@@ -92,7 +81,6 @@ namespace UnityEngine
     public class Rigidbody : Component
     {
         public bool isKinematic;
-        public bool useGravity = true;
     }
 
     public struct RaycastHit
@@ -101,14 +89,11 @@ namespace UnityEngine
         public Vector3 normal;
         public float distance;
         public Collider collider { get; internal set; }
-        public Transform transform { get { return collider == null ? null : collider.transform; } }
-        public Rigidbody rigidbody { get { return collider == null ? null : collider.attachedRigidbody; } }
     }
 
     public struct LayerMask
     {
         int _mask;
-        public int value { get { return _mask; } set { _mask = value; } }
 
         public static implicit operator int(LayerMask m) { return m._mask; }
         public static implicit operator LayerMask(int i) { LayerMask m = new LayerMask(); m._mask = i; return m; }
@@ -126,21 +111,11 @@ namespace UnityEngine
             _names.Add(layerName);
             return _names.Count - 1;
         }
-
-        public static string LayerToName(int layer) { return layer >= 0 && layer < _names.Count ? _names[layer] : ""; }
-
-        public static int GetMask(params string[] layerNames)
-        {
-            int m = 0;
-            foreach (string n in layerNames) { int l = NameToLayer(n); if (l >= 0) m |= 1 << l; }
-            return m;
-        }
     }
 
     public static class Physics
     {
         public const int DefaultRaycastLayers = ~(1 << 2);
-        public const int AllLayers = -1;
         internal static readonly List<Collider> Colliders = new List<Collider>();
         static readonly HashSet<long> _ignored = new HashSet<long>();
         static HashSet<long> _touching = new HashSet<long>();
@@ -280,45 +255,12 @@ namespace UnityEngine
         }
 
         public static bool Raycast(Ray ray, out RaycastHit hit, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) { return Cast(ray, 0f, out hit, maxDistance, layerMask); }
-        public static bool Raycast(Ray ray, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) { RaycastHit h; return Cast(ray, 0f, out h, maxDistance, layerMask); }
-        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hit, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) { return Cast(new Ray(origin, direction), 0f, out hit, maxDistance, layerMask); }
-        public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) { RaycastHit h; return Cast(new Ray(origin, direction), 0f, out h, maxDistance, layerMask); }
-
-        public static RaycastHit[] RaycastAll(Ray ray, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
-        {
-            List<RaycastHit> l = new List<RaycastHit>();
-            foreach (Collider c in Colliders)
-            {
-                float d;
-                if (c.Active && (layerMask & (1 << c.gameObject.layer)) != 0 && c.WorldBounds().IntersectRay(ray, out d) && d <= maxDistance) l.Add(MakeHit(c, ray, d));
-            }
-            l.Sort((a, b) => a.distance.CompareTo(b.distance));
-            return l.ToArray();
-        }
-
-        public static bool SphereCast(Vector3 origin, float radius, Vector3 direction, out RaycastHit hit, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
-        {
-            return Cast(new Ray(origin, direction), radius, out hit, maxDistance, layerMask);
-        }
-
-        public static bool SphereCast(Ray ray, float radius, out RaycastHit hit, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
-        {
-            return Cast(ray, radius, out hit, maxDistance, layerMask);
-        }
 
         /// <summary>Casts from the capsule's middle with its bounds' reach (half its length plus radius).</summary>
         public static bool CapsuleCast(Vector3 point1, Vector3 point2, float radius, Vector3 direction, out RaycastHit hit, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
         {
             Vector3 mid = (point1 + point2) * 0.5f;
             return Cast(new Ray(mid, direction), radius + Vector3.Distance(point1, point2) * 0.5f, out hit, maxDistance, layerMask);
-        }
-
-        public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask = AllLayers)
-        {
-            List<Collider> l = new List<Collider>();
-            foreach (Collider c in Colliders)
-                if (c.Active && (layerMask & (1 << c.gameObject.layer)) != 0 && (c.WorldBounds().ClosestPoint(position) - position).sqrMagnitude <= radius * radius) l.Add(c);
-            return l.ToArray();
         }
     }
 }

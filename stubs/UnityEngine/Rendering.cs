@@ -1,12 +1,11 @@
 // Stand-in for the Unity engine's rendering types (UnityEngine.Camera, Light, Projector, Renderer,
-// Material, Shader, Texture, Texture2D, Cubemap, Sprite): nothing is drawn; they keep their
+// Material, Shader, Texture, Texture2D, Cubemap): nothing is drawn; they keep their
 // state, and Camera maps between world, viewport and screen with real projection math.
 using System;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
     public enum LightType { Spot, Directional, Point, Area }
 
     public class Camera : Behaviour
@@ -19,7 +18,6 @@ namespace UnityEngine
         public float depth;
         public int cullingMask = -1;
         public Color backgroundColor = new Color(0.2f, 0.3f, 0.5f, 0f);
-        public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
         public Rect rect = new Rect(0f, 0f, 1f, 1f);
 
         public bool isOrthoGraphic { get { return orthographic; } set { orthographic = value; } }
@@ -39,24 +37,12 @@ namespace UnityEngine
             }
         }
 
-        public static Camera[] allCameras
-        {
-            get
-            {
-                List<Camera> l = new List<Camera>();
-                foreach (Object o in Engine.FindObjects(typeof(Camera), false)) if (((Camera)o).enabled) l.Add((Camera)o);
-                return l.ToArray();
-            }
-        }
-
         public Rect pixelRect
         {
             get { return new Rect(rect.x * Screen.width, rect.y * Screen.height, rect.width * Screen.width, rect.height * Screen.height); }
             set { rect = new Rect(value.x / Screen.width, value.y / Screen.height, value.width / Screen.width, value.height / Screen.height); }
         }
 
-        public float pixelWidth { get { return pixelRect.width; } }
-        public float pixelHeight { get { return pixelRect.height; } }
         public float aspect { get { Rect r = pixelRect; return r.height > 0f ? r.width / r.height : 1f; } }
 
         float HalfHeightAt(float z) { return orthographic ? orthographicSize : z * (float)Math.Tan(fieldOfView * Math.PI / 360.0); }
@@ -91,23 +77,11 @@ namespace UnityEngine
             return ViewportToWorldPoint(new Vector3((s.x - r.x) / r.width, (s.y - r.y) / r.height, s.z));
         }
 
-        public Vector3 ScreenToViewportPoint(Vector3 s)
-        {
-            Rect r = pixelRect;
-            return new Vector3((s.x - r.x) / r.width, (s.y - r.y) / r.height, s.z);
-        }
-
         public Ray ScreenPointToRay(Vector3 s)
         {
             Vector3 near = ScreenToWorldPoint(new Vector3(s.x, s.y, nearClipPlane));
             if (orthographic) return new Ray(near, transform.forward);
             return new Ray(near, near - transform.position);
-        }
-
-        public Ray ViewportPointToRay(Vector3 v)
-        {
-            Rect r = pixelRect;
-            return ScreenPointToRay(new Vector3(r.x + v.x * r.width, r.y + v.y * r.height, 0f));
         }
     }
 
@@ -117,43 +91,24 @@ namespace UnityEngine
         public Color color = Color.white;
         public float intensity = 1f;
         public float range = 10f;
-        public float spotAngle = 30f;
     }
 
     public class Projector : Behaviour
     {
         public Material material;
         public float orthographicSize = 2f;
-        public bool orthographic;
-        public float nearClipPlane = 0.1f;
-        public float farClipPlane = 100f;
-        public float fieldOfView = 60f;
-        public int ignoreLayers;
     }
 
     /// <summary>Draws nothing; keeps its material and on/off state.</summary>
     public class Renderer : Component
     {
-        public bool enabled = true;
         public Material sharedMaterial;
-        public Material[] sharedMaterials = new Material[0];
-        public bool castShadows;
-        public bool receiveShadows;
 
         public Material material
         {
             get { if (sharedMaterial == null) sharedMaterial = new Material((Shader)null); return sharedMaterial; }
             set { sharedMaterial = value; }
         }
-
-        public Material[] materials
-        {
-            get { return sharedMaterials.Length == 0 && sharedMaterial != null ? new[] { sharedMaterial } : sharedMaterials; }
-            set { sharedMaterials = value ?? new Material[0]; sharedMaterial = sharedMaterials.Length > 0 ? sharedMaterials[0] : null; }
-        }
-
-        public Bounds bounds { get { return new Bounds(transform.position, transform.lossyScale); } }
-        public bool isVisible { get { return enabled && gameObject.activeInHierarchy; } }
     }
 
     public class MeshRenderer : Renderer { }
@@ -172,19 +127,10 @@ namespace UnityEngine
         internal override Object CloneAsset() { return new Material(this); }
 
         public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
-        public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
 
         T Get<T>(string n, T d) { object v; return _props.TryGetValue(n, out v) && v is T ? (T)v : d; }
-        public bool HasProperty(string n) { return _props.ContainsKey(n); }
         public void SetColor(string n, Color c) { _props[n] = c; }
         public Color GetColor(string n) { return Get(n, Color.white); }
-        public void SetFloat(string n, float f) { _props[n] = f; }
-        public float GetFloat(string n) { return Get(n, 0f); }
-        public void SetInt(string n, int i) { _props[n] = (float)i; }
-        public void SetVector(string n, Vector4 v) { _props[n] = v; }
-        public Vector4 GetVector(string n) { return Get(n, Vector4.zero); }
-        public void SetTexture(string n, Texture t) { _props[n] = t; }
-        public Texture GetTexture(string n) { return Get<Texture>(n, null); }
     }
 
     /// <summary>Shaders are found by name; global properties are kept.</summary>
@@ -192,31 +138,17 @@ namespace UnityEngine
     {
         static readonly Dictionary<string, object> _globals = new Dictionary<string, object>();
         public static int globalMaximumLOD { get; set; }
-        public int maximumLOD { get; set; }
 
-        public static Shader Find(string name) { Shader s = new Shader(); s.name = name; return s; }
         public static void WarmupAllShaders() { }
         public static void SetGlobalFloat(string n, float v) { _globals[n] = v; }
         public static void SetGlobalColor(string n, Color v) { _globals[n] = v; }
         public static void SetGlobalVector(string n, Vector4 v) { _globals[n] = v; }
         public static void SetGlobalTexture(string n, Texture v) { _globals[n] = v; }
-
-        /// <summary>A global shader property as last set (null if never set).</summary>
-        public static object GetGlobal(string n) { object v; return _globals.TryGetValue(n, out v) ? v : null; }
     }
-
-    public enum FilterMode { Point, Bilinear, Trilinear }
-    public enum TextureWrapMode { Repeat, Clamp }
-    public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
 
     public class Texture : Object
     {
         internal int _width = 1, _height = 1;
-        public virtual int width { get { return _width; } set { _width = value; } }
-        public virtual int height { get { return _height; } set { _height = value; } }
-        public FilterMode filterMode = FilterMode.Bilinear;
-        public TextureWrapMode wrapMode = TextureWrapMode.Repeat;
-        public int anisoLevel = 1;
     }
 
     /// <summary>Keeps its size and the encoded image it was given; no pixels are decoded.</summary>
@@ -225,7 +157,6 @@ namespace UnityEngine
         byte[] _encoded;
 
         public Texture2D(int width, int height) { _width = width; _height = height; }
-        public Texture2D(int width, int height, TextureFormat format, bool mipmap) : this(width, height) { }
         internal Texture2D() { }
 
         /// <summary>Reads the size from PNG or JPEG data; false (size unchanged) for anything else.</summary>
@@ -239,9 +170,6 @@ namespace UnityEngine
             _encoded = (byte[])data.Clone();
             return true;
         }
-
-        public byte[] EncodeToPNG() { return _encoded == null ? new byte[0] : (byte[])_encoded.Clone(); }
-        public void Apply() { }
 
         static int BE(byte[] d, int i, int n) { int v = 0; for (int k = 0; k < n; k++) v = (v << 8) | d[i + k]; return v; }
 
@@ -272,10 +200,4 @@ namespace UnityEngine
     }
 
     public class Cubemap : Texture { }
-
-    public class Sprite : Object
-    {
-        public Texture2D texture;
-        public Rect rect;
-    }
 }

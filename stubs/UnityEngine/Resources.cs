@@ -15,7 +15,6 @@ namespace UnityEngine
         internal byte[] _bytes = new byte[0];
 
         public TextAsset() { }
-        public TextAsset(string text) { _bytes = Encoding.UTF8.GetBytes(text ?? ""); }
 
         public byte[] bytes { get { return (byte[])_bytes.Clone(); } }
 
@@ -131,16 +130,12 @@ namespace UnityEngine
             return l.ToArray();
         }
 
-        public static Object[] LoadAll(string path) { return LoadAll(path, typeof(Object)); }
-
         public static AsyncOperation UnloadUnusedAssets()
         {
             AsyncOperation op = new AsyncOperation();
             op.Complete();
             return op;
         }
-
-        public static void UnloadAsset(Object assetToUnload) { }
 
         /// <summary>A blank asset of the type (a texture for Texture), or null for types that have none.</summary>
         internal static Object Placeholder(Type type, string name)
@@ -161,8 +156,6 @@ namespace UnityEngine
 
         internal AssetBundle(string bundleName) { _bundle = bundleName; name = bundleName; }
 
-        public Object mainAsset { get { return null; } }
-
         string Resolve(string assetName, Type type)
         {
             string n = assetName.Replace('\\', '/');
@@ -174,7 +167,6 @@ namespace UnityEngine
         }
 
         public bool Contains(string assetName) { return !_unloaded && Resources.Load(Resolve(assetName, typeof(Object)), typeof(Object)) != null; }
-        public Object Load(string assetName) { return Load(assetName, typeof(Object)); }
         public Object Load(string assetName, Type type) { return _unloaded ? null : Resources.Load(Resolve(assetName, type), type); }
         public Object[] LoadAll() { return LoadAll(typeof(Object)); }
         public Object[] LoadAll(Type type) { return _unloaded ? new Object[0] : Resources.LoadAll(_bundle, type); }

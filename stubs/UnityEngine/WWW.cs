@@ -16,7 +16,6 @@ namespace UnityEngine
         readonly List<KeyValuePair<string, string>> _fields = new List<KeyValuePair<string, string>>();
 
         public void AddField(string fieldName, string value) { _fields.Add(new KeyValuePair<string, string>(fieldName, value ?? "")); }
-        public void AddField(string fieldName, int i) { AddField(fieldName, i.ToString(System.Globalization.CultureInfo.InvariantCulture)); }
 
         public Dictionary<string, string> headers
         {
@@ -47,11 +46,9 @@ namespace UnityEngine
         byte[] _bytes = new byte[0];
         string _error;
         AssetBundle _bundle;
-        Texture2D _texture;
 
         public WWW(string url) : this(url, (byte[])null, null) { }
         public WWW(string url, WWWForm form) : this(url, form.data, form.headers) { }
-        public WWW(string url, byte[] postData) : this(url, postData, null) { }
 
         public WWW(string url, byte[] postData, Dictionary<string, string> headers)
         {
@@ -100,7 +97,6 @@ namespace UnityEngine
             return _task.IsCompleted;
         }
 
-        public string url { get { return _url; } }
         public bool isDone { get { return _task.IsCompleted; } }
         public float progress { get { return isDone ? 1f : 0f; } }
         /// <summary>Null while loading and after success; the failure otherwise.</summary>
@@ -114,15 +110,6 @@ namespace UnityEngine
                 byte[] b = bytes;
                 int skip = b.Length >= 3 && b[0] == 0xEF && b[1] == 0xBB && b[2] == 0xBF ? 3 : 0;
                 return Encoding.UTF8.GetString(b, skip, b.Length - skip);
-            }
-        }
-
-        public Texture2D texture
-        {
-            get
-            {
-                if (_texture == null) { _texture = new Texture2D(); _texture.LoadImage(bytes); }
-                return _texture;
             }
         }
 
@@ -146,6 +133,5 @@ namespace UnityEngine
         public void Dispose() { }
 
         public static string EscapeURL(string s) { return WebUtility.UrlEncode(s ?? ""); }
-        public static string UnEscapeURL(string s) { return WebUtility.UrlDecode(s ?? ""); }
     }
 }

@@ -100,7 +100,7 @@ namespace Zenlebex.Tests
             using (var run = new GameRun())
             {
                 run.Do("click " + Website);
-                Assert.Single((System.Collections.Generic.List<string>)run.Get("UnityEngine.EngineLoop", "OpenedUrls"));
+                Assert.Equal("http://www.gamestudio.example/app/understory/", Assert.Single((System.Collections.Generic.List<string>)run.Get("UnityEngine.EngineLoop", "OpenedUrls")));
             }
         }
 

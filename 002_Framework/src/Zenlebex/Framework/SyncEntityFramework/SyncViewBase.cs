@@ -79,15 +79,6 @@ namespace Zenlebex.Framework.SyncEntityFramework
                 peer.SendCreateEntity(entity.EntityID, entity.EntityTypeID, entity.SerializeProps());
         }
 
-        public void DetachPeer(TPeer peer)
-        {
-            if (!_peers.Remove(peer))
-                return;
-            if (peer.View == this)
-                peer.View = null;
-            OnPeerDetached(peer);
-        }
-
         /// <summary>
         /// Queues an entity a peer received for OnCreateEntityFromPeer.
         /// </summary>
