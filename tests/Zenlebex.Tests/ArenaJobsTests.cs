@@ -238,7 +238,9 @@ namespace Zenlebex.Tests
             using (var run = new GameRun())
             {
                 Open(run, "ICButton");
-                string screen = run.Do("click " + Stage + "Challenge_JellyButton", "frames 40", Start, "frames 20");
+                string screen = run.Do("click " + Stage + "Challenge_JellyButton", "frames 40");
+                Assert.Contains(Center + "StagePrepare_Panel/BossNameLabel: Swordsman", screen);
+                screen = run.Do(Start, "frames 20");
                 Assert.Contains(Center + "InfiniteChallengePreview_Panel/ChallengeWave: Wave 1", screen);
                 screen = Until(run, "InfiniteChallengeReward_Panel/Item0/ItemIconSprite: 20000000", 3000);
                 Assert.Contains("InGameTopRight_Panel/LevelTitleLabel: Wave 5", screen);
@@ -290,7 +292,7 @@ namespace Zenlebex.Tests
             using (var run = new GameRun())
             {
                 Open(run, "WorldBossButton");
-                FightBoss(run, 2000);
+                run.Do("click " + WB + "FightingButton", "frames 40", "click " + Center + "StagePrepare_Panel/Buff0/OnClickCollider", Start, "frames 2000");
                 int reported = BossDamage(run);
                 Assert.True(reported > 0);
                 string screen = Quit(run);
@@ -300,6 +302,7 @@ namespace Zenlebex.Tests
                 screen = run.Do("click " + Result + "ConfirmButtonGameObject", "frames 300");
                 Assert.Contains(WB + "RatingValue: " + total, screen);
                 Assert.Contains(WB + "FightingCountValue: 2 / 3", screen);
+                Assert.Contains(GameRun.Upper + "GoldValueLabel: 4500", screen);
             }
         }
 

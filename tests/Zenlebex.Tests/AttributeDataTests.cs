@@ -48,7 +48,9 @@ namespace Zenlebex.Tests
             foreach (var level in LevelModeAttributeData.Data.Values)
             {
                 Assert.True(SceneDataAttributeData.Data.ContainsKey(level.SceneIndexs[0]));
-                Assert.All(level.MobCharIDs, m => Assert.NotNull(MobsAttributeData.GetMobsAttribute(uint.Parse(m))));
+                // The endless challenge's boss is a character; the other levels name mobs.
+                Assert.All(level.MobCharIDs, m => Assert.True(level.GameMode == 3
+                    ? CharactersAttributeData.Data.ContainsKey(uint.Parse(m)) : MobsAttributeData.GetMobsAttribute(uint.Parse(m)) != null));
             }
             Assert.All(Enum.GetValues(typeof(ChatType)).Cast<ChatType>(), t => Assert.NotEmpty(ChatAttributeData.GetChatMessage(t)));
             Assert.All(Enum.GetValues(typeof(MarqueeTypes)).Cast<MarqueeTypes>().Where(t => t != MarqueeTypes.None),
