@@ -64,9 +64,10 @@ namespace Zenlebex.Tests
                 "click " + Center + "ConfirmWindows_Panel/ConfirmButton", "frames 60");
         }
 
-        static string FightBoss(GameRun run, int frames)
+        /// <summary>Opens the prepare screen, runs the given step there (e.g. choosing a boost) and starts the fight.</summary>
+        static string FightBoss(GameRun run, int frames, string prepare = "frames 0")
         {
-            return run.Do("click " + WB + "FightingButton", "frames 40", Start, "frames " + frames);
+            return run.Do("click " + WB + "FightingButton", "frames 40", prepare, Start, "frames " + frames);
         }
 
         static int BossDamage(GameRun run)
@@ -292,7 +293,7 @@ namespace Zenlebex.Tests
             using (var run = new GameRun())
             {
                 Open(run, "WorldBossButton");
-                run.Do("click " + WB + "FightingButton", "frames 40", "click " + Center + "StagePrepare_Panel/Buff0/OnClickCollider", Start, "frames 2000");
+                FightBoss(run, 2000, "click " + Center + "StagePrepare_Panel/Buff0/OnClickCollider");
                 int reported = BossDamage(run);
                 Assert.True(reported > 0);
                 string screen = Quit(run);
