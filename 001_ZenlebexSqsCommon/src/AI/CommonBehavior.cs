@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using System.Reflection;
 using System.Xml;
+using System.Globalization;
 using Zenlebex.Sqs.Common;
 using Zenlebex.Sqs.Common.AttributeDatas;
 using Zenlebex.Framework.Logging;
@@ -132,7 +133,7 @@ namespace Zenlebex.Sqs.Common.AI {
 						break;
 						
 						case "float":
-						behaviorParams.Add(new BehaviorParameter(attr.Name, float.Parse(valueStr)));						
+						behaviorParams.Add(new BehaviorParameter(attr.Name, float.Parse(valueStr, CultureInfo.InvariantCulture)));						
 						break;
 						
 						case "int":
@@ -211,7 +212,7 @@ namespace Zenlebex.Sqs.Common.AI {
 				if(m_Target is Mob)
 				{
 					MobsAttributeData MobsAttributeData = MobsAttributeData.GetMobsAttribute(m_Target.AttributeID);
-					PropertyInfo pInfo = MobsAttributeData.GetType().GetProperty(attr.Value);
+					PropertyInfo pInfo = null == MobsAttributeData ? null : MobsAttributeData.GetType().GetProperty(attr.Value);
 					if(null == pInfo)
 					{
 						if(null != _mobAttr)
@@ -229,7 +230,7 @@ namespace Zenlebex.Sqs.Common.AI {
 					}
 					else
 					{
-						valueStr = pInfo.GetValue(MobsAttributeData, null).ToString();
+						valueStr = Convert.ToString(pInfo.GetValue(MobsAttributeData, null), CultureInfo.InvariantCulture);
 					}
 				}
 				else
