@@ -62,8 +62,8 @@ namespace Zenlebex.Sqs.Common.AttributeDatas
             HP = 100;
             ATK = 15;
             DEF = 5;
-            CriRate = 5f;
-            CriDamage = 100f;
+            CriRate = 0.05f;
+            CriDamage = 1f;
             PatternID = 1;
         }
 
