@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Xml;
 using Zenlebex.Framework;
@@ -337,8 +338,8 @@ namespace Zenlebex.Sqs.Common.AttributeDatas
                     }
                     else if (item.Name == "SCALE")
                     {
-                        // float.Parse reads the text with the current culture's decimal separator.
-                        tmpData.Scale = float.Parse(item.InnerText);
+                        // float.Parse reads the text with the invariant culture's decimal separator.
+                        tmpData.Scale = float.Parse(item.InnerText, CultureInfo.InvariantCulture);
                     }
                     else if (item.Name == "ELEMENT")
                     {
@@ -346,11 +347,11 @@ namespace Zenlebex.Sqs.Common.AttributeDatas
                     }
                     else if (item.Name == "ATK_SPEED")
                     {
-                        tmpData.ATKSpeed = float.Parse(item.InnerText);
+                        tmpData.ATKSpeed = float.Parse(item.InnerText, CultureInfo.InvariantCulture);
                     }
                     else if (item.Name == "SPEED")
                     {
-                        tmpData.Speed = float.Parse(item.InnerText);
+                        tmpData.Speed = float.Parse(item.InnerText, CultureInfo.InvariantCulture);
                     }
                     else if (item.Name == "COLLISION_TYPE")
                     {
@@ -402,7 +403,7 @@ namespace Zenlebex.Sqs.Common.AttributeDatas
                     }
                     else if (item.Name == "ICON_HEIGHT")
                     {
-                        tmpData.IconHeight = float.Parse(item.InnerText);
+                        tmpData.IconHeight = float.Parse(item.InnerText, CultureInfo.InvariantCulture);
                     }
                     else if (item.Name == "CARH_PRICE")
                     {
@@ -417,6 +418,13 @@ namespace Zenlebex.Sqs.Common.AttributeDatas
                         tmpData.EvoID = int.Parse(item.InnerText);
                     }
                 }
+                // UID 0 means no usable UID: such rows skip the group table, the weight table,
+                // Data and the UID list.
+                if (tmpData.UID == 0)
+                {
+                    continue;
+                }
+
                 // Keeps the smallest UID seen for each group: rows 105 and then 102 in group 3
                 // leave 102, and a later 110 changes nothing.
                 if (_groupTable.ContainsKey(tmpData.Group) == true)
@@ -433,13 +441,6 @@ namespace Zenlebex.Sqs.Common.AttributeDatas
                 else
                 {
                     _groupTable.Add(tmpData.Group, tmpData.UID);
-                }
-
-                // UID 0 means no usable UID: such rows skip the weight table, Data and the UID
-                // list.
-                if (tmpData.UID == 0)
-                {
-                    continue;
                 }
                 
                 WeightTable<uint> tmpTable;
