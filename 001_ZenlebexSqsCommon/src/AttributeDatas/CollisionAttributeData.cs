@@ -87,6 +87,7 @@ namespace Zenlebex.Sqs.Common.AttributeDatas
                         if (Data.ContainsKey(_uid))
                         {
                             CommonLogger.Error("CollisionAttributeData have the same key. ID: " + _uid);
+                            tmpData.CollisionType = 0;
                             // break leaves every later field of this row unread.
                             break;
                         }
