@@ -38,6 +38,7 @@ namespace Zenlebex.Sqs.Common.AttributeDatas
             foreach (XmlNode node in root.ChildNodes)
             {
                 ForbiddenWordAttributeData data = new ForbiddenWordAttributeData();
+                bool hasKey = false;
 
                 foreach (XmlNode subNode in node.ChildNodes)
                 {
@@ -46,14 +47,14 @@ namespace Zenlebex.Sqs.Common.AttributeDatas
                         uint key = uint.Parse(subNode.InnerText);
                         if (Data.ContainsKey(key))
                         {
-                            // On a repeated ID, WordID stays 0 and the row goes under key 0. A row
-                            // with no ID does the same, and a second row with key 0 makes Data.Add
-                            // throw.
+                            // On a repeated ID, WordID stays 0 and the row is not added. A row
+                            // with no ID is not added either.
                             CommonLogger.Error("ForbiddenWordAttributeData have the same key. wordID: " + key);
                         }
                         else
                         {
                             data.WordID = key;
+                            hasKey = true;
                         }
                     }
                     else if (subNode.Name == "FORBIDDENWORDS")
@@ -66,7 +67,10 @@ namespace Zenlebex.Sqs.Common.AttributeDatas
                         }
                     }
                 }
-                Data.Add(data.WordID, data);
+                if (hasKey)
+                {
+                    Data.Add(data.WordID, data);
+                }
             }
         }
 
