@@ -84,8 +84,8 @@ namespace Zenlebex.Sqs.Common.AttributeDatas
 						if (BaseData<int, LevelModeAttributeData>.Data.ContainsKey(levelIndex))
 						{
 							CommonLogger.Error("LevelModeAttributeData have the same key. levelIndex: " + levelIndex);
-							// continue moves on to the next field of the same row, so LevelIndex
-							// keeps its default value.
+							// A negative LevelIndex makes the row be skipped after its fields are read.
+							data.LevelIndex = -1;
 							continue;
 						}
 						
