@@ -51,14 +51,7 @@ namespace Zenlebex.Sqs.Common.AttributeDatas
                     if (subNode.Name == "ID")
                     {
                         uint key = uint.Parse(subNode.InnerText);
-                        if (Data.ContainsKey(key))
-                        {
-                            CommonLogger.Error("LoadingAttributeData have the same key. loadingID: " + key);
-                        }
-                        else
-                        {
-                            data.LoadingID = key;
-                        }
+                        data.LoadingID = key;
                     }
                     else if (subNode.Name == "TEXTURE_NAME")
                     {
