@@ -114,9 +114,9 @@ namespace Zenlebex.Sqs.Common.AttributeDatas
                     if (subNode.Name == "LOOT_ID")
                     {
                         int key = int.Parse(subNode.InnerText);
-                        if (Data.ContainsKey(key))
+                        if (Data.ContainsKey(data.LootID))
                         {
-                            CommonLogger.Error("LootAttributeData have the same key. lootID: " + key);
+                            CommonLogger.Error("LootAttributeData have the same key. lootID: " + data.LootID);
                         }
                         else
                         {
@@ -424,13 +424,18 @@ namespace Zenlebex.Sqs.Common.AttributeDatas
             if (!_camouflage.TryGetValue(lootTypeID, out camouflageItems))
             {
                 CommonLogger.Warn("[LootAttributeData.GetCamouflageItem] loot_type_id(" + lootTypeID + ") not found!!");
+                camouflageItems = new List<int>();
             }
 
             //抽1個假道具或搭配真道具
             int chooseCamCount = (RandomInst.Next() % 2);
             int camIndex1 = -1;
             int camIndex2 = -1;
-            if (chooseCamCount == 0 || camouflageItems.Count == 1)
+            if (camouflageItems.Count == 0)
+            {
+                // No camouflage rows: every slot is a real draw.
+            }
+            else if (chooseCamCount == 0 || camouflageItems.Count == 1)
             {
                 camIndex1 = RandomInst.Next(0, camouflageItems.Count);
                 lootNum -= 1;
