@@ -266,11 +266,13 @@ namespace Zenlebex.Sqs.Common.AttributeDatas
                     }
                     else if (subNode.Name == "TIME_START")
                     {
-                        newData.StartTime = DateTime.Parse(subNode.InnerText);
+                        if (!string.IsNullOrEmpty(subNode.InnerText))
+                            newData.StartTime = DateTime.Parse(subNode.InnerText);
                     }
                     else if (subNode.Name == "TIME_END")
                     {
-                        newData.EndTime = DateTime.Parse(subNode.InnerText);
+                        if (!string.IsNullOrEmpty(subNode.InnerText))
+                            newData.EndTime = DateTime.Parse(subNode.InnerText);
                     }
                     else if (subNode.Name.Contains("CONDITION"))
                     {
