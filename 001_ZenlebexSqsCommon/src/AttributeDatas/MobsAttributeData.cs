@@ -1,6 +1,7 @@
 using System;
 using UnityEngine;
 using System.IO;
+using System.Globalization;
 using System.Collections.Generic;
 
 using System.Xml;
@@ -150,7 +151,7 @@ namespace Zenlebex.Sqs.Common.AttributeDatas
                         }
                         else if (subNode.Name == "SCALE")
                         {
-                            monster.Scale = Single.Parse(subNode.InnerText);
+                            monster.Scale = Single.Parse(subNode.InnerText, CultureInfo.InvariantCulture);
                         }
                         else if (subNode.Name == "ELEMENT")
                         {
@@ -188,11 +189,11 @@ namespace Zenlebex.Sqs.Common.AttributeDatas
                         }
                         else if (subNode.Name == "ATK_SPEED")
                         {
-                            monster.Atk_Speed = Single.Parse(subNode.InnerText);
+                            monster.Atk_Speed = Single.Parse(subNode.InnerText, CultureInfo.InvariantCulture);
                         }
                         else if (subNode.Name == "Speed")
                         {
-                            monster.Speed = Single.Parse(subNode.InnerText);
+                            monster.Speed = Single.Parse(subNode.InnerText, CultureInfo.InvariantCulture);
                         }
                         else if (subNode.Name == "Relative")
                         {
@@ -236,7 +237,7 @@ namespace Zenlebex.Sqs.Common.AttributeDatas
                         }
                         else if (subNode.Name == "DeathDuration")
                         {
-							monster.DeathDuration = Single.Parse(subNode.InnerText);
+							monster.DeathDuration = Single.Parse(subNode.InnerText, CultureInfo.InvariantCulture);
                         }
                         else if (subNode.Name == "Gold")
                         {
@@ -264,7 +265,7 @@ namespace Zenlebex.Sqs.Common.AttributeDatas
                         }
                         else if (subNode.Name == "ICON_HEIGHT")
                         {
-                            monster.IconHeight = float.Parse(subNode.InnerText);
+                            monster.IconHeight = float.Parse(subNode.InnerText, CultureInfo.InvariantCulture);
                         }
                         else if (subNode.Name.Contains("CustomSkill"))
                         {
