@@ -287,6 +287,10 @@ namespace Zenlebex.Sqs.Common.AttributeDatas
                     {
                         data.ButtonName = childNode.InnerText;
                     }
+                    else if (childNode.Name == "BUTTON_TARGET")
+                    {
+                        data.ButtonTarget = childNode.InnerText;
+                    }
                 }
 
                 // Rows with no id, a zero or negative id, or a repeated id are left out.
