@@ -64,6 +64,8 @@ namespace Zenlebex.Sqs.Common.Class
 
         private int _dazeCount = 0;
 
+        private static readonly System.Random _random = new System.Random();
+
         /// <summary>
         /// Keys are buff types (the Type of a buff's data), not buff ids. Only key presence is read
         /// here. Key 99 also blocks knockback in OnHit.
@@ -489,8 +491,7 @@ namespace Zenlebex.Sqs.Common.Class
 
 					// The roll is 0 to 99 and the buff applies when roll <= Probability, so
 					// Probability 99 or more always applies.
-					System.Random MyRand = new System.Random();
-					int iRandValue = (int)(100f * (float)MyRand.NextDouble());
+					int iRandValue = (int)(100f * (float)_random.NextDouble());
 					if (iRandValue <= bullet.BulletAttributes.Probability)
 					{
 						int buffID = bullet.BulletAttributes.BuffID;
@@ -574,7 +575,7 @@ namespace Zenlebex.Sqs.Common.Class
             // A crit rate of 0 or less skips the roll and never crits.
             if (attacker.CriRate > 0)
             {
-                critical = (attacker.CriRate > (float)new System.Random().NextDouble());
+                critical = (attacker.CriRate > (float)_random.NextDouble());
                 if (critical)
                 {
                     critagain = 1.0f + attacker.CriDamage;
