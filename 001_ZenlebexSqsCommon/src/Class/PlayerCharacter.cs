@@ -851,7 +851,7 @@ namespace Zenlebex.Sqs.Common.Class
                 {
                     HP = HP + (int)recoverValue;
                 }
-                else if (HP + recoverValue > MaxHP)
+                else if (HP + recoverValue >= MaxHP)
                 {
                     HP = MaxHP;
                 }
