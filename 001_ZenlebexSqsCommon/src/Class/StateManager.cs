@@ -120,6 +120,8 @@ namespace Zenlebex.Sqs.Common.Class
             if (!Framework.BaseData<int, AttributeDatas.BuffsAttributeData>.Data.TryGetValue(buffID, out buffData))
             {
                 Framework.Logging.CommonLogger.Error("BuffsAttributeData have no key. ID: " + buffID);
+                _buffStateIndices.Remove(buffID);
+                _buffStates.Remove(buffID);
                 return false;
             }
             BuffState buffState = new BuffState(buffID, buffData.Duration);
@@ -149,6 +151,8 @@ namespace Zenlebex.Sqs.Common.Class
             if (!Framework.BaseData<int, AttributeDatas.BuffsAttributeData>.Data.TryGetValue(buffID, out buffData))
             {
                 Framework.Logging.CommonLogger.Error("BuffsAttributeData have no key. ID: " + buffID);
+                _buffStateIndices.Remove(buffID);
+                _buffStates.Remove(buffID);
                 return false;
             }
             BuffState buffState = new BuffState(buffID, buffData.Duration, bullet);
