@@ -167,9 +167,9 @@ public class EffectController
 		_flyTime = flyTime;
 
 		GameObject anchorObj = FindAnchor (source, Attributes [0].Anchor);
-		// FindAnchor can return null, which makes this line throw; the anchor's localPosition is
-		// used as a world position.
-		_flyObject = CreateFlyObject (anchorObj.transform.localPosition, target.transform.position, _flyTime);
+		// FindAnchor can return null, in which case the source's own position is used.
+		Vector3 startPosition = anchorObj != null ? anchorObj.transform.position : source.transform.position;
+		_flyObject = CreateFlyObject (startPosition, target.transform.position, _flyTime);
 
 		for (int i = 0; i < Attributes.Count; i++) 
 		{
