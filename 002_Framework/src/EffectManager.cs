@@ -79,13 +79,7 @@ public class EffectManager : Singleton<EffectManager>
 	{
 		if (string.IsNullOrEmpty (EffectContainer) || parent == null)
 		{
-			// Only debug builds return early here; release builds fall through and look up the
-			// container name anyway.
-			if(GameSystem.Instance.IsDebug)
-			{
-				return null;
-			}
-			
+			return null;
 		} 
 		
 		if (!BaseData<string, EffectListAttributeData>.Data.ContainsKey(EffectContainer))
@@ -103,11 +97,7 @@ public class EffectManager : Singleton<EffectManager>
 	{
 		if (string.IsNullOrEmpty (EffectContainer) || parent == null)
 		{
-			if(GameSystem.Instance.IsDebug)
-			{
-				return null;
-			}
-			
+			return null;
 		} 
 		
 		// The controller is built before the lookup, so an unknown name discards it.
