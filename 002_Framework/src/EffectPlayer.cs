@@ -44,7 +44,7 @@ public class EffectPlayer
             FixPosition(Vector3.zero);
             FixRotation(Quaternion.identity);
             ResetObjectLayer(LayerMask.NameToLayer("Default"));
-            ResourceManager.Despawn(PoolType.Effect, _efObject);
+            ResourceManager.Despawn(PoolType, _efObject);
             _efObject = null;
         }
     }
