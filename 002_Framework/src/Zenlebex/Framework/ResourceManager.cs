@@ -325,7 +325,7 @@ namespace Zenlebex.Framework
                             }
 
                             // Both maps are keyed by the full asset path, not the trimmed resPath.
-                            // GetBundleName and GetAssetType find entries by substring match on
+                            // GetBundleName and GetAssetType find entries by matching the end of
                             // it.
                             string fullpath = assetPath;
                             // Content can be overwrite.
@@ -790,7 +790,7 @@ namespace Zenlebex.Framework
         /// <summary>
         /// In Resource mode this returns the last path segment, which is the same as GetAssetName,
         /// and an empty string when there is no "/". In bundle mode it returns null until the map
-        /// is ready, and otherwise the first map key containing the trimmed path.
+        /// is ready, and otherwise the first map key whose path ends with the trimmed path.
         /// </summary>
         private static string GetBundleName(string resourcePath)
         {
@@ -813,12 +813,12 @@ namespace Zenlebex.Framework
 
                 string _resoucePath = resourcePath;
                 // Keeps only what follows the last "Resources/" or ResourcesAB/ prefix. Dictionary
-                // order decides which key wins if several contain it.
+                // order decides which key wins if several match it.
                 string[] tmp = _resoucePath.Split(new string[] { "Resources/", _ABDir }, StringSplitOptions.None);
                 _resoucePath = tmp[tmp.Length - 1];
                 foreach (string item in _bundleMap.Keys)
                 {
-                    if (item.Contains(_resoucePath))
+                    if (IsAssetKeyMatch(item, _resoucePath))
                     {
                         return _bundleMap[item];
                     }
@@ -854,13 +854,27 @@ namespace Zenlebex.Framework
             tPath = tmp[tmp.Length - 1];
             foreach (string item in _typeMap.Keys)
             {
-                if (item.Contains(tPath))
+                if (IsAssetKeyMatch(item, tPath))
                 {
                     return _typeMap[item];
                 }
             }
 
             return null;
+        }
+
+        private static bool IsAssetKeyMatch(string key, string path)
+        {
+            string keyPath = key;
+            int dot = keyPath.LastIndexOf(".");
+            if (dot > keyPath.LastIndexOf("/"))
+            {
+                keyPath = keyPath.Substring(0, dot);
+            }
+
+            return key == path || keyPath == path
+                || keyPath.EndsWith("/" + path, StringComparison.Ordinal)
+                || key.EndsWith("/" + path, StringComparison.Ordinal);
         }
 
         private static UnityEngine.Object Load(string resourcePath, Type type)
