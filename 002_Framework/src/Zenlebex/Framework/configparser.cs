@@ -26,6 +26,10 @@ namespace Zenlebex.Framework
 				if(_settingDatas == null)
 				{
 					this.Load();
+					if(_settingDatas == null)
+					{
+						_settingDatas = new Dictionary<string, string>();
+					}
 				}
 
 				return this._settingDatas;
@@ -103,7 +107,7 @@ namespace Zenlebex.Framework
 
 		public static bool IsInit
 		{
-			get {return _config.IsInit;}
+			get {return _config != null && _config.IsInit;}
 		}
 		public static bool chooseSecond
 		{
