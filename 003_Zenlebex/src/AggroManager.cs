@@ -99,6 +99,7 @@ public class AggroManager
                     // Dead entries are queued rather than removed here, because removing them
                     // inside the loop would shift _aggroActors under the index.
                     _deadActors.Enqueue(aggroOrign);
+                    continue;
                 }
                 if (this[aggroOrign] > aggroValue)
                 {
@@ -190,7 +191,7 @@ public class AggroManager
             RemoveFromAggroList(source);
         }
 
-        public void DeInit()
+        public virtual void DeInit()
         {
             Source.DeathHandler -= OnDeath;
             Source.OnHitHandler -= OnAggroHit;
@@ -243,11 +244,23 @@ public class AggroManager
     /// </summary>
     private class FellowAggro : Aggro
     {
+        private Actor _player;
+
         public FellowAggro(Actor actor)
             : base(actor)
         {
             Actor player = (Actor)GameNetwork.LocalPlayer;
             player.OnHitHandler += OnAggroHit;
+            _player = player;
+        }
+
+        public override void DeInit()
+        {
+            if (_player != null)
+            {
+                _player.OnHitHandler -= OnAggroHit;
+            }
+            base.DeInit();
         }
     }
 
