@@ -266,9 +266,9 @@ public static class BehaviorHandler
                 float cellSize = (float)behaviorStatus.Parameters.GetValue( "CellSize" );
                 int[] cells = (int[])action.TemporaryParams["Cells"];
                 int rSize = (int)action.TemporaryParams["rSize"];
-                int index = cells[count];
+                int index = cells[count] == 0 ? count : cells[count] - 1;
                 // A cell value is read back as column x = index % rSize and row y = index / rSize.
-                // Because values are stored as index+1, a value of 5 on a 4-wide grid maps to x 1,
+                // Because values are stored as index+1, a value of 5 on a 4-wide grid maps to x 0,
                 // y 1.
                 int x = index % rSize;
                 int y = index / rSize;
