@@ -244,7 +244,7 @@ public class ChatRoomMgt : Zenlebex.Framework.Singleton<ChatRoomMgt>
         // The state stays AlreadyInit until the reply parses. That keeps polling off, and
         // SendChatMessage refuses to send in the meantime.
         _curState = State.AlreadyInit;
-        Zenlebex.Framework.Singleton<EasyWWW>.Instance.Get("main/?class=chat&op=login&memberID=" + _memberID + "&nickName=" + _nickName, 
+        Zenlebex.Framework.Singleton<EasyWWW>.Instance.Get("main/?class=chat&op=login&memberID=" + _memberID + "&nickName=" + _escape(_nickName), 
             (ok, rs) => 
             {
                 try
