@@ -209,10 +209,10 @@ public class CircularSectorEffector : BaseBullet {
 				
 		}else if(_angle<360)  //优弧
 		{
-			// The z axis is negated for the major arc, and the blind wedge of (_angle-180)/2 is
+			// The forward is reversed for the major arc, and the blind wedge of (360-_angle)/2 is
 			// tested instead of the hit area.
-			float angle = PlaneAngle(new Vector2(dir.x,-dir.z), new Vector2(base.gameObject.transform.position.x,base.gameObject.transform.position.z), new Vector2(go.transform.position.x,go.transform.position.z));
-			if(angle < (_angle-180) /2/180f * System.Math.PI)
+			float angle = PlaneAngle(new Vector2(-dir.x,-dir.z), new Vector2(base.gameObject.transform.position.x,base.gameObject.transform.position.z), new Vector2(go.transform.position.x,go.transform.position.z));
+			if(angle < (360-_angle) /2f/180f * System.Math.PI)
 				return false;
 			else
 				return true;
