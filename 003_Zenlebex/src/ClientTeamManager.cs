@@ -274,7 +274,7 @@ public class ClientTeamManager<TComponent, TCharacter> : Character where TCompon
         {
             // Moves leadership to the next living hero, wrapping from slot 2 to 0 through the
             // LeaderIndex setter.
-            while (ClientPlayers[LeaderIndex].IsDead == true)
+            while (ClientPlayers[LeaderIndex] == null || ClientPlayers[LeaderIndex].IsDead == true)
             {
                 LeaderIndex++;
             }
@@ -424,6 +424,7 @@ public class ClientTeamManager<TComponent, TCharacter> : Character where TCompon
                 {
                     // 移動時間已超過，清除並攻擊
                     _delayParam.Reset(TimeToWait);
+                    _delayParam.TargetID = mob.ID;
                 }
                 else
                 {
@@ -581,7 +582,7 @@ public class ClientTeamManager<TComponent, TCharacter> : Character where TCompon
 
         // Runs after the slot-0 pairs, so a result here replaces the destination already given to
         // hero 2.
-        if (ClientPlayers[1] != null && ClientPlayers[2] != null && ClientPlayers[1].Target == ClientPlayers[2].Target)
+        if (ClientPlayers[1] != null && ClientPlayers[2] != null && ClientPlayers[1].Target == ClientPlayers[2].Target && ClientPlayers[1].Target is Mob)
         {
             if (ClientPlayers[1].Target is Mob)
             {

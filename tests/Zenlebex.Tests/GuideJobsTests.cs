@@ -90,7 +90,7 @@ namespace Zenlebex.Tests
                 Assert.Equal((int)player.MaxHP, (int)player.HP);
                 run.Do("type " + Menu + "CameraInput 1", "click " + Menu + "SetCameraButtonGameObject");
                 Assert.Equal(1, (int)((dynamic)run.Get("GameNetwork", "LocalPlayerComponent")).GetComponent("CameraController").CameraSetNum);
-                run.Do("click " + Menu + "NextGameButtonGameObject", "frames 300");
+                run.Do("click " + Menu + "NextGameButtonGameObject", "frames 60");
                 Assert.Equal("Stage02", run.Get("UnityEngine.Application", "loadedLevelName"));
                 Assert.Empty((System.Collections.IList)run.Get("UnityEngine.EngineLoop", "Exceptions"));
                 Assert.Contains("PVEResult_Panel", run.Do("click " + Menu + "EndGameButtonGameObject", "frames 200"));

@@ -45,6 +45,13 @@ namespace Zenlebex.Tests
 
         static int Mobs(GameRun run) { return (int)run.Get("SpawnManager", "CountMobs"); }
 
+        /// <summary>The mobs on the field, by ID.</summary>
+        static System.Collections.IDictionary SpawnedMobs(GameRun run)
+        {
+            var field = run.Type("SpawnManager").GetField("SpawnMobs", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+            return (System.Collections.IDictionary)field.GetValue(run.Get("SpawnManager", "Instance"));
+        }
+
         /// <summary>From the stage list into the battle of the entry (Stage, Stage001, ...), without a partner.</summary>
         static string Battle(GameRun run, string entry)
         {
@@ -153,13 +160,14 @@ namespace Zenlebex.Tests
                 run.Do("tap Mob/60000001");
                 dynamic tapped = ((dynamic)run.Call("UnityEngine.GameObject", "Find", "Mob/60000001")).GetComponent("MobComponent").Mob;
                 Assert.Same(tapped, ((dynamic)run.Get("GameNetwork", "PVETeam")).TeamTarget);
-                int most = 2;
-                for (int i = 0; i < 300 && Mobs(run) > 0; i++)
+                // The second wave's mob comes 2 s in; all three must fall.
+                var seen = new System.Collections.Generic.HashSet<uint>();
+                for (int i = 0; i < 300 && (seen.Count < 3 || Mobs(run) > 0); i++)
                 {
+                    foreach (uint id in SpawnedMobs(run).Keys) seen.Add(id);
                     run.Do("frames 10");
-                    most = System.Math.Max(most, Mobs(run));
                 }
-                Assert.Equal(3, most);
+                Assert.Equal(3, seen.Count);
                 Assert.Equal(0, Mobs(run));
                 // The goal opens when the waves are gone: a tap walks the team there, on to the boss.
                 run.Do("tap Default/Goal Point", "frames 90");
@@ -189,6 +197,13 @@ namespace Zenlebex.Tests
             {
                 StageList(run, 2);
                 Battle(run, "Stage002");
+                // A boss the team cannot beat, so that it falls.
+                Assert.Equal(1, Mobs(run));
+                foreach (dynamic boss in SpawnedMobs(run).Values)
+                {
+                    boss.Mob.BaseMaxHP = 100000;
+                    boss.Mob.HP = 100000;
+                }
                 string s = Until(run, Revive);
                 Assert.Contains(Revive + "MallPoint_Label: 100", s);
                 Assert.Contains(Revive + "NeedMallPoint_Label: 5", s);
