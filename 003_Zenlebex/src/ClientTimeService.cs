@@ -87,7 +87,8 @@ public class ClientTimeService : TimeService
     this.OnServerTimeResetDelegate();
     // One-shot callbacks are cleared after each answer, while OnServerTimeResetDelegate stays
     // subscribed.
-    this._onServerTimeReset();
+    Action pending = this._onServerTimeReset;
     this._onServerTimeReset = () => { };
+    pending();
   }
 }
