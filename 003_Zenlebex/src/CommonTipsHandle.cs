@@ -141,7 +141,7 @@ public class CommonTipsHandle : MonoBehaviour
             // Suit_Buffs is keyed by the number of pieces worn, starting at 2. With three entries
             // keyed 2, 3 and 4, they land in slots 0 to 2. A gap in the keys leaves a slot null,
             // and SetInfoToBottomLabel then hides that label.
-            for (int i = 2; i < attribute.Suit_Buffs.Count + 2; i++)
+            for (int i = 2; i < bottomInfos.Length + 2; i++)
             {
                 if (attribute.Suit_Buffs.ContainsKey(i))
                 {
