@@ -36,14 +36,14 @@ public class DestructibleComponent : BaseActorComponent
 
     private void OnObjectChanged(DestructibleObject oldObject, DestructibleObject newObject)
     {
-        // Actor is switched to the new object before unsubscribing, so the -= below detach from
-        // the new object, not the old one; a null new object makes Actor null here.
+        // Actor is switched to the new object first, so the old object's handlers are removed
+        // through oldObject; Actor is null here when the new object is null.
         Actor = newObject;
         if (oldObject != null)
         {
             ResourceManager.Despawn(PoolType.Mob, _renderObj);
-            Actor.OnHitHandler -= OnHit;
-            Actor.DeathHandler -= OnDeath;
+            oldObject.OnHitHandler -= OnHit;
+            oldObject.DeathHandler -= OnDeath;
         }
         if (newObject != null)
         {
