@@ -105,6 +105,9 @@ public class EndCameraControllAction : BaseAction
     {
         if (_isProcessing)
         {
+            EventSystem.RemoveUpdateCallbacks(Update);
+            _isProcessing = false;
+
             // Open camera controller
             CameraController cameraController = GameNetwork.PVETeam.TeamController.gameObject.GetComponent<CameraController>();
             if (cameraController != null)
