@@ -114,6 +114,7 @@ public class FocusUIAction : BaseAction
                 // once the element can be found.
                 _isUpdateDo = true;
                 _timeFlow = _timeRange;
+                UpdateManager.Instance.OnUpdateEvent -= Update;
                 UpdateManager.Instance.OnUpdateEvent += Update;
                 return;
             }
@@ -182,6 +183,7 @@ public class FocusUIAction : BaseAction
             _isFocused = false;
         }
 
+        UpdateManager.Instance.OnUpdateEvent -= Update;
         IsFinish = false;
     }
 
@@ -196,6 +198,7 @@ public class FocusUIAction : BaseAction
             _isFocused = false;
         }
 
+        UpdateManager.Instance.OnUpdateEvent -= Update;
         base.Remove();
     }
 
