@@ -248,7 +248,7 @@ public class FriendManager
             UnityEngine.PlayerPrefs.SetString(data.FriendID.ToString() + data.CharData.CharTypeID.ToString(), CurrentTime.Ticks.ToString());
 
             //清除原本的時間並重新加入
-            int index = _instance._npcFriendList.IndexOf(data);
+            int index = _instance._npcFriendList.FindIndex(x => x.FriendID == data.FriendID && x.CharData.CharTypeID == data.CharData.CharTypeID);
             // FriendInfoData is copied by value (indexing into the list as a value), so the
             // updated copy has to be written back at its index.
             data.LastAssistTime = CurrentTime;
