@@ -444,10 +444,9 @@ public class GachaMallHandle : MonoBehaviour
                     {
                         if(attributeData.OnSellRate != PlayerPrefs.GetFloat(string.Format("{0}_{1}", attributeData.ItemMallID, attributeData.ItemName)))
                         {
-                            // Assumes the category lies within 101..105; any other value goes past
-                            // the hint array.
+                            // A category outside 101..105 has no hint and is skipped.
                             int index = key - _mallTypeIndex;
-                            if(!MallsTabHint[index].activeSelf)
+                            if(index >= 0 && index < MallsTabHint.Length && !MallsTabHint[index].activeSelf)
                             {
                                 MallsTabHint[index].SetActive(true);
                             }
@@ -458,7 +457,8 @@ public class GachaMallHandle : MonoBehaviour
                     {
                         if(!_isFindSpecifyProduct)
                         {
-                            if (attributeData.ItemTypeID == _specifyProductItemID || attributeData.ItemMallID == _specifyProductMallID)
+                            if ((attributeData.ItemTypeID == _specifyProductItemID || attributeData.ItemMallID == _specifyProductMallID)
+                                && key - _mallTypeIndex >= 0 && key - _mallTypeIndex < MallsTabButton.Length)
                             {
                                 // The first match wins; its list position becomes the scroll
                                 // target and its tab becomes the tab to open.
