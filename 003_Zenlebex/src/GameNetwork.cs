@@ -730,6 +730,13 @@ public static class GameNetwork
     static void ChangeConnectStatus(ConnectStatus status)
     {
         _ConnectionStatus = status;
+
+        if (status == ConnectStatus.InLobby || status == ConnectStatus.PVE || status == ConnectStatus.PVP ||
+            status == ConnectStatus.Challenge || status == ConnectStatus.WordBoss)
+        {
+            return;
+        }
+
         // 遊戲進入任何動作中，將連線等待視窗開啟來等待Server回應。
         UIManager.Instance.SetPanelVisible(UIManager.UIPanelType.Connecting_Panel, true);
 
