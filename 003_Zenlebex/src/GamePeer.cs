@@ -189,7 +189,7 @@ public class GamePeer : SyncPhotonPeerBase<GamePeer>
 			return;
 		}
 
-		_tryingAuthSession = false;
+		_tryingAuthSession = true;
 		_tryAuthSessionCallback = callback;
 
 		var request = new AuthSessionRequestContract((byte)OpCode.AuthSession);
@@ -202,12 +202,14 @@ public class GamePeer : SyncPhotonPeerBase<GamePeer>
 		if (!this.Peer.OpCustom(request.ConverToRequest(), true, 1, true))
 		{
 			CommonLogger.Debug("[GamePeer.SendAuthSessionRequest] OpCustom failed!");
+			_tryingAuthSession = false;
+			_tryAuthSessionCallback = null;
 			if (callback != null)
 				callback(false, 0);
 			return;
 		}
 
-		_tryingAuthSession = false;
+		_tryingAuthSession = true;
 		_tryAuthSessionCallback = callback;
 	}
 	#endregion
