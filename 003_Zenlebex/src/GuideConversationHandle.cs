@@ -32,6 +32,8 @@ public class GuideConversationHandle : MonoBehaviour
 
     private int _currentIndex = 0;
 
+    private bool _isEnding = false;
+
     void Awake()
     {
         // GuideNPC asks this handle for anchor positions through a static event, so it must be
@@ -40,6 +42,12 @@ public class GuideConversationHandle : MonoBehaviour
         UIEventListener.Get(NextStepButtonGameObject).onClick += NextStepButtonOnClick;
         gameObject.transform.localPosition = new Vector3(0f, 25f, 0f);
         ConversationLabel.supportEncoding = true;
+    }
+
+    void OnDisable()
+    {
+        // Coroutines stop when disabled, so the next press may start the ending again.
+        _isEnding = false;
     }
 
     void OnDestroy()
@@ -68,7 +76,11 @@ public class GuideConversationHandle : MonoBehaviour
         {
             // After the last line, the end is delayed until the NPC stops tweening, then state
             // resets for the next conversation.
-            StartCoroutine(CheckEndConversation());
+            if (!_isEnding)
+            {
+                _isEnding = true;
+                StartCoroutine(CheckEndConversation());
+            }
         }
     }
 
@@ -83,6 +95,7 @@ public class GuideConversationHandle : MonoBehaviour
         }
         ConversationLabel.text = string.Empty;
         _currentIndex = 0;
+        _isEnding = false;
         EventCenter.InvokeConversationEndEvent();
     }
 
