@@ -156,13 +156,12 @@ public partial class ICStageSelect : MonoBehaviour
 
     private void ResetRecordButtonOnClick(GameObject gameObject)
     {
-        // Row i matches ICStageList[i], because rows are created and reused by the same index in
-        // RefreshStageDataList.
+        // Each row keeps the ICStageList index it was last filled from in RefreshStageDataList.
         for (int i = 0; i < _stageObjectDataList.Count; i++)
         {
             if (gameObject == _stageObjectDataList[i].ResetRecordGameObject)
             {
-                Server.Agent.ReqResetInfChl(UICommon.Instance.ICStageList[i].LevelIndex);
+                Server.Agent.ReqResetInfChl(UICommon.Instance.ICStageList[_stageObjectDataList[i].StageIndex].LevelIndex);
 
                 break;
             }
@@ -193,12 +192,12 @@ public partial class ICStageSelect : MonoBehaviour
 
                 for (int j = 0; j < _icLevelInfoDataArr.Length; j++)
                 {
-                    if (_icLevelInfoDataArr[j].LevelID == UICommon.Instance.ICStageList[i].LevelIndex)
+                    if (_icLevelInfoDataArr[j].LevelID == UICommon.Instance.ICStageList[_stageObjectDataList[i].StageIndex].LevelIndex)
                     {
                         UICommon.Instance.NowChallengeLevelLastWave = _icLevelInfoDataArr[j].Wave;
                         // Shown wave counts on across stages, 15 per list position: at index 2
                         // with wave 4 the shown wave is 2 * 15 + 4 = 34.
-                        UICommon.Instance.NowDisplayChallengeLevelLastWave = i * 15 + _icLevelInfoDataArr[j].Wave;
+                        UICommon.Instance.NowDisplayChallengeLevelLastWave = _stageObjectDataList[i].StageIndex * 15 + _icLevelInfoDataArr[j].Wave;
 
                         break;
                     }
@@ -206,7 +205,7 @@ public partial class ICStageSelect : MonoBehaviour
 
                 // The prepare screen is opened first, then given the chosen stage.
                 UIManager.Instance.OpenUI(UIManager.SystemUIType.StagePrepare, true);
-                InfPrepareController.OpenInfPrepareUI(UICommon.Instance.ICStageList[i]);
+                InfPrepareController.OpenInfPrepareUI(UICommon.Instance.ICStageList[_stageObjectDataList[i].StageIndex]);
 
                 break;
             }
@@ -246,6 +245,7 @@ public partial class ICStageSelect : MonoBehaviour
     {
         _rewardList.Clear();
         int i;
+        int rowCount = 0;
         LevelModeAttributeData levelModeData;
         StageObjectData stageObjectData = default(StageObjectData);
         InfChlLevelInfoData infChlLevelInfoData = default(InfChlLevelInfoData);
@@ -265,17 +265,16 @@ public partial class ICStageSelect : MonoBehaviour
                 }
             }
 
-            // A stage missing from the playable list is skipped, but i still counts it in the
-            // height and reuse below.
+            // A stage missing from the playable list is skipped and gets no row.
             if (!isPlay)
                 continue;
 
-            // Rows are stored by stage index, so a new row is built only when the list has no
-            // entry at this index yet.
-            if (i >= _stageObjectDataList.Count)
+            // Rows are stored in order of playable stages, so a new row is built only when the
+            // list has no entry for this row yet.
+            if (rowCount >= _stageObjectDataList.Count)
             {
                 // create new stage object
-                if (i == 0)
+                if (rowCount == 0)
                 {
                     // The first row reuses the hidden template itself instead of cloning it.
                     stageObjectData.MainGameObject = StageDataElement;
@@ -319,8 +318,8 @@ public partial class ICStageSelect : MonoBehaviour
                     UIEventListener.Get(stageObjectData.RewardItemCardHandle[j].OnClickCollider).onClick += RewardOnClick;
                 }
 
-                // StageObjectData is a struct, so the list holds a copy. All fields must be set
-                // before this point.
+                // StageObjectData is a struct, so the list holds a copy; the filled row is written
+                // back at the end of the loop.
                 _stageObjectDataList.Add(stageObjectData);
 
                 UIEventListener.Get(stageObjectData.ResetRecordGameObject).onClick += ResetRecordButtonOnClick;
@@ -328,7 +327,7 @@ public partial class ICStageSelect : MonoBehaviour
             }
             else
             {
-                stageObjectData = _stageObjectDataList[i];
+                stageObjectData = _stageObjectDataList[rowCount];
             }
 
             // get latest data
@@ -437,18 +436,21 @@ public partial class ICStageSelect : MonoBehaviour
             }
 
             stageObjectData.MainGameObject.SetActive(true);
+            stageObjectData.StageIndex = i;
+            _stageObjectDataList[rowCount] = stageObjectData;
+            rowCount++;
         }
 
         // set the draggable area
-        StageListDragAreaWidget.height = (int)Mathf.Ceil(i * StageListDragAreaGrid.cellHeight);
+        StageListDragAreaWidget.height = (int)Mathf.Ceil(rowCount * StageListDragAreaGrid.cellHeight);
         if (StageListDragAreaWidget.height < _originalStageListDragAreaHeight)
         {
             StageListDragAreaWidget.height = _originalStageListDragAreaHeight;
         }
 
 
-        // i carries on from the stage count, so this hides every row past the current stage list.
-        for (; i < _stageObjectDataList.Count; i++)
+        // i starts from the row count, so this hides every row past the current playable stages.
+        for (i = rowCount; i < _stageObjectDataList.Count; i++)
         {
             _stageObjectDataList[i].MainGameObject.SetActive(false);
         }
@@ -524,6 +526,7 @@ public partial class ICStageSelect : MonoBehaviour
         public string[] RewardItemCardTips;
         public GameObject ResetRecordGameObject;
         public GameObject ChallengeGameObject;
+        public int StageIndex;
     }
 
 
