@@ -72,6 +72,7 @@ public class InGameTopLeftHandle : MonoBehaviour
         // Per-frame refresh comes from UIManager's event rather than Update, so it must be
         // unsubscribed in OnDestroy or the handler outlives this object.
         UIManager.UpdateEvent += Updating;
+        GameNetwork.LocalPlayer.OnCharacterChanged += CharacterChanged;
     }
 
     private void OnDestroy()
