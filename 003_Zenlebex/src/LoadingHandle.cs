@@ -124,8 +124,8 @@ public class LoadingHandle : MonoBehaviour {
 		 fMaxRate = fWidRate;	   
 	   }
 		
-	    // rootUI is dereferenced here even though the lines above allow for it being null.
-	    rootUI.transform.localScale = new Vector3(fMinRate , fMinRate , fMinRate );
+	    // The root transform is scaled whether or not it carries a UIRoot.
+	    transform.root.localScale = new Vector3(fMinRate , fMinRate , fMinRate );
 		
 	}
 
