@@ -116,6 +116,7 @@ public class LoadingManager
     /// </summary>
     public static Texture GetNewLoadingTexture()
     {
+        Instance._isTimeOut = false;
         Instance._loadingTimer.ResetTimer(Timer.TimerType.Reciprocal, LoadingPicDelayTime, OnTimeOut, new object[0]);
 
         if (!string.IsNullOrEmpty(_currentPicName))
