@@ -1948,7 +1948,11 @@ public class LobbyAgent : LobbyAgentBase<GamePeer, LobbyView>
         // A PvP info reply that arrives with nothing waiting in the queue is dropped. Each reply
         // removes exactly one waiting callback.
         if(OnGetPvPInfos.Count > 0)
-            OnGetPvPInfos.Dequeue()(pvpInfo, charInfo);
+        {
+            Action<PvPInfoData, CharInfoData[]> pvpInfoCallback = OnGetPvPInfos.Dequeue();
+            if (pvpInfoCallback != null)
+                pvpInfoCallback(pvpInfo, charInfo);
+        }
     }
 
     /// <summary>
@@ -2071,13 +2075,11 @@ public class LobbyAgent : LobbyAgentBase<GamePeer, LobbyView>
     /// </summary>
     public void ReqPvPInfo(UInt64 memberID, Action<PvPInfoData, CharInfoData[]> callback)
     {
-        // The callback is queued before readiness is known, and replies are matched to callbacks
-        // strictly in order (first in, first out). If GetReady fails, the entry stays in the
-        // queue, and the next PvP info reply is handed to it.
-        OnGetPvPInfos.Enqueue(callback);
-
+        // The callback is queued only once the server is ready, and replies are matched to
+        // callbacks strictly in order (first in, first out). If GetReady fails, nothing is queued.
         Singleton<Server>.Instance.GetReady(() =>
                 {
+                    OnGetPvPInfos.Enqueue(callback);
                     SendRPCReqPvPInfo(memberID);
                 }, (reason) =>
                 {
