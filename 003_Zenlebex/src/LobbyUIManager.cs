@@ -774,6 +774,7 @@ public class LobbyUIManager : MonoBehaviour
 	private void OnDestroy()
 	{
         awakeStatus = false;
+        Server.Agent.OnResSyncProperty -= OnReceiveSyncProperty;
 	}
 
     /// <summary>
