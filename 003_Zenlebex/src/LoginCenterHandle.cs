@@ -138,13 +138,13 @@ public class LoginCenterHandle : MonoBehaviour {
         _websiteIcon = GameObject.Find("OfficialWebsite_Panel(Clone)001");
           
         var words = ForbiddenWordAttributeData.GetWords();
-        if (words != null)
+        if (words != null && words.Count > 0)
         {
             string full = string.Empty;
             string sp = string.Empty;
             for (int i = 0; i < words.Count; i++)
             {
-                full += sp + words[i];
+                full += sp + Regex.Escape(words[i]);
                 sp = "|";
             }
             _pattern = new Regex(full, RegexOptions.IgnoreCase);
@@ -354,7 +354,7 @@ public class LoginCenterHandle : MonoBehaviour {
             return;
         }
 
-        if (_pattern.IsMatch(BDAccount.value))
+        if (_pattern != null && _pattern.IsMatch(BDAccount.value))
         {
             UIUtil.ShowConfirmBox( UIUtil.GetUILocalizeMsg( 111u ) );
             BDAccount.value = string.Empty;
@@ -385,7 +385,7 @@ public class LoginCenterHandle : MonoBehaviour {
             return;
         }
 
-        if (_pattern.IsMatch(AccountInput.value))
+        if (_pattern != null && _pattern.IsMatch(AccountInput.value))
         {
             UIUtil.ShowConfirmBox( UIUtil.GetUILocalizeMsg( 111u ) );
             AccountInput.value = _defaultRandomNickName;
