@@ -288,7 +288,7 @@ public class LoginPeer : SyncPhotonPeerBase<LoginPeer>
             return;
         }
 
-        _tryingLogin = false;
+        _tryingLogin = true;
         _tryLoginCallback = callback;
     }
     #endregion
