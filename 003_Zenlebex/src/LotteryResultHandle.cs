@@ -26,6 +26,8 @@ public class LotteryResultHandle : MonoBehaviour
     
     private int _eggObjectIndex;
 
+    private int _eggCount;
+
     //暫時器
     private static float _cutsceneDelta = 0.5f;
     /// <summary>
@@ -66,6 +68,8 @@ public class LotteryResultHandle : MonoBehaviour
 	    {
 	        _cutSceneTweener = gameObject.GetComponentsInChildren<UITweener>(true);
 	    }
+
+	    _eggCount = Mathf.Min(eggList.Count, EggObjectList.Count);
 
 		// One egg uses the single-card group. Any other count uses the grid, so the list should
 		// not contain more entries than EggObjectList has cards.
@@ -121,7 +125,7 @@ public class LotteryResultHandle : MonoBehaviour
 
     public void RecursivePlay()
     {
-        if(_eggObjectIndex < EggObjectList.Count)
+        if(_eggObjectIndex < _eggCount)
         {
             EggObjectList[_eggObjectIndex].Play();
             _eggObjectIndex++;
@@ -160,10 +164,10 @@ public class LotteryResultHandle : MonoBehaviour
 	/// </summary>
 	void TouchAreaOnClick(GameObject go)
 	{
-		if(!EggObjectList[EggObjectList.Count -1].IsPlayed)
+		if(_eggCount > 0 && !EggObjectList[_eggCount -1].IsPlayed)
 		{
 			IsClick = true;
-			for(int i = 0; i < EggObjectList.Count; i++)
+			for(int i = 0; i < _eggCount; i++)
 			{
                 EggObjectList[i].IconCardCutscene.onFinished.Clear();
 				EggObjectList[i].Play();
@@ -198,7 +202,7 @@ public class LotteryResultHandle : MonoBehaviour
 
     static void OnTimeOut(object[] objs)
     {
-        if (Instance._eggObjectIndex >= Instance.EggObjectList.Count)
+        if (Instance._eggObjectIndex >= Instance._eggCount)
         {
             Instance._cutsceneTimer.StopTimer();
         }
