@@ -31,7 +31,7 @@ public class MaskAction : BaseAction
             switch (attribute.Name)
             {
                 case "Transparency":
-                    _maskColor = new Color(0.0f, 0.0f, 0.0f, float.Parse(attribute.Value));
+                    _maskColor = new Color(0.0f, 0.0f, 0.0f, float.Parse(attribute.Value, System.Globalization.CultureInfo.InvariantCulture));
                     break;
                 case "IsEnable":
                     _isEnable = bool.Parse(attribute.Value);
