@@ -142,13 +142,13 @@ public class MobComponent : CharacterComponent
                     {
                         CommonLogger.Error("Cannot found function attribute data!!");
                     }
-                    if (GameNetwork.BePveExpBonus)
+                    if (GameNetwork.BePveExpBonus && fDatas[1] != null)
                     {
                         // Bonus is stored in units of 1/10000, so 2500 gives a 1.25 multiplier.
                         expBonus = 1 + fDatas[1].LevelExpBonus / 10000d;
                         CommonLogger.Debug("expBonus = " + expBonus);
                     }
-                    if (GameNetwork.BePveGoldBonus)
+                    if (GameNetwork.BePveGoldBonus && fDatas[0] != null)
                     {
                         moneyBonus = 1 + fDatas[0].LevelGoldBonus / 10000d;
                         CommonLogger.Debug("moneyBonus = " + moneyBonus);
