@@ -560,9 +560,10 @@ public class PVEResultHandle : MonoBehaviour
                     }
                     else
                     {
-                        // A reward ID found in neither table stops the whole method. The rows
-                        // after it, the drag-area size and the list activation are then skipped.
-                        return;
+                        // A reward ID found in neither table hides its row, and the rows after it
+                        // are still filled.
+                        data.MainGameObject.SetActive(false);
+                        continue;
                     }
                 }
 
