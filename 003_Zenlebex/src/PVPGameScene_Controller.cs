@@ -57,11 +57,11 @@ public class PVPGameScene_Controller : BaseSceneController
             if (spawnPoint.Camp == CampType.Camp2)
             {
                 localPlayerCount++;
-                // A local player is matched to a spawn point by its raw index; if an enemy point
-                // comes earlier, the local index is shifted by that point.
-                if (i < StageManager.Instance.PVPLocalPlayers.Length)
+                // A local player is matched to a spawn point by the count of local-camp points
+                // seen so far, so enemy points before it do not shift the local index.
+                if (localPlayerCount - 1 < StageManager.Instance.PVPLocalPlayers.Length)
                 {
-                    pvpPlayer = StageManager.Instance.PVPLocalPlayers[i];
+                    pvpPlayer = StageManager.Instance.PVPLocalPlayers[localPlayerCount - 1];
                     pvpPlayer.IsEnemy = false;
                     pvpPlayer.Camp = (int)spawnPoint.Camp;
                 }
