@@ -215,7 +215,7 @@ public class PlayerComponent : CharacterComponent
 
         if (player == null)
         {
-            if (oldPlayer != null)
+            if (oldPlayer != null && oldPlayer.PlayerCharacters.ContainsKey(oldPlayer.CurrentCharacterID))
                 oldPlayer.PlayerCharacters[oldPlayer.CurrentCharacterID].OnCharacterLevelChanged -= OnCurrentCharacterLevelChanged;
 
             CurrentPCObject = null;
@@ -314,11 +314,14 @@ public class PlayerComponent : CharacterComponent
             {
                 Player.PlayerCharacters[newCharID].OnCharacterLevelChanged += OnCurrentCharacterLevelChanged;
             }
-            pcObject = PlayerCharacterObjects[newCharID];
+            PlayerCharacterObjects.TryGetValue(newCharID, out pcObject);
             ModelScale = Player.Scale;
 
-            SetRenderObj(pcObject);
-            OnHitFlashEffect.ClearMaterial();
+            if (pcObject != null)
+            {
+                SetRenderObj(pcObject);
+                OnHitFlashEffect.ClearMaterial();
+            }
         }
         CurrentPCObject = pcObject;
 
