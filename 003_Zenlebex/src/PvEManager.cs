@@ -450,6 +450,10 @@ public class PvEManager
 
     private void OnEnterGame(bool isEnterGamddeSuccess)
     {
+        if (!isEnterGamddeSuccess)
+        {
+            return;
+        }
         // The random buff's ID is passed only when that slot is active; otherwise 0 is passed.
         if (_buffStatus[(int)PVEBuff.RandomBuff])
         {
