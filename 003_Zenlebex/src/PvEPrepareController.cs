@@ -100,7 +100,8 @@ public class PvePrepareController
         TeamMemberHandle.Instance.TeamTabOnClick = Instance.TeamTabOnClick;
         TeamMemberHandle.Instance.OpenTeamMemberUI(GameNetwork.LocalPlayer.CurrentTroopIndex);
         TeamMemberHandle.Instance.SetFunctionType(_functionTitleLocalizeIndex);
-        TeamMemberHandle.Instance.SetStageLevel(LevelModeAttributeData.GetLevelModeAttribute(PvEManager.CurrentChallengeStage).LevelProgress);
+        if (data != null)
+            TeamMemberHandle.Instance.SetStageLevel(data.LevelProgress);
     }
 
     void Start()
