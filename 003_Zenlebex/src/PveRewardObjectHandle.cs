@@ -41,8 +41,8 @@ public class PveRewardObjectHandle : UILoopScrollItem
     }
 
     /// <summary>
-    /// When no data is found, or for an unhandled type, the name and comment keep the values of the
-    /// previous reward shown by this pooled entry.
+    /// When no data is found, the name and comment keep the values of the previous reward shown by
+    /// this pooled entry; for an unhandled type they are cleared.
     /// </summary>
     void SetData(LootAttributeData data)
     {
@@ -96,6 +96,8 @@ public class PveRewardObjectHandle : UILoopScrollItem
             case ItemType.BuffItem:
             case ItemType.Egg:
             default:
+                _rewardName = string.Empty;
+                _rewardComment = string.Empty;
                 CommonLogger.Warn("[SimpleIconCardHandle.SetData] undefined itemType");
                 break;
         }
