@@ -220,6 +220,7 @@ public class RankBoardHandle : MonoBehaviour
         PlayRoundTypeButton.enabled = false;
         PVPScoreTypeButton.enabled = false;
         WorldBossType.enabled = false;
+        _sortTypeButtonObejct = null;
     }
 
     void OnDestroy()
