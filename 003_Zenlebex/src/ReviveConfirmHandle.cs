@@ -95,12 +95,16 @@ public class ReviveConfirmHandle : MonoBehaviour
 	{
 		UIManager.Instance.SetPanelVisible(UIManager.UIPanelType.InGame_PVEResurrection, false);
 		// The panel hides before the server replies. Characters revive only on success, and a
-		// failure leaves the match running with the panel closed.
+		// failure ends the match.
 		Server.LobbyView.Agent.ReqRevival(_needMallPoint, (success) => 
 		{
 			if (success)
 			{
 				GameNetwork.PVETeam.ReviveAllChar();
+			}
+			else
+			{
+				EndGame();
 			}
 		});
 	}
