@@ -84,6 +84,7 @@ public class SimpleCharacterCardHandle : MonoBehaviour
 
     public void SetLevel(int level)
     {
+        LevelValueLabel.gameObject.SetActive(true);
         LevelValueLabel.text = UICommon.Instance.String_Level + level.ToString();
     }
 
