@@ -40,6 +40,7 @@ public class SimpleCharacterInfoHandle : MonoBehaviour
             // characters the values are shown once and not updated.
             if(_playerCharacter != null && GameNetwork.LocalPlayer.PlayerCharacters.ContainsKey(_playerCharacter.CharacterID))
             {
+                GameNetwork.LocalPlayer.PlayerCharacters[_playerCharacter.CharacterID].OnCharacterPropertyChanged -= OnCharPropertyChange;
                 GameNetwork.LocalPlayer.PlayerCharacters[_playerCharacter.CharacterID].OnCharacterPropertyChanged +=OnCharPropertyChange;
             }
         }
@@ -64,6 +65,11 @@ public class SimpleCharacterInfoHandle : MonoBehaviour
     void Start()
     {
         SetValueTitle();
+    }
+
+    void OnDestroy()
+    {
+        PlayerCharacter = null;
     }
 
     public void SetSimpleCharacterInfo(PlayerCharacter playerCharacter)
