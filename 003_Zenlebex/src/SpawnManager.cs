@@ -153,7 +153,7 @@ public class SpawnManager
             }
         }
 
-        // Counts down as each point is visited and again when a delayed spawn fires;
+        // Counts down as each point is spawned at once, or when its delayed spawn fires;
         // OnSpwanPointsFinish runs on reaching zero. With no points the loop never runs, so it is
         // not raised here.
         _spawnPoint = SpawnPoints.Count;
@@ -164,7 +164,9 @@ public class SpawnManager
                 WaitForSpawn(point);
             }
 
-            --_spawnPoint;
+            if (point.DelayTime <= 0f || !point.Active) {
+                --_spawnPoint;
+            }
             if (_spawnPoint <= 0 && OnSpwanPointsFinish != null) {
                 OnSpwanPointsFinish();
             }
@@ -542,6 +544,11 @@ public class SpawnManager
 
         if (tmpSpawnPoint != null) {
             SpawnObject(tmpSpawnPoint);
+        }
+
+        // Only the stage's own mob points are counted; bullet points and later waves are not.
+        if (tmpSpawnPoint == null || !SpawnPoints.ContainsValue(tmpSpawnPoint)) {
+            return;
         }
 
         _spawnPoint--;
