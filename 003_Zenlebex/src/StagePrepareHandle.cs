@@ -85,6 +85,10 @@ public class StagePrepareHandle : MonoBehaviour {
 	private bool[] _buffSelectStatus = new bool[4];
 
 	private UISprite _originalRandomBuffSprite;
+	private UIAtlas _originalRandomBuffAtlas;
+	private string _originalRandomBuffSpriteName;
+	private UIAtlas _originalICRandomBuffAtlas;
+	private string _originalICRandomBuffSpriteName;
 
 	private UIGrid _rewardListGrid;
 
@@ -147,6 +151,10 @@ public class StagePrepareHandle : MonoBehaviour {
 		// This keeps the random-buff slot's starting sprite so OpenStagePrepareUI can put it back
 		// when no random buff is held.
 		_originalRandomBuffSprite = PVEBuffButtonSprites[3];
+		_originalRandomBuffAtlas = PVEBuffButtonSprites[3].atlas;
+		_originalRandomBuffSpriteName = PVEBuffButtonSprites[3].spriteName;
+		_originalICRandomBuffAtlas = ICBuffButtonSprites[3].atlas;
+		_originalICRandomBuffSpriteName = ICBuffButtonSprites[3].spriteName;
 		_rewardListGrid = PVEIconCardListDragAreaWidget.GetComponent<UIGrid>();
 		PVEIconCardListDragAreaWidget.autoResizeBoxCollider = true;
 	}
@@ -274,7 +282,7 @@ public class StagePrepareHandle : MonoBehaviour {
 
 	public void RevFriendList(RecommendPlayerInfoData[] playerArray)
 	{
-		CharInfoData[] test = new CharInfoData[0];
+		CharInfoData[] test = new CharInfoData[playerArray.Length];
 
 		this._friendList.Clear();
 		int length = playerArray.Length;
@@ -869,7 +877,10 @@ public class StagePrepareHandle : MonoBehaviour {
 			// When no random buff was bought, the random-buff sprite slot goes back to the sprite
 			// captured in Awake before any icon swap.
 			PVEBuffButtonSprites[3] = _originalRandomBuffSprite;
-			ICBuffButtonSprites[3] = _originalRandomBuffSprite;
+			PVEBuffButtonSprites[3].atlas = _originalRandomBuffAtlas;
+			PVEBuffButtonSprites[3].spriteName = _originalRandomBuffSpriteName;
+			ICBuffButtonSprites[3].atlas = _originalICRandomBuffAtlas;
+			ICBuffButtonSprites[3].spriteName = _originalICRandomBuffSpriteName;
 			SetBuffSelectStatus(3, false);
 			ShowRefeshRandomBuffButton(false);
 		}
