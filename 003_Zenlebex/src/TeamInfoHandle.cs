@@ -334,7 +334,6 @@ public class TeamInfoHandle : MonoBehaviour
         {
             CommonBagHandle.Instance.RefreshBagList();
         }
-        GameNetwork.DeInit(); 
     }
 
     /// <summary>
