@@ -40,6 +40,10 @@ public class TrailBullet : BaseBullet
 			}
 		}
 
+		CapsuleCollider capsuleCollider = (CapsuleCollider)gameObject.collider;
+		capsuleCollider.height = m_OriginCapsuleHeight;
+		capsuleCollider.center = new Vector3(capsuleCollider.center.x, capsuleCollider.center.y, capsuleCollider.height / 2);
+
 		m_OriginCapsuleHeight = 50;
 	}
 
