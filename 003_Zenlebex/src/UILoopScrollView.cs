@@ -223,6 +223,7 @@ public class UILoopScrollView : MonoBehaviour
         }  
 
         _originalDatas = datas;
+        _isTriggerEndCallBack = false;
 
         #region 每次SetDatas之后需要更改的值
         // Lines rounded up; for example 7 items with 2 per line give 4 lines.
@@ -286,32 +287,32 @@ public class UILoopScrollView : MonoBehaviour
         {
             if (_scrollMovement == UIScrollView.Movement.Vertical)
             {
-                if (targetIndex + _visibleRowNum > _totalObjectNum)
+                if (targetIndex / _maxPerLine + _visibleRowNum > _totalLineNum)
                 {
                     _targetPanel.transform.localPosition = new Vector3(_initPos.x, _initPos.y + (_asbWidgetHeight - _asbPanelHeight));
                     _targetPanel.clipOffset = new Vector2(_initOffset.x, _initOffset.y - (_asbWidgetHeight - _asbPanelHeight));
-                    SetTable(Math.Max(0, _totalObjectNum - (_visibleRowNum + 1)));
+                    SetTable(Math.Max(0, (_totalLineNum - PreCreateLine) * _maxPerLine));
                 }
                 else
                 {
                     _targetPanel.transform.localPosition = _initPos;
                     _targetPanel.clipOffset = _initOffset;
-                    SetTable(targetIndex);
+                    SetTable(targetIndex - targetIndex % _maxPerLine);
                 }
             }
             else
             {
-                if (targetIndex + _visibleColNum > _totalObjectNum)
+                if (targetIndex / _maxPerLine + _visibleColNum > _totalLineNum)
                 {
                     _targetPanel.transform.localPosition = new Vector3(_initPos.x - (_asbWidgetWidth - _asbPanelWidth), _initPos.y, 0f);
                     _targetPanel.clipOffset = new Vector2(_initOffset.x + (_asbWidgetWidth - _asbPanelWidth), _initOffset.y);
-                    SetTable(Math.Max(0, _totalObjectNum - (_visibleColNum + 1)));
+                    SetTable(Math.Max(0, (_totalLineNum - PreCreateLine) * _maxPerLine));
                 }
                 else
                 {
                     _targetPanel.transform.localPosition = _initPos;
                     _targetPanel.clipOffset = _initOffset;
-                    SetTable(targetIndex);
+                    SetTable(targetIndex - targetIndex % _maxPerLine);
                 }
             }
         }
@@ -448,8 +449,8 @@ public class UILoopScrollView : MonoBehaviour
                     {
                         _springPanel.target = new Vector3(_initPos.x, _initPos.y + (_asbWidgetHeight - _asbPanelHeight));
                         _springPanel.enabled = true;
-                        // Each end callback fires once per arrival; it can fire again only after
-                        // the view moves away through a swap in the other direction.
+                        // Each end callback fires once per arrival; it can fire again after new
+                        // data is set or the view moves away through a swap in the other direction.
                         if (OnDragToEnd != null && _isTriggerEndCallBack == false)
                         {
                             OnDragToEnd();

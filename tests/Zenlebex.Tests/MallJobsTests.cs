@@ -93,7 +93,8 @@ namespace Zenlebex.Tests
                 Assert.Contains(Confirm + "ConsumeValueLabel: 100", screen);
                 Assert.Contains(Confirm + "ContentLabel: Not enough Gold. Go to the mall?", run.Do("click " + Confirm + "ConfirmButton"));
                 screen = run.Do("click " + Confirm + "ConfirmButton", "frames 60");
-                Assert.Contains("ShoppingMall_Panel/LoopSV/Grid/MallItem/ItemName: Pass Ticket", screen);
+                Assert.Contains("ShoppingMall_Panel/LoopSV/Grid/MallItem/ItemName: Evolution Stone", screen);
+                Assert.Contains("ShoppingMall_Panel/LoopSV/Grid/MallItem001/ItemName: Pass Ticket", screen);
             }
         }
 
