@@ -459,7 +459,7 @@ public Camera CharCamera {
 		SetPanelVisible(UIManager.UIPanelType.UIPanel_Frontground, false);
 		local_PanelData.UIPanel = UIManager.UIPanelType.Guild_FocusUI;
 		local_PanelData.PanelGameObject = FocusUIPanelGameObject;
-		FrontgroundPanelGameObject.GetComponent<UIPanel>().depth = 10002;
+		FocusUIPanelGameObject.GetComponent<UIPanel>().depth = 10002;
 		_uiPanelMap.Add(UIManager.UIPanelType.Guild_FocusUI, local_PanelData);
 		#endregion
 		// Built and hidden at startup so later visibility calls need no creation.
