@@ -139,7 +139,7 @@ public class UIUtil
 
 	/// <summary>
 	/// Splits at the first delimiter found after each segment start; segments after the first skip
-	/// target.Length characters, which treats the whole target array as the delimiter width.
+	/// the single delimiter character that ended the previous segment.
 	/// </summary>
 	public static string[] CutString(string inputValue, char[] target)
 	{
@@ -152,7 +152,7 @@ public class UIUtil
 		{
 			currentLen = totalLen;
 
-			begIndex = (begIndex == 0) ? 0 : begIndex + target.Length;
+			begIndex = (begIndex == 0) ? 0 : begIndex + 1;
 
 			int cutTarget = inputValue.Substring(begIndex).IndexOfAny(target);
 
@@ -192,12 +192,12 @@ public class UIUtil
 				int cutTarget = target.LastIndexOfAny(rex);
 
 				// A delimiter at index 0 counts as not found, so the window is cut at full length.
-				currentLen = cutTarget > 0 ? cutTarget : currentLen;
-				rtnArray.Add(input.Substring(start == 0 ? start : start + rex.Length, currentLen+1));
+				currentLen = cutTarget > 0 ? cutTarget + 1 : currentLen;
+				rtnArray.Add(input.Substring(start, currentLen));
 			}
 			else
 			{
-				rtnArray.Add(input.Substring(start == 0 ? start : start + rex.Length));
+				rtnArray.Add(input.Substring(start));
 			}
 
 			totalLen -= currentLen;
