@@ -136,14 +136,14 @@ public class UpdateVersion : MonoBehaviour
     }
 
     /// <summary>
-    /// Unity only calls OnDestroy, so this method never runs on its own, and the handlers
-    /// registered in Awake remain attached to the static events.
+    /// Removes the handlers registered in Awake from the static events.
     /// </summary>
-    protected void OnDestory()
+    protected void OnDestroy()
 	{
 		Singleton<Server>.Instance.ShowConnectResultHandler -= ShowConnectResult;
 		Server.LoginPeer.OnReceiveCheckVersion              -= ReceiveCheckVersion;
 		Server.LoginPeer.OnExceptionOnConnect               -= ExceptionOnConnect;
+		Singleton<Server>.Instance.SetConnectStateHandler   -= SetConnectState;
 		VersionManager.ChangeSceneHandler                   -= CloseUI;
 	}
 	#endregion
