@@ -34,7 +34,7 @@ public class UpdateVersionWindow : MonoBehaviour {
 		_confirmBtn.onClick.AddListener(OnClickBtn);
 	}
 
-	protected void OnDestory()
+	protected void OnDestroy()
 	{
 		UpdateVersion.CloseUIHandle -= CloseWindow;
 		_confirmBtn.onClick.RemoveListener(OnClickBtn);
@@ -50,10 +50,11 @@ public class UpdateVersionWindow : MonoBehaviour {
 
 		if(OnClickConfirmHandler != null)
 		{
-			OnClickConfirmHandler();
-			// The handler is cleared after it fires, so each opening of the window invokes it at
+			Action handler = OnClickConfirmHandler;
+			// The handler is cleared before it fires, so each opening of the window invokes it at
 			// most once.
 			OnClickConfirmHandler = null;
+			handler();
 		}
 	}
 
