@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.IO;
 using System.Xml;
 using Zenlebex.Framework;
@@ -91,8 +92,8 @@ namespace Zenlebex.Sqs.Common.AttributeDatas
                         case "Name": data.Name = text; break;
                         case "Comment": data.Comment = text; break;
                         case "Type": data.Type = byte.Parse(text); break;
-                        case "Duration": data.Duration = float.Parse(text); break;
-                        case "Dot": data.Dot = float.Parse(text); break;
+                        case "Duration": data.Duration = float.Parse(text, CultureInfo.InvariantCulture); break;
+                        case "Dot": data.Dot = float.Parse(text, CultureInfo.InvariantCulture); break;
                         case "Purify": data.Purify = int.Parse(text); break;
                         case "Immunity": data.Immunity = byte.Parse(text); break;
                         case "Daze": data.Daze = int.Parse(text) != 0; break;
@@ -107,8 +108,8 @@ namespace Zenlebex.Sqs.Common.AttributeDatas
                         case "CriRatePlus": data.CriRatePlus = int.Parse(text); break;
                         case "CriDmgAdd": data.CriDmgAdd = int.Parse(text); break;
                         case "CriDmgPlus": data.CriDmgPlus = int.Parse(text); break;
-                        case "SPDPlus": data.SPDPlus = float.Parse(text); break;
-                        case "ATKSpeed": data.ATKSpeed = float.Parse(text); break;
+                        case "SPDPlus": data.SPDPlus = float.Parse(text, CultureInfo.InvariantCulture); break;
+                        case "ATKSpeed": data.ATKSpeed = float.Parse(text, CultureInfo.InvariantCulture); break;
                     }
                 }
 

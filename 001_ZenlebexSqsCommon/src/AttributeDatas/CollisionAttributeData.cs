@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.IO;
 using System.Xml;
 using Zenlebex.Framework;
@@ -95,28 +96,28 @@ namespace Zenlebex.Sqs.Common.AttributeDatas
                     }
                     else if (item.Name == "COLLISION_PARAM_1")
                     {
-                        // float.Parse reads the text with the current culture's decimal separator.
-                        tmpData.CollisionParam1 = float.Parse(item.InnerText);
+                        // float.Parse reads the text with the invariant culture's decimal separator.
+                        tmpData.CollisionParam1 = float.Parse(item.InnerText, CultureInfo.InvariantCulture);
                     }
                     else if (item.Name == "COLLISION_PARAM_2")
                     {
-                        tmpData.CollisionParam2 = float.Parse(item.InnerText);
+                        tmpData.CollisionParam2 = float.Parse(item.InnerText, CultureInfo.InvariantCulture);
                     }
                     else if (item.Name == "COLLISION_PARAM_3")
                     {
-                        tmpData.CollisionParam3 = float.Parse(item.InnerText);
+                        tmpData.CollisionParam3 = float.Parse(item.InnerText, CultureInfo.InvariantCulture);
                     }
                     else if (item.Name == "COLLISION_OFFECT_X")
                     {
-                        tmpData.CollisionOffsetX = float.Parse(item.InnerText);
+                        tmpData.CollisionOffsetX = float.Parse(item.InnerText, CultureInfo.InvariantCulture);
                     }
                     else if (item.Name == "COLLISION_OFFECT_Y")
                     {
-                        tmpData.CollisionOffsetY = float.Parse(item.InnerText);
+                        tmpData.CollisionOffsetY = float.Parse(item.InnerText, CultureInfo.InvariantCulture);
                     }
                     else if (item.Name == "COLLISION_OFFECT_Z")
                     {
-                        tmpData.CollisionOffsetZ = float.Parse(item.InnerText);
+                        tmpData.CollisionOffsetZ = float.Parse(item.InnerText, CultureInfo.InvariantCulture);
                     }
                 }
                 // Type 0 is never stored.

@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.IO;
 
 using System.Xml;
@@ -96,11 +97,11 @@ namespace Zenlebex.Sqs.Common.AttributeDatas
 					}
 					else if (subNode.Name == "SkillDistance")
 					{
-						skill.SkillDistance = float.Parse(subNode.InnerText);
+						skill.SkillDistance = float.Parse(subNode.InnerText, CultureInfo.InvariantCulture);
 					}
 					else if (subNode.Name == "CDTime")
 					{
-						skill.CDTime = float.Parse(subNode.InnerText);
+						skill.CDTime = float.Parse(subNode.InnerText, CultureInfo.InvariantCulture);
 					}
 					else if (subNode.Name == "Damage_PType")
 					{
@@ -113,7 +114,7 @@ namespace Zenlebex.Sqs.Common.AttributeDatas
 					}
 					else if (subNode.Name == "GCDTime")
 					{
-						skill.GCDTime = float.Parse(subNode.InnerText);
+						skill.GCDTime = float.Parse(subNode.InnerText, CultureInfo.InvariantCulture);
 					}
 					else if (subNode.Name == "Range_Type")
 					{
