@@ -62,11 +62,11 @@ public class ChatManager
             string leftWord = string.Empty;
             string spaceWord = string.Empty;
 
-            // Joins the words with "|" into one alternation. Each word is regex source, so
-            // metacharacters in a word act as regex syntax.
+            // Joins the words with "|" into one alternation. Each word is escaped, so it matches
+            // as plain text.
             for (int i = 0; i < words.Count; i++)
             {
-                leftWord += spaceWord + words[i];
+                leftWord += spaceWord + Regex.Escape(words[i]);
                 spaceWord = "|";
             }
 
@@ -228,7 +228,8 @@ public class ChatManager
     {
         if (CurrentRoomNum != -1)
         {
-            value = Instance._pattern.Replace(value, "****");
+            if (Instance._pattern != null)
+                value = Instance._pattern.Replace(value, "****");
 
             // 判斷聊天限速
             var now = ClientTimeService.CurrentServerTime - Instance._talkSpeed;
@@ -333,7 +334,8 @@ public class ChatManager
     {
         if (CurrentRoomNum != -1)
         {
-            msg = Instance._pattern.Replace(msg, "***");
+            if (Instance._pattern != null)
+                msg = Instance._pattern.Replace(msg, "***");
 
             // 判斷聊天限速
             var now = ClientTimeService.CurrentServerTime - Instance._talkSpeed;
