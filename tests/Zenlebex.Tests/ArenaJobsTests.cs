@@ -186,6 +186,9 @@ namespace Zenlebex.Tests
                 Assert.Contains(Rows + "Row001/NameLabel: Dorian", run.Do("click " + Board + "WinRoundTypeButton", "frames 20"));
                 Assert.Contains(Rows + "Row/NameLabel: Elza", run.Do("click " + Board + "PlayRoundTypeButton", "frames 20"));
                 Assert.Contains(Rows + "Row/InfoValueLabel: 1500", run.Do("click " + Board + "BattlePointTypeButton", "frames 20"));
+                // Reopened, the board sorts by score again, and the sort chosen before works once more.
+                run.Do("click " + Board + "CloseButton", "click " + Main + "RankBillboardButtonGameObject", "frames 20");
+                Assert.Contains(Rows + "Row/InfoValueLabel: 1500", run.Do("click " + Board + "BattlePointTypeButton", "frames 20"));
                 screen = run.Do("click " + Board + "CloseButton", Back, "click " + Center + "ChallengeStage_Panel/WorldBossButton", "frames 40",
                     "click " + WB + "RankBillboardButton", "frames 20");
                 Assert.Contains(Rows + "Row/InfoValueLabel: 9000", screen);

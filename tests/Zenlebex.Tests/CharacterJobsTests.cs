@@ -226,5 +226,23 @@ namespace Zenlebex.Tests
                 Assert.Equal(20, (int)c.DEF);
             }
         }
+
+        [Fact]
+        public void ABenchedCharacterRecoversTwoPercentATickUpToItsFullHP()
+        {
+            using (var run = new GameRun())
+            {
+                run.GuestLogin("Alice");
+                dynamic c = run.Call("CharacterManager", "GetLocalPlayerCharacter", 1UL);
+                c.HPEnhancedCon = 0;
+                c.HPEnhancedPer = 0;
+                c.BaseMaxHP = 1000;
+                c.HP = 960;
+                c.Recover();
+                Assert.Equal(980, (int)c.HP);
+                c.Recover();
+                Assert.Equal(1000, (int)c.HP);
+            }
+        }
     }
 }

@@ -45,6 +45,17 @@ namespace Zenlebex.Tests
 
         static int Mobs(GameRun run) { return (int)run.Get("SpawnManager", "CountMobs"); }
 
+        /// <summary>Gives the second stage's boss more HP than the team can take, so that the team falls.</summary>
+        static void UnbeatableBoss(GameRun run)
+        {
+            Assert.Equal(1, Mobs(run));
+            foreach (dynamic boss in SpawnedMobs(run).Values)
+            {
+                boss.Mob.BaseMaxHP = 100000;
+                boss.Mob.HP = 100000;
+            }
+        }
+
         /// <summary>The mobs on the field, by ID.</summary>
         static System.Collections.IDictionary SpawnedMobs(GameRun run)
         {
@@ -197,13 +208,7 @@ namespace Zenlebex.Tests
             {
                 StageList(run, 2);
                 Battle(run, "Stage002");
-                // A boss the team cannot beat, so that it falls.
-                Assert.Equal(1, Mobs(run));
-                foreach (dynamic boss in SpawnedMobs(run).Values)
-                {
-                    boss.Mob.BaseMaxHP = 100000;
-                    boss.Mob.HP = 100000;
-                }
+                UnbeatableBoss(run);
                 string s = Until(run, Revive);
                 Assert.Contains(Revive + "MallPoint_Label: 100", s);
                 Assert.Contains(Revive + "NeedMallPoint_Label: 5", s);
@@ -217,6 +222,37 @@ namespace Zenlebex.Tests
                 Assert.Contains(Result + "MedalSprite: Pic_Medal_Failure", s);
                 Assert.DoesNotContain(Result + "NextButtonGameObject", s);
                 Assert.False(Record(run).Levels.ContainsKey(3));
+            }
+        }
+
+        [Fact]
+        public void ARevivalTheServerRefusesEndsTheStageFailed()
+        {
+            using (var run = new GameRun())
+            {
+                StageList(run, 2);
+                Battle(run, "Stage002");
+                UnbeatableBoss(run);
+                Until(run, Revive);
+                // The gems were spent elsewhere; the panel still shows the 100 it last heard of.
+                Record(run).MallPoint = 0UL;
+                string s = run.Do("click " + Revive + "ConfirmSuccess_JellyButton", "frames 30");
+                Assert.Contains(Result + "MedalSprite: Pic_Medal_Failure", s);
+                Assert.False(Record(run).Levels.ContainsKey(3));
+            }
+        }
+
+        [Fact]
+        public void AFullTeamBeatsTheBossOfTheSecondStage()
+        {
+            using (var run = new GameRun())
+            {
+                StageList(run, 2);
+                Battle(run, "Stage002");
+                string s = Until(run, "PVEDrawingBox_Panel");
+                Assert.DoesNotContain(Revive, s);
+                Assert.Contains(C + "PVEDrawingBox_Panel", s);
+                Assert.Equal(0, Mobs(run));
             }
         }
 
