@@ -282,14 +282,14 @@ public class StagePrepareHandle : MonoBehaviour {
 
 	public void RevFriendList(RecommendPlayerInfoData[] playerArray)
 	{
-		CharInfoData[] test = new CharInfoData[playerArray.Length];
+		CharInfoData[] charInfos = new CharInfoData[playerArray.Length];
 
 		this._friendList.Clear();
 		int length = playerArray.Length;
 
 		for (int i = 0; i < length; i++)
 		{
-			this._friendList.Add(playerArray[i].Nickname, test[i]);
+			this._friendList.Add(playerArray[i].Nickname, charInfos[i]);
 		}
 	}
 	#region BuffButton
