@@ -1016,7 +1016,7 @@ public class StageManager
             };
 
             CommonLogger.Debug("Server.Agent.ReqSetWBRating");
-            // Amount need to change to negative number to reduce boss.
+            // The minute's total is negative (HP lost), and the server takes the damage as a positive amount.
             Server.Agent.ReqSetWBRating(WorldBossRoundID, TotalAtkBossHPOfMinute * (-1));
             // Cleared as soon as the request goes out, not when the response arrives, so any
             // damage dealt while waiting counts toward the next report.
