@@ -49,11 +49,9 @@ namespace Zenlebex.Tests
         static void UnbeatableBoss(GameRun run)
         {
             Assert.Equal(1, Mobs(run));
-            foreach (dynamic boss in SpawnedMobs(run).Values)
-            {
-                boss.Mob.BaseMaxHP = 100000;
-                boss.Mob.HP = 100000;
-            }
+            dynamic boss = ((dynamic)run.Get("SpawnManager", "Instance")).Boss;
+            boss.BaseMaxHP = 100000;
+            boss.HP = 100000;
         }
 
         /// <summary>The mobs on the field, by ID.</summary>
