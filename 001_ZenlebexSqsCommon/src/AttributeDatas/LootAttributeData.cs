@@ -113,15 +113,7 @@ namespace Zenlebex.Sqs.Common.AttributeDatas
                 {
                     if (subNode.Name == "LOOT_ID")
                     {
-                        int key = int.Parse(subNode.InnerText);
-                        if (Data.ContainsKey(data.LootID))
-                        {
-                            CommonLogger.Error("LootAttributeData have the same key. lootID: " + data.LootID);
-                        }
-                        else
-                        {
-                            data.LootTypeID = key;
-                        }
+                        data.LootTypeID = int.Parse(subNode.InnerText);
                     }
                     else if (subNode.Name == "ITEM_ID")
                     {
