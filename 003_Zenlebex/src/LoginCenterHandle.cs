@@ -138,7 +138,7 @@ public class LoginCenterHandle : MonoBehaviour {
         _websiteIcon = GameObject.Find("OfficialWebsite_Panel(Clone)001");
           
         var words = ForbiddenWordAttributeData.GetWords();
-        if (words != null && words.Count > 0)
+        if (words != null)
         {
             string full = string.Empty;
             string sp = string.Empty;
