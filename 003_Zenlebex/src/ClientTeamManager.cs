@@ -584,11 +584,8 @@ public class ClientTeamManager<TComponent, TCharacter> : Character where TCompon
         // hero 2.
         if (ClientPlayers[1] != null && ClientPlayers[2] != null && ClientPlayers[1].Target == ClientPlayers[2].Target && ClientPlayers[1].Target is Mob)
         {
-            if (ClientPlayers[1].Target is Mob)
-            {
-                target = (Mob)ClientPlayers[1].Target;
-                targetComp = SpawnManager.GetMob(target.ID);
-            }
+            target = (Mob)ClientPlayers[1].Target;
+            targetComp = SpawnManager.GetMob(target.ID);
             if (targetComp == null)
             {
                 return;
