@@ -286,9 +286,12 @@ public class Server : Zenlebex.Framework.Singleton<Server>
         }
         else
         {
-            // Unless the login was refused with a return code, the queue is not emptied here, so
-            // the same callbacks stay queued and are notified again by a retry from the confirm box.
-            IEnumerator<CallBack> it = _cbQueue.GetEnumerator();
+            // The callers are told from a copy, so one that asks again from its callback is queued
+            // safely. Only a retry from the confirm box answers the queued callers again; without a
+            // retry action (a login) nothing is left queued.
+            IEnumerator<CallBack> it = ((IEnumerable<CallBack>)_cbQueue.ToArray()).GetEnumerator();
+            if (_retryCallback == null)
+                _cbQueue.Clear();
             while (it.MoveNext())
             {
                 it.Current.onUnreadyCallback(reason);
