@@ -90,13 +90,14 @@ public class ClientPVEPlayer : ClientCharacter
     {
         get { return _charInfo; }
         set {
-            // The setter dereferences the new value, so assigning null over a non-null record
-            // throws before Init can check for null.
+            // A null record, or one without attribute data, is only stored here, so that Init
+            // can refuse it.
             if (_charInfo != value)
             {
                 _charInfo = value;
-                AttributeID = _charInfo.CharactersAttribute.UID;
-                CharacterAttribute = _charInfo.CharactersAttribute;
+                if (_charInfo != null && _charInfo.CharactersAttribute != null)
+                    AttributeID = _charInfo.CharactersAttribute.UID;
+                CharacterAttribute = _charInfo != null ? _charInfo.CharactersAttribute : null;
             }
         }
     }

@@ -34,13 +34,14 @@ public class ClientPVPPlayer : ClientCharacter
     {
         get { return _charInfo; }
         set {
-            // A null value throws here, because CharactersAttribute is read as soon as the value
-            // differs.
+            // A null record, or one without attribute data, is only stored here, so that Init
+            // can refuse it.
             if (_charInfo != value)
             {
                 _charInfo = value;
-                AttributeID = _charInfo.CharactersAttribute.UID;
-                CharacterAttribute = _charInfo.CharactersAttribute;
+                if (_charInfo != null && _charInfo.CharactersAttribute != null)
+                    AttributeID = _charInfo.CharactersAttribute.UID;
+                CharacterAttribute = _charInfo != null ? _charInfo.CharactersAttribute : null;
             }
         }
     }
