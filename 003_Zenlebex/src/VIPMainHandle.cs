@@ -63,9 +63,9 @@ public class VIPMainHandle : MonoBehaviour
         {
             if (_instance == null)
             {
-                // Takes the panel registered as Common_Tips, keeps its handle, and hides the panel
-                // until OpenVIPMainUI is called.
-                GameObject vipMainUI = UIManager.Instance.GetPanel(UIManager.UIPanelType.Common_Tips);
+                // Takes the VIP panel, keeps its handle, and hides the panel until OpenVIPMainUI is
+                // called.
+                GameObject vipMainUI = UIManager.Instance.GetPanel(UIManager.UIPanelType.Lobby_VIP);
                 _instance = vipMainUI.GetComponent<VIPMainHandle>();
                 vipMainUI.SetActive(false);
             }
