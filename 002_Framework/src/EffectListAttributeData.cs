@@ -55,7 +55,7 @@ public class EffectListAttributeData : BaseData<string, EffectListAttributeData>
 				{
 					// float.Parse and bool.Parse throw on malformed text, which aborts the rest of
 					// the file.
-					effectData.m_LifeTime = float.Parse(node.InnerText);
+					effectData.m_LifeTime = float.Parse(node.InnerText, System.Globalization.CultureInfo.InvariantCulture);
 				}
 				else if (node.Name == "Loop")
 				{
@@ -85,7 +85,7 @@ public class EffectListAttributeData : BaseData<string, EffectListAttributeData>
 							}
 							else if(dataChildNode.Name == "DelayTime")
 							{
-								data.DelayTime = float.Parse(dataChildNode.InnerText);
+								data.DelayTime = float.Parse(dataChildNode.InnerText, System.Globalization.CultureInfo.InvariantCulture);
 							}
 							else if(dataChildNode.Name == "IsAttach")
 							{
@@ -98,7 +98,7 @@ public class EffectListAttributeData : BaseData<string, EffectListAttributeData>
 								float[] offset = new float[3];
 								for(int i=0; i<3; i++)
 								{
-									offset[i] = float.Parse(dataChildNode.ChildNodes[i].InnerText);
+									offset[i] = float.Parse(dataChildNode.ChildNodes[i].InnerText, System.Globalization.CultureInfo.InvariantCulture);
 								}
 								data.PositionOffset = new Vector3(offset[0], offset[1], offset[2]);
 							}
