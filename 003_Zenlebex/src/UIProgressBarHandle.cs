@@ -72,7 +72,7 @@ public class UIProgressBarHandle : MonoBehaviour
 
     /// <summary>
     /// Label text is truncated, not rounded, to two decimals: 0.12345f gives "12.34%", 0.5f gives
-    /// "50.00%". The split assumes '.' as the decimal separator of the current culture.
+    /// "50.00%", in every culture.
     /// </summary>
     public void SetPercentage(float value)
     {
@@ -83,8 +83,7 @@ public class UIProgressBarHandle : MonoBehaviour
 
         double percentage = value * 100;
         string percentageStr = "";
-        // An exponent form such as "1E-05" from a very small value is split like any other string.
-        string[] percentageStrSplit = percentage.ToString().Split('.');
+        string[] percentageStrSplit = percentage.ToString("0.##########", System.Globalization.CultureInfo.InvariantCulture).Split('.');
 
         if (percentageStrSplit.Length == 1)
         {

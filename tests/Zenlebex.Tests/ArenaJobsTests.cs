@@ -291,6 +291,29 @@ namespace Zenlebex.Tests
         }
 
         [Fact]
+        public void J39_TheBossHPShowsTwoDecimalsWhereTheDecimalSeparatorIsAComma()
+        {
+            var culture = System.Globalization.CultureInfo.CurrentCulture;
+            System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try
+            {
+                using (var run = new GameRun())
+                {
+                    Open(run, "WorldBossButton");
+                    dynamic boss = run.Get("Zenlebex.GameServer.ServerLobbyAgent", "Boss");
+                    boss.CurrentHP = 43750;
+                    run.Set("Zenlebex.GameServer.ServerLobbyAgent", "Boss", boss);
+                    run.Do(Back, "frames 60");
+                    Assert.Contains(WB + "BossHP/ValueLabel: 87.50%", Open(run, "WorldBossButton", false));
+                }
+            }
+            finally
+            {
+                System.Globalization.CultureInfo.CurrentCulture = culture;
+            }
+        }
+
+        [Fact]
         public void J39_TheFightReportsItsDamageEachMinute_QuittingShowsTheDamage_TheScreenShowsTheNewStanding()
         {
             using (var run = new GameRun())
