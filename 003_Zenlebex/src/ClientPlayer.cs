@@ -223,7 +223,7 @@ public class ClientPlayer : Player
 			// Guards against dividing by zero before max HP is known.
 			if (base.MaxHP != 0)
 			{
-				EventCenter.InvokeAttributeChangedEvent(ID, AttributeCompareCondition.AttributeType.HP, value / MaxHP);
+				EventCenter.InvokeAttributeChangedEvent(ID, AttributeCompareCondition.AttributeType.HP, (float)value / MaxHP);
 			}
 		}
 	}
