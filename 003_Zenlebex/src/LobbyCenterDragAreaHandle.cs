@@ -238,9 +238,9 @@ public class LobbyCenterDragAreaHandle : MonoBehaviour
                 // Example: CollisionParam3 of 1.125 gives floor(1.125 / 2.25 * 500) = 250 pixels
                 // high.
                 var resultWidgetHeight = (int)Mathf.Floor(collectRollisionData.CollisionParam3 / _maxCharacterDisigeHeightRatio * _originalDragAreaUIWidgetHeight);
-                // Width uses the diameter: CollisionParam2 of 0.625 gives floor(0.625 / 1.25 * 2 *
-                // 300) = 300 pixels wide.
-                var resultWidgetWidth = (int)Mathf.Floor(collectRollisionData.CollisionParam2 / _maxCharacterDisigeRadiusRatio * 2 * _originalDragAreaUIWidgetWidth);
+                // Width follows the radius: CollisionParam2 of 0.625 gives floor(0.625 / 1.25 * 300)
+                // = 150 pixels wide.
+                var resultWidgetWidth = (int)Mathf.Floor(collectRollisionData.CollisionParam2 / _maxCharacterDisigeRadiusRatio * _originalDragAreaUIWidgetWidth);
                 CenterRotationAreaUIWidget.height = resultWidgetHeight;
                 CenterRotationAreaUIWidget.width = resultWidgetWidth;
             }
@@ -250,7 +250,7 @@ public class LobbyCenterDragAreaHandle : MonoBehaviour
             if (BaseData<byte, CollisionAttributeData>.Data.TryGetValue(characterType, out collectRollisionData))
             {
                 var resultWidgetHeight = (int)Mathf.Floor(collectRollisionData.CollisionParam3 / _maxCharacterDisigeHeightRatio * _originalDragAreaUIWidgetHeight);
-                var resultWidgetWidth = (int)Mathf.Floor(collectRollisionData.CollisionParam2 / _maxCharacterDisigeRadiusRatio * 2 * _originalDragAreaUIWidgetWidth);
+                var resultWidgetWidth = (int)Mathf.Floor(collectRollisionData.CollisionParam2 / _maxCharacterDisigeRadiusRatio * _originalDragAreaUIWidgetWidth);
                 LeftRotationAreaUIWidget.height = resultWidgetHeight;
                 LeftRotationAreaUIWidget.width = resultWidgetWidth;
             }
@@ -260,7 +260,7 @@ public class LobbyCenterDragAreaHandle : MonoBehaviour
             if (BaseData<byte, CollisionAttributeData>.Data.TryGetValue(characterType, out collectRollisionData))
             {
                 var resultWidgetHeight = (int)Mathf.Floor(collectRollisionData.CollisionParam3 / _maxCharacterDisigeHeightRatio * _originalDragAreaUIWidgetHeight);
-                var resultWidgetWidth = (int)Mathf.Floor(collectRollisionData.CollisionParam2 / _maxCharacterDisigeRadiusRatio * 2 * _originalDragAreaUIWidgetWidth);
+                var resultWidgetWidth = (int)Mathf.Floor(collectRollisionData.CollisionParam2 / _maxCharacterDisigeRadiusRatio * _originalDragAreaUIWidgetWidth);
                 RightRotationAreaUIWidget.height = resultWidgetHeight;
                 RightRotationAreaUIWidget.width = resultWidgetWidth;
             }
