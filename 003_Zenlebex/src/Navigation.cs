@@ -224,9 +224,9 @@ public class Navigation
             dest = _hit.position;
             if (_destination != dest)
             {
-                _destination = dest;
                 if (NavMesh.CalculatePath(_transform.position, dest, Utility.NavDefaultLayer, _path))
                 {
+                    _destination = dest;
                     _pathNodes = _path.corners;
                     _pathNodeCount = _pathNodes.Length;
                     _pathIndex = 0;
