@@ -95,9 +95,9 @@ public class ClientPVEPlayer : ClientCharacter
             if (_charInfo != value)
             {
                 _charInfo = value;
-                if (_charInfo != null && _charInfo.CharactersAttribute != null)
-                    AttributeID = _charInfo.CharactersAttribute.UID;
                 CharacterAttribute = _charInfo != null ? _charInfo.CharactersAttribute : null;
+                if (CharacterAttribute != null)
+                    AttributeID = CharacterAttribute.UID;
             }
         }
     }

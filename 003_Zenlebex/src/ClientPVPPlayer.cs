@@ -39,9 +39,9 @@ public class ClientPVPPlayer : ClientCharacter
             if (_charInfo != value)
             {
                 _charInfo = value;
-                if (_charInfo != null && _charInfo.CharactersAttribute != null)
-                    AttributeID = _charInfo.CharactersAttribute.UID;
                 CharacterAttribute = _charInfo != null ? _charInfo.CharactersAttribute : null;
+                if (CharacterAttribute != null)
+                    AttributeID = CharacterAttribute.UID;
             }
         }
     }
